@@ -1,0 +1,7 @@
+/// <summary>
+/// GENERAL is the only group and is the default value 0.
+/// </summary>
+public enum CheatGroup
+{
+	GENERAL
+}

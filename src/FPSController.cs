@@ -1,0 +1,53 @@
+using UnityEngine;
+
+/// <summary>
+/// Averages the instant frame rate over updateInterval windows and reports low performance after
+/// more than five consecutive low windows.
+/// </summary>
+public class FPSController : MonoBehaviour {
+    private const int LOW_FPS_METER = 25;
+    public float updateInterval = 0.5f;
+    private float accum;
+    private int frames;
+    private float timeleft;
+    private int lowFPSCounter;
+
+    #region public methods
+
+    private void Awake()
+    {
+        DontDestroyOnLoad(this);
+    }
+
+    private void Start()
+    {
+        this.timeleft = this.updateInterval;
+    }
+
+    private void Update()
+    {
+        timeleft -= Time.deltaTime;
+        // timeScale / deltaTime is the instant FPS, scaled so slowed time counts as lower.
+        accum += Time.timeScale / Time.deltaTime;
+        ++frames;
+        if ((double)timeleft <= 0.0)
+        {
+            float num = accum / (float)frames;
+            lowFPSCounter = ((double) num >= (double) LOW_FPS_METER) ? 0 : lowFPSCounter + 1;
+            // Windows averaging 25 to 30 FPS keep accumulating instead of restarting.
+            if ((double) num >= 30.0)
+            {
+                timeleft = updateInterval;
+                accum = 0.0f;
+                frames = 0;
+            }
+            if (lowFPSCounter > 5)
+            {
+                AnalyticController.logLowFPS(num);
+                lowFPSCounter = 0;
+            }
+        }
+    }
+
+    #endregion
+}

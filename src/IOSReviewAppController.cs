@@ -1,0 +1,11 @@
+using UnityEngine;
+
+//-------------------------------------------------------------------------------------------------
+public class IOSReviewAppController : MonoBehaviour
+{
+	void Awake ()
+	{
+		// Disabled as soon as it wakes, so Update-style callbacks never run.
+		enabled = false;
+	}
+}
