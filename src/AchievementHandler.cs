@@ -2,7 +2,7 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Base class for one achievement trigger type. Subclasses supply the current count, the target and

@@ -98,7 +98,7 @@ public class AnalyticController : MonoBehaviour
 		parameters.Add("scene", Application.loadedLevelName);
 		// Sends -1 when no stage is loaded, so StageParameters is only read while a stage is
 		// active.
-		parameters.Add("stageId", StageController.CurrentStatus != StageController.EStageStatus.EMPTY ? StageController.StageParameters.StageId.ToString() : "-1");
+		parameters.Add("stageId", StageController.CurrentStatus != EStageStatus.INACTIVE ? StageController.StageParameters.StageId.ToString() : "-1");
 		logEvent(Constants.AnalyticCategory.GLOBAL, "Low FPS", parameters);
 	}
 	

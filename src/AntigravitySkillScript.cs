@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using GameEntities;
+using static GameEntities;
 using JsonFx.Json;
 
 /// <summary>

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Singleton that preloads window and stage prefabs asynchronously and serves them by path. Awake

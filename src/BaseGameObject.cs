@@ -106,7 +106,7 @@ public abstract class BaseGameObject<T> : BaseGameObject where T : GameEntities.
 
         // The wooden poof is spawned only on LOW quality, released after its particle duration, or
         // after 1 s without particles.
-        if (GamerController.gamer.GamerSettings.Quality == GamerSettings.EQuality.LOW)
+        if (GamerController.gamer.GamerSettings.Quality == GamerSettings.GraphicQuality.LOW)
         {
             var prefab = AssetController.Load(WOOD_POOF_PREFAB_NAME) as GameObject;
             

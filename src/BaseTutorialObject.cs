@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// A sign whose labels show localized strings; label i uses locale key i.

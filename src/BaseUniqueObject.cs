@@ -1,4 +1,4 @@
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Shared base for special objects, each with its own JSON data.

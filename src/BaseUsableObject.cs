@@ -1,5 +1,5 @@
 using System.Collections;
-using GameEntities;
+using static GameEntities;
 using UnityEngine;
 
 /// <summary>

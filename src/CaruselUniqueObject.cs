@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameEntities;
+using static GameEntities;
 using JsonFx.Json;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using GameEntities;
+using static GameEntities;
 
 public class CollectToysHandler : AchievementHandler
 {

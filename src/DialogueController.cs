@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using GameEntities;
+using static GameEntities;
 
 public class DialogueController : MonoBehaviour
 {

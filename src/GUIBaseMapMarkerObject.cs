@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// GUI метка с кнопкой перехода уровня на карте.

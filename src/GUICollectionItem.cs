@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Класс итема в коллекции. Вызывается из MainCollectionsWindow

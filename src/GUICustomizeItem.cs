@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Класс отвечающий за отображение одного итема в меню кастомизации Light/Dark

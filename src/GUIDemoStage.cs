@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Класс вызывается из MainDemoStagesWindow и отвечает за отображние одного демо уровня

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using GameEntities;
+using static GameEntities;
 
 public class GUIDummyObject : CachedBehaviour {
 	

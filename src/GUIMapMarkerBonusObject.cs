@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameConstants;
 
 /// <summary>
 /// Map marker for a bonus stage: it opens once the player's total collected stars reach the stage's

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using GameConstants;
 
 /// <summary>
 /// Marker for a regular stage; its label shows the stage number.

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using GameConstants;
 
 /// <summary>
 /// Tooltip that also shows a sprite named by imageName.

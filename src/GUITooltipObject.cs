@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using GameConstants;
 
 /// <summary>
 /// Tooltip that plays its animation and then goes back to the pool.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameConstants;
 
 /// <summary>
 /// Tooltip with a second text line in labelSecond.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
-using GameEntities;
+using static GameEntities;
 
 public static class GameDictionaries {
 

@@ -1,4 +1,4 @@
-using GameEntities;
+using static GameEntities;
 
 public class Gamer 
 { 

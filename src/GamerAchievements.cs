@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using GameConstants;
-using GameEntities;
+using static GameEntities;
 
 public class GamerAchievements : ISettings
 {

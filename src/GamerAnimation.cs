@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using GameConstants;
 
 public class GamerAnimation : CachedBehaviour 
 { 

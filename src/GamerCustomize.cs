@@ -1,5 +1,5 @@
-using Constants;
-using GameEntities;
+using static Constants;
+using static GameEntities;
 using JsonFx.Json;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using GameEntities;
+using static GameEntities;
 using System;
 using System.Collections;
 using System.Collections.Generic;

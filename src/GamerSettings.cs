@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GameEntities;
+using static GameEntities;
 using UnityEngine;
 
 public class GamerSettings : ISettings

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Linq;
-using GameEntities;
+using static GameEntities;
 using System.Collections.Generic;
 using System;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Chooses between ObscuredPrefs and plain PlayerPrefs for every read and write; keys written in

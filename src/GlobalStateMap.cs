@@ -47,7 +47,7 @@ using UnityEngine;
             _canBeDeactivated = true;
 
 			BaseWindowV4.HideAll();
-            MapStagesWindow.ShowWindow();
+            MapStagesWindow.ShowWindow(GamerController.gamer.GamerStages.GetLastOpenedStage().ChapterId);
             MapBriefingWindow.Activate();
 
             Debug.Log("GlobalStateMap.StateActivated");

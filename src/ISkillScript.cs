@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// SetupScript binds the entity before the effect is enabled; RemoveScript ends the binding.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Shop window for head, eye and body items. Edits stay in tempCustomize until OK saves them, so
@@ -392,7 +392,7 @@ public class MainCustomizeWindowV2 : BaseWindowV4
     private GUICustomizeItem CreateCustomizeItem(int index, CustomizeEntity entity)
     {
         // Rows alternate between left and right layouts: even indexes left, odd right.
-        GUICustomizeItem.ECustomizeItemType itemType = index % 2 == 0 ? GUICustomizeItem.ECustomizeItemType.LEFT : GUICustomizeItem.ECustomizeItemType.RIGHT;
+        GUICustomizeItem.ECustomizeItemType itemType = index % 2 == 0 ? GUICustomizeItem.ECustomizeItemType.LIGHT : GUICustomizeItem.ECustomizeItemType.DARK;
         var item = LoadCustomizeItem();
         if (item != null)
         {

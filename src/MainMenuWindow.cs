@@ -1,5 +1,4 @@
-using GameEntities;
-using ObjectExtensions;
+using static GameEntities;
 using UnityEngine;
 
 /**
@@ -242,13 +241,13 @@ public class MainMenuWindow: BaseWindowV4
 
     public void OnPressAchievementsButton()
     {
-        MainAchievementsWindow.ShowWindow();
+        MainAchievementsWindow.ShowWindow(false);
         BaseWindowV4.OnPressButton();
     }
 
     public void OnPressCollectionsButton()
     {
-        MainCollectionsWindow.ShowWindow();
+        MainCollectionsWindow.ShowWindow(false);
         BaseWindowV4.OnPressButton();
     }
 

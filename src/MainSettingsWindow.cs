@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using GameEntities;
+using static GameEntities;
 using UnityEngine;
 
 public class MainSettingsWindow : BaseWindowV4

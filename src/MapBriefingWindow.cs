@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Window showing a stage's title, goals, attempts count and best score before the player starts

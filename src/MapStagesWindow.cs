@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Chapter map that places stage markers and scrolls towards the player's last opened stage.

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using GlobalSequence;
-using GameEntities;
+using static GameEntities;
 
 //-------------------------------------------------------------------------------------------------
 public class MenuGUIController : MonoBehaviour
@@ -69,7 +69,7 @@ public class MenuGUIController : MonoBehaviour
                 // Throws when the customize dictionary is empty, because Range(0, 0) returns 0.
                 int randomCatalogIndex = UnityEngine.Random.Range(0, GameDictionaries.GetAllDictionaryObjects<long, CustomizeEntity>().Count);
                 CustomizeEntity catalog = GameDictionaries.GetAllDictionaryObjects<long, CustomizeEntity>()[randomCatalogIndex];
-                CommonPopupWindow.ShowWindowBuy(buyTitle, catalog.GetName(), catalog.PriceMoney);
+                CommonPopupWindow.ShowWindowBuy(buyTitle, catalog.GetName(), catalog.PriceMoney, null);
             }
         }
 
@@ -95,7 +95,7 @@ public class MenuGUIController : MonoBehaviour
             }
             else
             {
-                MainAchievementsWindow.ShowWindow();
+                MainAchievementsWindow.ShowWindow(false);
             }
         }
 
@@ -120,7 +120,7 @@ public class MenuGUIController : MonoBehaviour
 		{
             string title = LocaleResources.GetStringByName("common_popup_window_title_gamer_maps_load_error_string");
             string description = LocaleResources.GetStringByName("common_popup_window_description_gamer_maps_load_error_string");
-            CommonPopupWindow.ShowWindowSingle(title, description);
+            CommonPopupWindow.ShowWindowSingle(title, description, null);
             GlobalSettingsController.ShownGamerMapsErrorPopup = true;
 		}
 	}

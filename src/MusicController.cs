@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameEntities;
+using static GameEntities;
 using UnityEngine;
 
 //-------------------------------------------------------------------------------------------------

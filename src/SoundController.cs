@@ -1,4 +1,4 @@
-using GameEntities;
+using static GameEntities;
 using UnityEngine;
 using System.Collections.Generic;
 using System;
@@ -74,7 +74,7 @@ public class SoundController : BaseAudioController
 
     void OnStageEnded(StageResult result)
     {
-        if (result.Type == StageResultType.Completed)
+        if (result.Type == StageResult.StageResultType.WIN)
             PlayAudio("stage_completed", null, null);
         else
             PlayAudio("stage_failed", null, null);

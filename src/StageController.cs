@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using JsonMapper = JsonFx.Json.JsonMapper;
-using GameEntities;
+using static GameEntities;
 
 public class StageController : MonoBehaviour
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Lets the player pick one of two character rewards, then goes on to the stage result window.

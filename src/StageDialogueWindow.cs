@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Dialogue window: portraits slide in when the speaker side or sprite changes, otherwise the text

@@ -194,7 +194,7 @@ public class StageGUIController: MonoBehaviour {
 			}
 			if(Input.GetKeyDown(KeyCode.F3)) {
 				if(false == StageDialogueWindow.Visible) {
-					StageDialogueWindow.ShowWindow(StageController.StageParameters.Dialogue);
+					StageDialogueWindow.ShowWindow(StageController.StageParameters.Dialogue, true);
 				} else {
 					StageDialogueWindow.HideWindow();
 				}

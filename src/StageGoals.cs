@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using GameEntities;
+using static GameEntities;
 
 /// <summary>
 /// Класс, который держит условия для прохождения уровня между загрузкой уровней.

@@ -4,7 +4,7 @@ using UnityEngine;
 
 using System;
 
-using GameEntities;
+using static GameEntities;
 
 using Object = UnityEngine.Object;
 

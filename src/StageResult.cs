@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using GameEntities;
+using static GameEntities;
 
 public class StageResult  {
 

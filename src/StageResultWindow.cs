@@ -1,4 +1,4 @@
-using GameEntities;
+using static GameEntities;
 using System.Collections;
 using UnityEngine;
 using System;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameEntities;
+using static GameEntities;
 
 public class StageScoreWindow : BaseWindowV4
 {

@@ -2,10 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GameEntities;
-using GameManager.Core;
+using static GameEntities;
 using GlobalSequence;
-using GlobalSequence.Game;
 
 
 /// <summary>

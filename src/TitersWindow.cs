@@ -2,13 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ObjectModel.Common;
 using GlobalSequence;
-using GameEntities;
-using ObjectModel.UserAccountInfo;
-using ObjectModel.Tutorial;
-using ObjectModel.Marketplace;
-using GlobalSequence.Game;
+using static GameEntities;
 
 /// <summary>
 /// Credits window. It shows each titer in order, then the logo, then switches to the main menu.

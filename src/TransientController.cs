@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System;
-using DevionGames.UIWidgets;
 
 public class TransientController : MonoBehaviour 
 {

@@ -8,7 +8,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using UnityEngine;
 using JsonFx.Json;
-using GameEntities;
+using static GameEntities;
 
 
 public enum EMouseInteract

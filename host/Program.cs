@@ -1,0 +1,44 @@
+// The start program: plays Unity's part for the game. It builds the boot scene, registers the
+// scene and prefab builders, runs frames of simulated time and reads one command a line from
+// standard input or from the file named as its first argument.
+// Usage: Host [SCRIPT] [--prefs DIR]
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Host
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			string script = null;
+			for (int i = 0; i < args.Length; i++)
+			{
+				if (args[i] == "--prefs" && i + 1 < args.Length) PlayerPrefs.Folder = args[++i];
+				else script = args[i];
+			}
+			TextReader input = script == null ? Console.In : new StreamReader(script);
+
+			Scenes.Register();
+			Prefabs.Register();
+			Engine.BuildFirstScene("SceneBoot", Boot.Build);
+			Engine.Frame();
+
+			var commands = new Commands();
+			string line;
+			while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				Console.WriteLine("> " + line);
+				try { commands.Run(line); }
+				catch (Exception e) { Console.WriteLine("Command failed: " + e.Message); }
+			}
+			if (!Engine.QuitRequested) Application.Quit();
+			PlayerPrefs.Save();
+			Console.WriteLine("Application quit");
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,27 @@
+using Xunit;
+
+namespace Game.Tests
+{
+	public class StartTests
+	{
+		[Fact]
+		public void BootLoadsTheMenuAndExitQuitsThroughThePopup()
+		{
+			string output = HostRun.Run("wait 6", "dump", "press MainMenuWindow.OnPressExitButton", "dump",
+				"press CommonPopupWindow.OnPressOkButton", "wait 1", "dump");
+
+			Assert.Contains("globalState = PRELOADER", output);
+			Assert.Contains("globalState = LOADING", output);
+			Assert.Contains("Text loadingText: Loading... 5%", output);
+			Assert.Contains("Text loadingText: Loading complete", output);
+			Assert.Contains("State: MENU", output);
+			Assert.Contains("buttonContinueLabel: \"Continue\"", output);
+			Assert.Contains("moneyLabel: \"0000\"", output);
+			Assert.Contains("description: \"Check genuine failed\"", output);
+			Assert.Contains("description: \"Do you want to quit the game?\"", output);
+			Assert.EndsWith("Application quit", output.TrimEnd());
+			// The run ended on the popup's OK: the last dump never ran.
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "Window CommonPopupWindow\n  title: \"Exit\""));
+		}
+	}
+}
