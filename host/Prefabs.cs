@@ -19,6 +19,79 @@ namespace Host
 			});
 		}
 
+		public static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			go.layer = parent.layer;
+			return go;
+		}
+
+		static void Marker(GUIBaseMapMarkerObject marker)
+		{
+			marker.gameObject.AddComponent<UISprite>();
+			marker.gameObject.AddComponent<UIButton>();
+			for (int i = 0; i < marker.imageStars.Length; i++)
+				marker.imageStars[i] = Child(marker.gameObject, "star" + (i + 1)).AddComponent<UISprite>();
+		}
+
+		/// <summary>Gives each named Animation field a child carrying an Animation with one empty clip named after the field.</summary>
+		static void Animations(Component owner, params string[] fields)
+		{
+			foreach (string field in fields)
+			{
+				Animation animation = Child(owner.gameObject, field).AddComponent<Animation>();
+				animation.clip = new AnimationClip { name = field };
+				animation.AddClip(animation.clip, field);
+				Boot.Set(owner, field, animation);
+			}
+		}
+
+		/// <summary>The gamer: a jelly body, its parts and customize points, the rope and the animated face.</summary>
+		static void Gamer(GamerScript gamer)
+		{
+			GameObject root = gamer.gameObject;
+			root.layer = 0;
+			GameObject body = Child(root, "body_GO");
+			body.tag = "Blob";
+			gamer.jelly = body.AddComponent<JellySprite>();
+			gamer.bodyGO = body;
+			gamer.partsGO = Child(root, "parts_GO");
+			gamer.mouthGO = Child(root, "mouth_GO");
+			gamer.rightHandGO = Child(gamer.partsGO, "rightHand_GO");
+			foreach (string point in new[] { "hat_GO", "face_GO", "hand_GO" }) Child(root, point).AddComponent<GamerCustomizePoint>();
+			Boot.Set(gamer, "rope", Child(root, "rope").AddComponent<SpriteRenderer>());
+			Animation face = Child(gamer.partsGO, "animationGO").AddComponent<Animation>();
+			foreach (string clip in new[] { "panda_idle01", "panda_hit01" }) face.AddClip(new AnimationClip { name = clip }, clip);
+			Boot.Set(gamer, "animationGO", face);
+			gamer.alarm = Child(gamer.partsGO, "alarm").AddComponent<Animation>();
+		}
+
+		static void Usable(BaseUsableObject usable)
+		{
+			usable.gameObject.layer = 0;
+			usable.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+		}
+
+		static void Basket(BaseBasketObject basket)
+		{
+			GameObject root = basket.gameObject;
+			root.layer = 0;
+			root.AddComponent<BoxCollider>().isTrigger = true;
+			GameObject baseGO = Child(root, "base_GO");
+			baseGO.AddComponent<BoxCollider>();
+			Boot.Set(basket, "baseGO", baseGO);
+			foreach (string label in new[] { "commonLabel", "bonusLabel" })
+			{
+				GameObject go = Child(root, label);
+				go.AddComponent<Animation>();
+				Boot.Set(basket, label, go.AddComponent<EasyFontTextMesh>());
+			}
+			GameObject particles = Child(root, "explosionParticles");
+			particles.AddComponent<Renderer>();
+			Boot.Set(basket, "explosionParticles", particles.AddComponent<ParticleSystem>());
+		}
+
 		static void Window<T>(Action<T> setup = null) where T : BaseWindowV4 { Add("Prefabs/Windows/" + typeof(T).Name, setup); }
 
 		public static void Register()
@@ -33,12 +106,38 @@ namespace Host
 			Window<MapStagesWindow>();
 			Window<StageDialogueWindow>();
 			Window<StageResultWindow>();
-			Window<StageScoreWindowV2>();
+			Window<StageScoreWindowV2>(w =>
+			{
+				// The HUD has no hide animation: it is hidden and shown again in one frame when a stage loads.
+				Engine.LeaveEmpty(w, "OnHideAnimation");
+				Animations(w, "topLeftPanelAnimation", "topRightPanelAnimation");
+			});
 			Window<StagePauseWindow>();
 			Window<TooltipAchievementsWindow>();
 			Window<TitersWindow>();
 
-			Add<GamerScript>("Prefabs/Gamer/Gamer");
+			Add<GUIMapMarkerObject>("Prefabs/Map/MapMarker", Marker);
+			Add<GUIMapMarkerBonusObject>("Prefabs/Map/MapMarkerBonus", Marker);
+
+			foreach (string sound in new[] { "transition", "gui_button_click_01", "gui_button_close_01" })
+				Add<AudioSource>("Prefabs/Sounds/" + sound, a =>
+				{
+					a.playOnAwake = false;
+					a.clip = new AudioClip { name = sound };
+				});
+			Add<GUITooltipObject>("Prefabs/Tooltips/TooltipText", t => Child(t.gameObject, "Label").AddComponent<UILabel>());
+
+			Add<GamerScript>("Prefabs/Gamer/Gamer", Gamer);
+			Add<BaseBackgroundObject>("Prefabs/Backgrounds/Background01", b =>
+			{
+				b.paralax00 = new[] { Child(b.gameObject, "paralax00") };
+				b.paralax01 = new[] { Child(b.gameObject, "paralax01") };
+				b.paralax02 = new[] { Child(b.gameObject, "paralax02") };
+				b.highQualityObjects = new GameObject[0];
+			});
+			Add<BaseUsableObject>("Prefabs/Usable/Yummy01", Usable);
+			Add<BaseUsableObject>("Prefabs/Usable/Toy01", Usable);
+			Add<BaseBasketObject>("Prefabs/Baskets/Basket01", Basket);
 			Add<ParticleSystem>("Prefabs/wooden_poof");
 			Add<GUIAchievement>(GUIAchievement.PATH_TO_PREFAB);
 			Add<GUIDummyObject>(GUIDummyObject.PATH_TO_PREFAB);

@@ -5,6 +5,13 @@ namespace Host
 {
 	public static class Scenes
 	{
+		static GameObject Mark(GameObject parent, string name, float x, float y)
+		{
+			GameObject mark = Boot.Child(parent, name);
+			mark.transform.localPosition = new Vector3(x, y, 0);
+			return mark;
+		}
+
 		public static void Register()
 		{
 			Engine.RegisterScene("SceneLoading", () =>
@@ -23,7 +30,21 @@ namespace Host
 				Boot.Make<MenuGUIController>("MenuGUIController");
 			});
 			Engine.RegisterScene("SceneMap", () => { });
-			Engine.RegisterScene("SceneStage", () => { });
+			Engine.RegisterScene("SceneStage", () =>
+			{
+				// The playfield: the marks are read as world positions, so the root stays at the origin.
+				Boot.Make<Stage2DController>("Stage2DController", stage =>
+				{
+					GameObject root = stage.gameObject;
+					Mark(root, "MarkTopLeft", -4, 6);
+					Mark(root, "MarkBottomRight", 4, -7);
+					Mark(root, "MarkStart", 0, 4);
+					Mark(root, "_LeftCollider", -4.5f, 0).AddComponent<BoxCollider>().size = new Vector3(1, 20, 1);
+					Mark(root, "_RightCollider", 4.5f, 0).AddComponent<BoxCollider>().size = new Vector3(1, 20, 1);
+					Mark(root, "StageHolder", 0, 0);
+				});
+				Boot.Make<StageGUIController>("StageGUIController");
+			});
 			Engine.RegisterScene("SceneTiters", () => { });
 		}
 	}

@@ -288,6 +288,9 @@ namespace UnityEngine
 
 		#region scenes, prefabs, frames
 
+		/// <summary>The builder's way to say that an asset leaves these serialized fields empty.</summary>
+		public static void LeaveEmpty(Component target, params string[] fields) { Placeholders.LeaveEmpty(target, fields); }
+
 		public static void RegisterScene(string name, Action builder) { sceneBuilders[name] = builder; }
 		public static void RegisterPrefab(string path, Func<GameObject> builder) { prefabBuilders[path] = builder; }
 

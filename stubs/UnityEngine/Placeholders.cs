@@ -14,6 +14,13 @@ namespace UnityEngine
 	{
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Assembly engine = typeof(Object).Assembly;
+		static readonly HashSet<KeyValuePair<Component, string>> leftEmpty = new HashSet<KeyValuePair<Component, string>>();
+
+		/// <summary>Marks serialized fields that the asset leaves empty, so they get no placeholder.</summary>
+		internal static void LeaveEmpty(Component target, string[] fields)
+		{
+			foreach (string field in fields) leftEmpty.Add(new KeyValuePair<Component, string>(target, field));
+		}
 
 		static IEnumerable<FieldInfo> AllFields(Type type)
 		{
@@ -33,7 +40,7 @@ namespace UnityEngine
 			if (target.GetType().Assembly == engine) return;
 			foreach (FieldInfo f in AllFields(target.GetType()).Where(Serialized))
 			{
-				if (f.GetValue(target) != null) continue;
+				if (f.GetValue(target) != null || leftEmpty.Contains(new KeyValuePair<Component, string>(target, f.Name))) continue;
 				Type t = f.FieldType;
 				object value = null;
 				if (t == typeof(GameObject)) value = Child(target, f.Name);
@@ -71,6 +78,7 @@ namespace UnityEngine
 			{
 				if (f.IsInitOnly && !engineType) continue;
 				if (!engineType && !Serialized(f)) continue;
+				if (leftEmpty.Contains(new KeyValuePair<Component, string>(source, f.Name))) leftEmpty.Add(new KeyValuePair<Component, string>(copy, f.Name));
 				object value = f.GetValue(source);
 				if (engineType && f.IsInitOnly && value is IList && !(value is Array))
 				{
