@@ -14,6 +14,9 @@ namespace Host
 			Console.WriteLine("Money: " + GamerController.gamer.GamerMoney.Money);
 			foreach (EasyFontTextMesh text in UnityEngine.Object.FindObjectsOfType<EasyFontTextMesh>())
 				Console.WriteLine("Text " + text.name + ": " + text.Text);
+			Transform stage = Stage2DController.StageTransform;
+			if (stage != null)
+				Console.WriteLine("Stage objects: " + string.Join(", ", stage.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.name)));
 			foreach (BaseWindowV4 window in BaseWindowV4.ShowedWindows.Where(w => w != null))
 			{
 				Console.WriteLine("Window " + window.GetType().Name);

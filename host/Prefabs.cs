@@ -104,7 +104,13 @@ namespace Host
 			Window<MainCollectionsWindow>();
 			Window<MapBriefingWindow>();
 			Window<MapStagesWindow>();
-			Window<StageDialogueWindow>();
+			Window<StageDialogueWindow>(w =>
+			{
+				// The first button in the window is the skip button, carrying its label.
+				GameObject skip = Child(w.gameObject, "skipButton");
+				skip.AddComponent<UIButton>();
+				w.skipButtonLabel = skip.AddComponent<UILabel>();
+			});
 			Window<StageResultWindow>();
 			Window<StageScoreWindowV2>(w =>
 			{
@@ -125,7 +131,7 @@ namespace Host
 					a.playOnAwake = false;
 					a.clip = new AudioClip { name = sound };
 				});
-			Add<GUITooltipObject>("Prefabs/Tooltips/TooltipText", t => Child(t.gameObject, "Label").AddComponent<UILabel>());
+			Add<GUITooltipObject>("Prefabs/Tooltips/TooltipText");
 
 			Add<GamerScript>("Prefabs/Gamer/Gamer", Gamer);
 			Add<BaseBackgroundObject>("Prefabs/Backgrounds/Background01", b =>

@@ -7,10 +7,14 @@ namespace Game.Tests
 	/// <summary>Runs the built start program with a command script and a fresh prefs folder, and returns what it printed.</summary>
 	public static class HostRun
 	{
-		public static string Run(params string[] commands)
+		public static string Run(params string[] commands) { return RunWithPrefs(null, commands); }
+
+		/// <summary>Runs with a prefs file holding the given saves (key to JSON text), as a player's earlier progress would.</summary>
+		public static string RunWithPrefs(string prefsJson, params string[] commands)
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
+			Directory.CreateDirectory(Path.Combine(folder, "prefs"));
+			if (prefsJson != null) File.WriteAllText(Path.Combine(folder, "prefs", "playerprefs.json"), prefsJson);
 			string script = Path.Combine(folder, "script.txt");
 			File.WriteAllLines(script, commands);
 			var info = new ProcessStartInfo("dotnet")

@@ -23,5 +23,15 @@ namespace Game.Tests
 			// The run ended on the popup's OK: the last dump never ran.
 			Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "Window CommonPopupWindow\n  title: \"Exit\""));
 		}
+
+		[Fact]
+		public void AStateChangeAskedDuringAFadeIsDropped()
+		{
+			string output = HostRun.Run("wait 6", "press MainMenuWindow.OnPressMapButton", "wait 0.2",
+				"press MainMenuWindow.OnPressContinueButton", "wait 4", "dump");
+
+			Assert.Contains("State: MAP", output);
+			Assert.DoesNotContain("GlobalStateStage.ActivateState", output);
+		}
 	}
 }
