@@ -7,7 +7,9 @@ namespace Game.Tests
 		[Fact]
 		public void BootLoadsTheMenuAndExitQuitsThroughThePopup()
 		{
-			string output = HostRun.Run("wait 6", "dump", "press MainMenuWindow.OnPressExitButton", "dump",
+			string output = HostRun.Run("wait 6", "dump", "press MainMenuWindow.OnPressFacebookButton",
+				"press MainMenuWindow.OnPressTwitterButton", "press MainMenuWindow.OnPressVellerexButton",
+				"press MainMenuWindow.OnPressExitButton", "dump",
 				"press CommonPopupWindow.OnPressOkButton", "wait 1", "dump");
 
 			Assert.Contains("globalState = PRELOADER", output);
@@ -18,6 +20,9 @@ namespace Game.Tests
 			Assert.Contains("buttonContinueLabel: \"Continue\"", output);
 			Assert.Contains("moneyLabel: \"0000\"", output);
 			Assert.Contains("description: \"Check genuine failed\"", output);
+			Assert.Contains("OpenURL: https://example.com/facebook", output);
+			Assert.Contains("OpenURL: https://example.com/twitter", output);
+			Assert.Contains("OpenURL: https://example.com/", output);
 			Assert.Contains("description: \"Do you want to quit the game?\"", output);
 			Assert.EndsWith("Application quit", output.TrimEnd());
 			// The run ended on the popup's OK: the last dump never ran.
