@@ -27,9 +27,7 @@ namespace UnityEngine
 			else if (mode == ForceMode.Impulse) velocity += force / mass;
 			else velocity += force;
 		}
-		public void MovePosition(Vector3 p) { transform.position = p; }
 		public void WakeUp() { }
-		public void Sleep() { velocity = angularVelocity = Vector3.zero; }
 
 		internal void Step(float dt)
 		{
@@ -87,7 +85,6 @@ namespace UnityEngine
 		public Vector3 center;
 		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(transform.lossyScale, new Vector3(radius * 2, height, radius * 2))); } }
 	}
-	public class MeshCollider : Collider { }
 
 	public struct ContactPoint
 	{
@@ -169,14 +166,12 @@ namespace UnityEngine
 	public class Texture : Object { public int width, height; }
 	public class Texture2D : Texture { public Texture2D(int w, int h) { width = w; height = h; } }
 	public class Sprite : Object { }
-	public class Shader : Object { }
 
 	public class Material : Object
 	{
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		public Color color = Color.white;
 		public Texture mainTexture;
-		public Shader shader;
 		public Material() { }
 		public Material(Material source)
 		{
@@ -186,8 +181,6 @@ namespace UnityEngine
 			foreach (var pair in source.floats) floats[pair.Key] = pair.Value;
 		}
 		public void SetFloat(string property, float value) { floats[property] = value; }
-		public float GetFloat(string property) { float v; return floats.TryGetValue(property, out v) ? v : 0; }
-		public void SetColor(string property, Color value) { color = value; }
 	}
 
 	public class Renderer : Component
@@ -233,8 +226,6 @@ namespace UnityEngine
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
 			return new Vector3(local.x * pixelsPerUnit + Screen.width / 2f, local.y * pixelsPerUnit + Screen.height / 2f, local.z);
 		}
-		public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
-		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }
 		public Ray ScreenPointToRay(Vector3 p)
 		{
 			Vector3 origin = ScreenToWorldPoint(new Vector3(p.x, p.y, 0));
@@ -273,7 +264,6 @@ namespace UnityEngine
 			get { return enabled && startedAt >= 0 ? (Time.time - startedAt) * speed : 0; }
 			set { startedAt = Time.time - (speed == 0 ? 0 : value / speed); }
 		}
-		public float normalizedTime { get { return length > 0 ? time / length : 1; } set { time = value * length; } }
 		internal bool Playing
 		{
 			get
@@ -296,7 +286,6 @@ namespace UnityEngine
 		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
 		public bool isPlaying { get { return states.Any(s => s.Playing); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.Playing; }
-		public int GetClipCount() { return states.Count; }
 		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
 		public void AddClip(AnimationClip clip, string name)
 		{
@@ -329,11 +318,9 @@ namespace UnityEngine
 			return true;
 		}
 		public AnimationState PlayQueued(string name, QueueMode mode = QueueMode.CompleteOthers) { Play(name); return this[name]; }
-		public void CrossFade(string name, float fade = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(name, mode); }
 		public void Stop() { foreach (AnimationState s in states) s.enabled = false; }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.enabled = false; }
 		public void Rewind() { foreach (AnimationState s in states) s.time = 0; }
-		public void Sample() { }
 		public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
 
 		void Awake()
@@ -348,7 +335,6 @@ namespace UnityEngine
 
 	public class AudioClip : Object { public float length; }
 
-	public class AudioListener : Behaviour { public static float volume = 1; }
 
 	public class AudioSource : Behaviour
 	{
@@ -364,12 +350,7 @@ namespace UnityEngine
 			startedAt = Time.realtimeSinceStartup;
 			Console.WriteLine("Audio: " + clip.name);
 		}
-		public void PlayOneShot(AudioClip one, float scale = 1)
-		{
-			if (one != null) Console.WriteLine("Audio: " + one.name);
-		}
 		public void Stop() { startedAt = -1; }
-		public void Pause() { startedAt = -1; }
 		void Awake() { if (playOnAwake) Play(); }
 	}
 

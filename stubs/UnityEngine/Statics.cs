@@ -16,13 +16,9 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float unscaledTime { get { return realtimeSinceStartup; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 
 		internal static void Advance(float step)
 		{
@@ -35,21 +31,17 @@ namespace UnityEngine
 	}
 
 	public enum SystemLanguage { Belarusian, English, French, German, Korean, Russian, Spanish, Thai, Chinese, Ukrainian, Unknown }
-	public enum RuntimePlatform { OSXEditor, WindowsEditor, WindowsPlayer, OSXPlayer, LinuxPlayer, IPhonePlayer, Android }
 
 	public static class Application
 	{
 		public static string loadedLevelName { get; internal set; }
 		public static bool isEditor { get { return false; } }
 		public static bool isMobilePlatform { get { return true; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool runInBackground;
-		public static int targetFrameRate = -1;
 		/// <summary>Licence checks keep refusing here.</summary>
 		public static bool genuineCheckAvailable { get { return true; } }
 		public static bool genuine { get { return false; } }
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string persistentDataPath { get { return PlayerPrefs.Folder; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
 		public static void Quit() { Engine.RequestQuit(); }
@@ -96,19 +88,11 @@ namespace UnityEngine
 		public const int SystemSetting = -2;
 	}
 
-	public struct Resolution
-	{
-		public int width, height, refreshRate;
-	}
-
 	public static class Screen
 	{
 		public static int width = 1024, height = 768;
 		public static bool fullScreen = true;
 		public static int sleepTimeout;
-		public static float dpi = 160;
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-		public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
 
@@ -154,13 +138,7 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static string GetString(string key, string def = "") { object v; return Values.TryGetValue(key, out v) ? Convert.ToString(v) : def; }
-		public static int GetInt(string key, int def = 0) { object v; return Values.TryGetValue(key, out v) ? Convert.ToInt32(v) : def; }
-		public static float GetFloat(string key, float def = 0) { object v; return Values.TryGetValue(key, out v) ? Convert.ToSingle(v) : def; }
 		public static void SetString(string key, string value) { Values[key] = value; }
-		public static void SetInt(string key, int value) { Values[key] = value; }
-		public static void SetFloat(string key, float value) { Values[key] = value; }
-		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(Folder);
