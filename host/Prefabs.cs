@@ -126,11 +126,7 @@ namespace Host
 			Add<GUIMapMarkerBonusObject>("Prefabs/Map/MapMarkerBonus", Marker);
 
 			foreach (string sound in new[] { "transition", "gui_button_click_01", "gui_button_close_01" })
-				Add<AudioSource>("Prefabs/Sounds/" + sound, a =>
-				{
-					a.playOnAwake = false;
-					a.clip = new AudioClip { name = sound };
-				});
+				Add<AudioSource>("Prefabs/Sounds/" + sound, a => a.clip = new AudioClip { name = sound });
 			Add<GUITooltipObject>("Prefabs/Tooltips/TooltipText");
 
 			Add<GamerScript>("Prefabs/Gamer/Gamer", Gamer);

@@ -351,7 +351,7 @@ namespace UnityEngine
 			Console.WriteLine("Audio: " + clip.name);
 		}
 		public void Stop() { startedAt = -1; }
-		void Awake() { if (playOnAwake) Play(); }
+		void OnEnable() { if (playOnAwake) Play(); }
 	}
 
 	public class ParticleSystem : Component
