@@ -30,6 +30,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OnlyALaunchWithoutASavedStatisticIsTheFirstAndSessionsAddUp()
+		{
+			string first = HostRun.Run("wait 6", "quit");
+			Assert.Contains("First launch stats", first);
+			Assert.Contains("Sessions count=1,", first);
+
+			string saves = "{\"GAMER_STATISTIC_DATA\": \"{\\\"SessionsCount\\\": 4, \\\"TotalJumpCount\\\": 7}\"}";
+			string later = HostRun.RunWithPrefs(saves, "wait 6", "quit");
+			Assert.DoesNotContain("First launch stats", later);
+			Assert.Contains("Sessions count=5, Sessions time in seconds=", later);
+			Assert.Contains("Jumps=7,", later);
+		}
+
+		[Fact]
 		public void AStateChangeAskedDuringAFadeIsDropped()
 		{
 			string output = HostRun.Run("wait 6", "press MainMenuWindow.OnPressMapButton", "wait 0.2",
