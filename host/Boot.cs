@@ -11,11 +11,10 @@ namespace Host
 		public const int NGUILayer = 8;
 
 		/// <summary>Makes an object with component T, lets setup fill what the scene would, then wakes it.</summary>
-		public static T Make<T>(string name, Action<T> setup = null, Transform parent = null) where T : Component
+		public static T Make<T>(string name, Action<T> setup = null) where T : Component
 		{
 			GameObject go = new GameObject(name);
 			go.SetActive(false);
-			if (parent != null) go.transform.SetParent(parent, false);
 			T component = go.AddComponent<T>();
 			if (setup != null) setup(component);
 			go.SetActive(true);

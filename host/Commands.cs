@@ -53,7 +53,7 @@ namespace Host
 			}
 			var live = UnityEngine.Object.FindObjectsOfType<GameObject>();
 			var candidates = live.SelectMany(g => g.GetComponents<Component>())
-				.Where(c => c.GetType().Name == who && (!(c is Behaviour) || ((Behaviour)c).enabled)).Cast<Component>().ToList();
+				.Where(c => c.GetType().Name == who && (!(c is Behaviour) || ((Behaviour)c).enabled)).ToList();
 			if (candidates.Count == 0)
 				candidates = live.Where(g => g.name == who)
 					.Select(g => g.GetComponents<Component>().FirstOrDefault(c => Engine.FindMethod(c.GetType(), method) != null))

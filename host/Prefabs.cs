@@ -1,5 +1,6 @@
 // The prefabs the game loads from Resources, built in code as their Unity prefabs would hold
-// them. Serialized fields left null get blank placeholders from the engine stand-in.
+// them; the engine stand-in names each after its path. Serialized fields left null get blank
+// placeholders from the engine stand-in.
 using System;
 using UnityEngine;
 
@@ -11,7 +12,7 @@ namespace Host
 		{
 			Engine.RegisterPrefab(path, () =>
 			{
-				GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+				GameObject go = new GameObject();
 				go.layer = Boot.NGUILayer;
 				T component = go.AddComponent<T>();
 				if (setup != null) setup(component);
@@ -19,20 +20,12 @@ namespace Host
 			});
 		}
 
-		public static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			go.layer = parent.layer;
-			return go;
-		}
-
 		static void Marker(GUIBaseMapMarkerObject marker)
 		{
 			marker.gameObject.AddComponent<UISprite>();
 			marker.gameObject.AddComponent<UIButton>();
 			for (int i = 0; i < marker.imageStars.Length; i++)
-				marker.imageStars[i] = Child(marker.gameObject, "star" + (i + 1)).AddComponent<UISprite>();
+				marker.imageStars[i] = Boot.Child(marker.gameObject, "star" + (i + 1)).AddComponent<UISprite>();
 		}
 
 		/// <summary>Gives each named Animation field a child carrying an Animation with one empty clip named after the field.</summary>
@@ -40,7 +33,7 @@ namespace Host
 		{
 			foreach (string field in fields)
 			{
-				Animation animation = Child(owner.gameObject, field).AddComponent<Animation>();
+				Animation animation = Boot.Child(owner.gameObject, field).AddComponent<Animation>();
 				animation.clip = new AnimationClip { name = field };
 				animation.AddClip(animation.clip, field);
 				Boot.Set(owner, field, animation);
@@ -52,19 +45,19 @@ namespace Host
 		{
 			GameObject root = gamer.gameObject;
 			root.layer = 0;
-			GameObject body = Child(root, "body_GO");
+			GameObject body = Boot.Child(root, "body_GO");
 			body.tag = "Blob";
 			gamer.jelly = body.AddComponent<JellySprite>();
 			gamer.bodyGO = body;
-			gamer.partsGO = Child(root, "parts_GO");
-			gamer.mouthGO = Child(root, "mouth_GO");
-			gamer.rightHandGO = Child(gamer.partsGO, "rightHand_GO");
-			foreach (string point in new[] { "hat_GO", "face_GO", "hand_GO" }) Child(root, point).AddComponent<GamerCustomizePoint>();
-			Boot.Set(gamer, "rope", Child(root, "rope").AddComponent<SpriteRenderer>());
-			Animation face = Child(gamer.partsGO, "animationGO").AddComponent<Animation>();
+			gamer.partsGO = Boot.Child(root, "parts_GO");
+			gamer.mouthGO = Boot.Child(root, "mouth_GO");
+			gamer.rightHandGO = Boot.Child(gamer.partsGO, "rightHand_GO");
+			foreach (string point in new[] { "hat_GO", "face_GO", "hand_GO" }) Boot.Child(root, point).AddComponent<GamerCustomizePoint>();
+			Boot.Set(gamer, "rope", Boot.Child(root, "rope").AddComponent<SpriteRenderer>());
+			Animation face = Boot.Child(gamer.partsGO, "animationGO").AddComponent<Animation>();
 			foreach (string clip in new[] { "panda_idle01", "panda_hit01" }) face.AddClip(new AnimationClip { name = clip }, clip);
 			Boot.Set(gamer, "animationGO", face);
-			gamer.alarm = Child(gamer.partsGO, "alarm").AddComponent<Animation>();
+			gamer.alarm = Boot.Child(gamer.partsGO, "alarm").AddComponent<Animation>();
 		}
 
 		static void Usable(BaseUsableObject usable)
@@ -78,16 +71,16 @@ namespace Host
 			GameObject root = basket.gameObject;
 			root.layer = 0;
 			root.AddComponent<BoxCollider>().isTrigger = true;
-			GameObject baseGO = Child(root, "base_GO");
+			GameObject baseGO = Boot.Child(root, "base_GO");
 			baseGO.AddComponent<BoxCollider>();
 			Boot.Set(basket, "baseGO", baseGO);
 			foreach (string label in new[] { "commonLabel", "bonusLabel" })
 			{
-				GameObject go = Child(root, label);
+				GameObject go = Boot.Child(root, label);
 				go.AddComponent<Animation>();
 				Boot.Set(basket, label, go.AddComponent<EasyFontTextMesh>());
 			}
-			GameObject particles = Child(root, "explosionParticles");
+			GameObject particles = Boot.Child(root, "explosionParticles");
 			particles.AddComponent<Renderer>();
 			Boot.Set(basket, "explosionParticles", particles.AddComponent<ParticleSystem>());
 		}
@@ -107,7 +100,7 @@ namespace Host
 			Window<StageDialogueWindow>(w =>
 			{
 				// The first button in the window is the skip button, carrying its label.
-				GameObject skip = Child(w.gameObject, "skipButton");
+				GameObject skip = Boot.Child(w.gameObject, "skipButton");
 				skip.AddComponent<UIButton>();
 				w.skipButtonLabel = skip.AddComponent<UILabel>();
 			});
@@ -132,9 +125,9 @@ namespace Host
 			Add<GamerScript>("Prefabs/Gamer/Gamer", Gamer);
 			Add<BaseBackgroundObject>("Prefabs/Backgrounds/Background01", b =>
 			{
-				b.paralax00 = new[] { Child(b.gameObject, "paralax00") };
-				b.paralax01 = new[] { Child(b.gameObject, "paralax01") };
-				b.paralax02 = new[] { Child(b.gameObject, "paralax02") };
+				b.paralax00 = new[] { Boot.Child(b.gameObject, "paralax00") };
+				b.paralax01 = new[] { Boot.Child(b.gameObject, "paralax01") };
+				b.paralax02 = new[] { Boot.Child(b.gameObject, "paralax02") };
 				b.highQualityObjects = new GameObject[0];
 			});
 			Add<BaseUsableObject>("Prefabs/Usable/Yummy01", Usable);

@@ -9,7 +9,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 	[Flags]
 	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
 
@@ -17,23 +16,16 @@ namespace UnityEngine
 	{
 		public Vector3 velocity, angularVelocity;
 		public bool isKinematic, useGravity = true, freezeRotation;
-		public float mass = 1, drag, angularDrag = 0.05f;
+		public float mass = 1;
 		public RigidbodyConstraints constraints;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-		{
-			if (mode == ForceMode.Force) velocity += force / mass * Time.fixedDeltaTime;
-			else if (mode == ForceMode.Acceleration) velocity += force * Time.fixedDeltaTime;
-			else if (mode == ForceMode.Impulse) velocity += force / mass;
-			else velocity += force;
-		}
+		public void AddForce(Vector3 force) { velocity += force / mass * Time.fixedDeltaTime; }
 		public void WakeUp() { }
 
 		internal void Step(float dt)
 		{
 			if (isKinematic) return;
 			if (useGravity) velocity += Physics.gravity * dt;
-			if (drag > 0) velocity *= Mathf.Clamp01(1 - drag * dt);
 			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0;
 			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0;
 			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0;
@@ -108,12 +100,9 @@ namespace UnityEngine
 			collider = other;
 			Vector3 point = other.bounds.center;
 			contacts = new[] { new ContactPoint { point = point, normal = (self.bounds.center - point).normalized, thisCollider = self, otherCollider = other } };
-			Rigidbody a = self.attachedRigidbody, b = other.attachedRigidbody;
-			relativeVelocity = (b == null ? Vector3.zero : b.velocity) - (a == null ? Vector3.zero : a.velocity);
 		}
 		public Collider collider { get; private set; }
 		public ContactPoint[] contacts { get; private set; }
-		public Vector3 relativeVelocity { get; private set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
 		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
@@ -164,7 +153,6 @@ namespace UnityEngine
 	}
 
 	public class Texture : Object { public int width, height; }
-	public class Texture2D : Texture { public Texture2D(int w, int h) { width = w; height = h; } }
 	public class Sprite : Object { }
 
 	public class Material : Object
@@ -186,11 +174,8 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material material, sharedMaterial;
-		public Material[] materials = new Material[0];
+		public Material material;
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 	}
 	public class MeshRenderer : Renderer { }
@@ -203,9 +188,8 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public bool orthographic = true;
-		public float orthographicSize = 5, depth, nearClipPlane = 0.3f, farClipPlane = 1000, fieldOfView = 60;
+		public float orthographicSize = 5, depth;
 		public int cullingMask = -1;
-		public Color backgroundColor = Color.black;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public int pixelWidth { get { return Screen.width; } }
@@ -358,7 +342,7 @@ namespace UnityEngine
 	{
 		bool playing;
 		public bool isPlaying { get { return playing; } }
-		public float duration, startDelay;
+		public float duration;
 		public bool loop, playOnAwake = true;
 		public void Play(bool withChildren = true) { playing = true; }
 		public void Stop(bool withChildren = true) { playing = false; }

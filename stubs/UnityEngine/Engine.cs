@@ -407,8 +407,6 @@ namespace UnityEngine
 		internal Action onComplete;
 		public bool isDone { get; private set; }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
-		public int priority;
 		internal void Complete()
 		{
 			if (onComplete != null) onComplete();

@@ -50,7 +50,7 @@ namespace UnityEngine
 					GameObject child = Child(target, f.Name);
 					value = child.GetComponent(t) ?? child.AddComponent(t);
 				}
-				else if (t == typeof(AnimationClip) || t == typeof(AudioClip) || t == typeof(Material) || t == typeof(Texture) || t == typeof(Texture2D) || t == typeof(Sprite))
+				else if (t == typeof(AnimationClip) || t == typeof(AudioClip) || t == typeof(Material) || t == typeof(Texture) || t == typeof(Sprite))
 				{
 					value = Activator.CreateInstance(t, true);
 					((Object)value).name = f.Name;

@@ -224,18 +224,15 @@ namespace UnityEngine
 		internal static string Field(string text) { return frameTypeLabel != null && frameTypeLabel == lastLabel ? frameTypeText : text; }
 	}
 
-	public class GUIStyle { }
-	public class GUILayoutOption { }
-
 	public static class GUILayout
 	{
-		public static bool Button(string text, params GUILayoutOption[] o) { return GUI.Pressed(text); }
-		public static bool Toggle(bool value, string text, params GUILayoutOption[] o) { return GUI.Pressed(text) ? !value : value; }
-		public static void Label(string text, params GUILayoutOption[] o) { GUI.Label(text); }
-		public static string TextField(string text, params GUILayoutOption[] o) { return GUI.Field(text); }
+		public static bool Button(string text) { return GUI.Pressed(text); }
+		public static bool Toggle(bool value, string text) { return GUI.Pressed(text) ? !value : value; }
+		public static void Label(string text) { GUI.Label(text); }
+		public static string TextField(string text) { return GUI.Field(text); }
 		public static void BeginArea(Rect r) { }
 		public static void EndArea() { }
-		public static Vector2 BeginScrollView(Vector2 pos, params GUILayoutOption[] o) { return pos; }
+		public static Vector2 BeginScrollView(Vector2 pos) { return pos; }
 		public static void EndScrollView() { }
 	}
 }
