@@ -1,5 +1,5 @@
-// The start program's commands: each line is one of wait, press, key, dump and quit, run
-// between frames.
+// The start program's commands: each line is one of wait, press, key, mouse, tilt, touch, dump
+// and quit, run between frames.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,6 +19,9 @@ namespace Host
 				case "wait": Wait(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
 				case "press": Press(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null); break;
 				case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1])); break;
+				case "mouse": Mouse(words[1], Number(words[2]), Number(words[3])); break;
+				case "tilt": Input.acceleration.x = Number(words[1]); break;
+				case "touch": Touch(words[1], words[2]); break;
 				case "dump": Dump.Print(); break;
 				case "quit": Application.Quit(); break;
 				default: Console.WriteLine("Unknown command: " + words[0]); break;
@@ -37,6 +40,34 @@ namespace Host
 			Engine.Frame();
 			Input.Press(key, false);
 			Engine.Frame();
+		}
+
+		static float Number(string text) { return float.Parse(text, CultureInfo.InvariantCulture); }
+
+		/// <summary>Mouse button 0 goes down, moves or goes up at a screen point, over one frame.</summary>
+		static void Mouse(string action, float x, float y)
+		{
+			Input.mousePosition = new Vector3(x, y, 0);
+			if (action != "move") Input.Press(KeyCode.Mouse0, action == "down");
+			Engine.Frame();
+		}
+
+		/// <summary>The active objects named A and B (NAME#N the Nth) touch: Enter in one frame, Exit in the next.</summary>
+		static void Touch(string a, string b)
+		{
+			GameObject first = Find(a), second = Find(b);
+			if (first == null || second == null) { Console.WriteLine("touch: no active " + (first == null ? a : b)); return; }
+			Physics.Touch(first, second, true);
+			Engine.Frame();
+			Physics.Touch(first, second, false);
+			Engine.Frame();
+		}
+
+		static GameObject Find(string name)
+		{
+			int index = 1, hash = name.IndexOf('#');
+			if (hash >= 0) { index = int.Parse(name.Substring(hash + 1)); name = name.Substring(0, hash); }
+			return UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == name).Skip(index - 1).FirstOrDefault();
 		}
 
 		/// <summary>Calls T.Method on the live active component of type T, or on the active object named T, as its button would.</summary>

@@ -17,6 +17,9 @@ namespace Host
 			Transform stage = Stage2DController.StageTransform;
 			if (stage != null)
 				Console.WriteLine("Stage objects: " + string.Join(", ", stage.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.name)));
+			GamerScript gamer = GamerController.gamer.GamerScript;
+			if (gamer != null)
+				Console.WriteLine("Gamer: " + gamer.State + " at screen " + (Vector2)Camera.main.WorldToScreenPoint(gamer.Position));
 			foreach (BaseWindowV4 window in BaseWindowV4.ShowedWindows.Where(w => w != null))
 			{
 				Console.WriteLine("Window " + window.GetType().Name);

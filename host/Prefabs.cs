@@ -2,6 +2,7 @@
 // them; the engine stand-in names each after its path. Serialized fields left null get blank
 // placeholders from the engine stand-in.
 using System;
+using System.Reflection;
 using UnityEngine;
 
 namespace Host
@@ -85,6 +86,21 @@ namespace Host
 			Boot.Set(basket, "explosionParticles", particles.AddComponent<ParticleSystem>());
 		}
 
+		/// <summary>Gives the serialized field a child object (its component, if the field is one), with the inner fields as its children.</summary>
+		static void Parts(Component owner, string field, params string[] inner)
+		{
+			GameObject go = Part(owner, owner.gameObject, field);
+			foreach (string name in inner) Part(owner, go, name);
+		}
+
+		static GameObject Part(Component owner, GameObject parent, string field)
+		{
+			GameObject go = Boot.Child(parent, field);
+			Type type = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).FieldType;
+			Boot.Set(owner, field, type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : (object)go.AddComponent(type));
+			return go;
+		}
+
 		static void Window<T>(Action<T> setup = null) where T : BaseWindowV4 { Add("Prefabs/Windows/" + typeof(T).Name, setup); }
 
 		public static void Register()
@@ -104,7 +120,21 @@ namespace Host
 				skip.AddComponent<UIButton>();
 				w.skipButtonLabel = skip.AddComponent<UILabel>();
 			});
-			Window<StageResultWindow>();
+			Window<StageResultWindow>(w =>
+			{
+				// Each star waits for the star clip's length after the one before it.
+				var stars = new UISprite[3];
+				for (int i = 0; i < stars.Length; i++) stars[i] = Boot.Child(w.gameObject, "star" + (i + 1)).AddComponent<UISprite>();
+				Boot.Set(w, "imageStars", stars);
+				Boot.Set(w, "particlesWin", new ParticleSystem[0]);
+				Boot.Set(w, "imageStarAnimation", new AnimationClip { name = "imageStarAnimation", length = 0.5f });
+				// Hiding a panel or button hides what it holds.
+				Parts(w, "customizeSubPanel", "customizeSubTitle", "customizeSubDescription", "customizeSubAnimation", "dummyRoot");
+				Parts(w, "collectToySubPanel", "collectToySprite", "collectToySpriteName", "collectToySubTitle", "collectToySubDescription", "collectToySubAnimation");
+				Parts(w, "losePanel", "loseLabel");
+				Parts(w, "buttonFacebook", "buttonFacebookChecker");
+				Parts(w, "buttonTwitter", "buttonTwitterChecker");
+			});
 			Window<StageScoreWindowV2>(w =>
 			{
 				// The HUD has no hide animation: it is hidden and shown again in one frame when a stage loads.
@@ -118,7 +148,9 @@ namespace Host
 			Add<GUIMapMarkerObject>("Prefabs/Map/MapMarker", Marker);
 			Add<GUIMapMarkerBonusObject>("Prefabs/Map/MapMarkerBonus", Marker);
 
-			foreach (string sound in new[] { "transition", "gui_button_click_01", "gui_button_close_01" })
+			foreach (string sound in new[] { "transition", "gui_button_click_01", "gui_button_close_01", "basket", "stage_completed", "stage_failed", "stage_retried",
+				"stage_result_window_star_one", "stage_result_window_star_two", "stage_result_window_star_three",
+				"stage_yummy", "stage_toy", "stage_gift", "stage_star_one", "stage_star_two", "stage_star_three", "stage_combo" })
 				Add<AudioSource>("Prefabs/Sounds/" + sound, a => a.clip = new AudioClip { name = sound });
 			Add<GUITooltipObject>("Prefabs/Tooltips/TooltipText");
 
@@ -132,6 +164,7 @@ namespace Host
 			});
 			Add<BaseUsableObject>("Prefabs/Usable/Yummy01", Usable);
 			Add<BaseUsableObject>("Prefabs/Usable/Toy01", Usable);
+			Add<BaseUsableObject>("Prefabs/Usable/Gift01", Usable);
 			Add<BaseBasketObject>("Prefabs/Baskets/Basket01", Basket);
 			Add<ParticleSystem>("Prefabs/wooden_poof");
 			Add<GUIAchievement>(GUIAchievement.PATH_TO_PREFAB);

@@ -230,7 +230,7 @@ public class GamerParameters
 
 			GamerController.gamer.GamerStatistic.IncrementTotalComboCount();
 
-			EventRouter.fire(RoutedEvent.StageComboScoreCollected, ComboCount, score);
+			EventRouter.fire(RoutedEvent.StageComboScoreCollected, score, ComboCount);
 		}
 		// Cleared even when no bonus is paid so the next combo starts from zero.
 		ComboCount = 0;

@@ -12,9 +12,21 @@ namespace Game.Tests
 		/// <summary>Runs with a prefs file holding the given saves (key to JSON text), as a player's earlier progress would.</summary>
 		public static string RunWithPrefs(string prefsJson, params string[] commands)
 		{
+			string folder = NewFolder();
+			if (prefsJson != null) File.WriteAllText(Path.Combine(folder, "prefs", "playerprefs.json"), prefsJson);
+			return RunIn(folder, commands);
+		}
+
+		public static string NewFolder()
+		{
 			string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(folder, "prefs"));
-			if (prefsJson != null) File.WriteAllText(Path.Combine(folder, "prefs", "playerprefs.json"), prefsJson);
+			return folder;
+		}
+
+		/// <summary>Runs in a folder of NewFolder, keeping the progress of the runs before it there.</summary>
+		public static string RunIn(string folder, params string[] commands)
+		{
 			string script = Path.Combine(folder, "script.txt");
 			File.WriteAllLines(script, commands);
 			var info = new ProcessStartInfo("dotnet")

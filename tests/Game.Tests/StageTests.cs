@@ -7,7 +7,7 @@ namespace Game.Tests
 		static void AssertStageActive(string output)
 		{
 			Assert.Contains("Warning: Loading stage 1-1001", output);
-			Assert.Contains("Stage objects: Yummy01(Clone), Yummy01(Clone), Yummy01(Clone), Toy01(Clone), Basket01(Clone)", output);
+			Assert.Contains("Stage objects: Yummy01(Clone), Yummy01(Clone), Yummy01(Clone), Yummy01(Clone), Toy01(Clone), Gift01(Clone), Basket01(Clone), Basket01(Clone)", output);
 			Assert.Contains("bottomLabelScore: \"Score: 0\"", output);
 			Assert.Contains("leftAttemptsLabel: \"Lives: 2\"", output);
 			Assert.Contains("toyProgressBar: sprite", output);

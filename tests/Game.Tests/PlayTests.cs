@@ -1,0 +1,144 @@
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class PlayTests
+	{
+		// Stage 1 from the menu, the dialogue skipped and the camera's preview over.
+		static readonly string[] ToStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8" };
+		const string Down = "mouse down 512 583", Up = "mouse up 512 583", Basket = "touch CentralPoint Basket01(Clone)#1";
+		static readonly string[] Jump = { Down, Up };
+		static readonly string[] Attempt = { Down, Up, Basket, "wait 3" };
+
+		static string[] Play(params object[] commands)
+		{
+			return ToStage.Concat(commands.SelectMany(c => c as string[] ?? new[] { (string)c })).ToArray();
+		}
+
+		static string Yummy(int n) { return "touch CentralPoint Yummy01(Clone)#" + n; }
+
+		static string After(string output, string command) { return output.Substring(output.LastIndexOf("> " + command)); }
+
+		[Fact]
+		public void APressOnTheGamerAimsAndJumpsWhileAPressElsewhereScrollsAndTiltPullsSideways()
+		{
+			string output = HostRun.Run(Play("dump", "mouse down 200 300", "mouse move 200 500", "wait 0.5", "dump", "mouse up 200 500", "wait 3",
+				"tilt 0.5", Down, "mouse move 512 560", Up, "wait 0.5", "dump", "quit"));
+
+			var gamer = Regex.Matches(output, @"Gamer: (\w+) at screen \(([\d.]+), ([\d.]+)\)")
+				.Select(m => new { state = m.Groups[1].Value, x = float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), y = float.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture) }).ToList();
+			Assert.Equal(new { state = "PREPARE", x = 512f, y = 583.5f }, gamer[0]);
+			// Dragging up moves the camera down, so the gamer shows higher.
+			Assert.True(gamer[1].y > gamer[0].y + 20, "scrolled: " + gamer[1]);
+			Assert.Contains("Changing jump state from PREPARE to JUMP", output);
+			Assert.Equal("JUMP", gamer[2].state);
+			Assert.True(gamer[2].x > 520, "tilted gravity pulls right: " + gamer[2]);
+			Assert.Contains("Jumps=1,", output);
+		}
+
+		[Fact]
+		public void PickupsScoreLightStarsAtTheirThresholdsAndPayACombo()
+		{
+			string output = HostRun.Run(Play(Jump, Yummy(1), Yummy(2), Yummy(3), "wait 1", "dump",
+				"touch CentralPoint Toy01(Clone)", "touch CentralPoint Gift01(Clone)", "dump"));
+
+			// Stage 1 gives a star at 2, 3 and 4 yummies.
+			Assert.Contains("> " + Yummy(1) + "\nAudio: stage_yummy\n> " + Yummy(2) + "\nAudio: stage_yummy\nAudio: stage_star_one\n> "
+				+ Yummy(3) + "\nAudio: stage_yummy\nAudio: stage_star_two\n", output);
+			Assert.Contains("Audio: stage_combo", output);
+			Assert.Contains("label: \"+30 for a x3 combo!\"", output);
+			Assert.Contains("bottomLabelScore: \"Score: 60\"", output);
+			Assert.Contains("Money: 3", output);
+			Assert.Contains("Audio: stage_toy", output);
+			Assert.Contains("toySprite: sprite usable_toy_01", output);
+			Assert.Contains("Audio: stage_gift", output);
+			Assert.Contains("Money: 8", output);
+		}
+
+		[Fact]
+		public void ABasketEndsTheAttemptAndTheBonusBasketPaysDoubleOnce()
+		{
+			string output = HostRun.Run(Play(Attempt, "dump", Attempt, "dump"));
+
+			Assert.Contains("Changing jump state from JUMP to WAIT_ATTEMPT\nAudio: basket", output);
+			Assert.Contains("Changing jump state from WAIT_ATTEMPT to PREPARE", output);
+			Assert.Contains("bottomLabelScore: \"Score: 100\"\n  leftAttemptsLabel: \"Lives: 1\"", output);
+			// The bonus moves to the other basket once used.
+			Assert.Contains("bottomLabelScore: \"Score: 150\"\n  leftAttemptsLabel: \"Lives: 0\"", output);
+			Assert.DoesNotContain("StageResult:", output);
+		}
+
+		[Fact]
+		public void AWinShowsTheResultAndPlaySavesTheStageAndOpensTheNextOnTheMap()
+		{
+			string folder = HostRun.NewFolder();
+			string output = HostRun.RunIn(folder, Play(Jump, Yummy(1), Yummy(2), Yummy(3), Yummy(4),
+				"touch CentralPoint Toy01(Clone)", "touch CentralPoint Gift01(Clone)", Basket, "wait 4", "dump",
+				"press StageResultWindow.OnPressPlayButton", "wait 6", "dump"));
+
+			Assert.Contains("StageResult: type = WIN, Attempts Left = 2", output);
+			Assert.Contains("Audio: stage_result_window_star_one\nAudio: stage_result_window_star_two\nAudio: stage_result_window_star_three", output);
+			Assert.Contains("titleWin: \"Stage 1 complete!\"", output);
+			// 340 played (a x5 combo among it), 150 for three stars, 125 for two unused attempts.
+			Assert.Contains("labelScore: \"Score: 615\"", output);
+			Assert.Contains("labelBonusScore: \"Bonus: 125\"", output);
+			Assert.Contains("collectToySpriteName: \"Teddy bear\"", output);
+			Assert.Contains("hatIcon: sprite customize_hat_01", output);
+			string map = After(output, "dump");
+			Assert.Contains("State: MAP", map);
+			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_available\n  label: \"2\"", map);
+
+			string restarted = HostRun.RunIn(folder, "wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4", "dump",
+				"press GUIMapMarkerObject#3.OnPress", "wait 1", "dump");
+			Assert.Contains("star3: sprite \n  label: \"1\"", restarted);
+			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_available\n  label: \"2\"", restarted);
+			Assert.Contains("labelBestScore: \"Best score: 615\"", restarted);
+		}
+
+		[Fact]
+		public void ALossForAMissingToyShowsItsReasonAndRetryRestartsTheStage()
+		{
+			string output = HostRun.Run(Play(Attempt, Attempt, Down, Up, Basket, "wait 4", "dump",
+				"press StageResultWindow.OnPressRetryButton", "wait 1", "dump"));
+
+			Assert.Contains("StageResult: type = LOSE, Attempts Left = -1", output);
+			Assert.Contains("titleLose: \"Stage failed\"", output);
+			Assert.Contains("loseLabel: \"The toy was not found.\"", output);
+			Assert.Contains("Stage retried", output);
+			string retried = After(output, "dump");
+			Assert.DoesNotContain("Window StageResultWindow", retried);
+			Assert.Contains("Stage objects: Yummy01(Clone), Yummy01(Clone), Yummy01(Clone), Yummy01(Clone), Toy01(Clone), Gift01(Clone), Basket01(Clone), Basket01(Clone)", retried);
+			Assert.Contains("Gamer: PREPARE", retried);
+			Assert.Contains("bottomLabelScore: \"Score: 0\"\n  leftAttemptsLabel: \"Lives: 2\"", retried);
+			Assert.Contains("label: \"Stage 1: try again\"", retried);
+		}
+
+		[Fact]
+		public void OutOfAttemptsTheCollectedToyMakesAWinWithTheStarsEarned()
+		{
+			string output = HostRun.Run(Play(Jump, "touch CentralPoint Toy01(Clone)", Yummy(1), Yummy(2), Basket, "wait 3",
+				Attempt, Down, Up, Basket, "wait 4", "dump"));
+
+			Assert.Contains("StageResult: type = WIN, Attempts Left = -1", output);
+			Assert.Contains("GetStarsForYummies yummies = 2, result = 1", output);
+			Assert.Contains("titleWin: \"Stage 1 complete!\"", output);
+		}
+
+		[Fact]
+		public void StarThresholdsAreSortedAndAMissingOneIsOutOfReach()
+		{
+			var goals = new StageGoals(1, new GameEntities.StageGoalsEntity { Id = 1, YummiesByStar = new[] { 5, 2, 3 }, Toys = new long[0] });
+			Assert.Equal(new[] { 2, 3, 5 }, new[] { 1, 2, 3 }.Select(goals.GetYummiesForStar));
+			Assert.Equal(2, goals.GetYummiesForComplete());
+			Assert.Equal(0, goals.GetStarsForYummies(1));
+			Assert.Equal(2, goals.GetStarsForYummies(4));
+
+			var partial = new StageGoals(1, new GameEntities.StageGoalsEntity { Id = 2, YummiesByStar = new[] { 2 }, Toys = new long[0] });
+			Assert.Equal(StageGoals.UNSETTED_TARGET_COUNT, partial.GetYummiesForStar(3));
+			Assert.Equal(1, partial.GetStarsForYummies(1000));
+		}
+	}
+}
