@@ -148,10 +148,10 @@ namespace Host
 			Add<GUIMapMarkerObject>("Prefabs/Map/MapMarker", Marker);
 			Add<GUIMapMarkerBonusObject>("Prefabs/Map/MapMarkerBonus", Marker);
 
-			foreach (string sound in new[] { "transition", "gui_button_click_01", "gui_button_close_01", "basket", "stage_completed", "stage_failed", "stage_retried",
-				"stage_result_window_star_one", "stage_result_window_star_two", "stage_result_window_star_three",
-				"stage_yummy", "stage_toy", "stage_gift", "stage_star_one", "stage_star_two", "stage_star_three", "stage_combo" })
-				Add<AudioSource>("Prefabs/Sounds/" + sound, a => a.clip = new AudioClip { name = sound });
+			// Each sound's and music's prefab: an AudioSource with a blank clip of the entity's length, playing on awake.
+			foreach (string table in new[] { "SoundEntity", "MusicEntity" })
+				foreach (GameEntities.AudioEntity audio in JsonFx.Json.JsonReader.Deserialize<GameEntities.AudioEntity[]>(Resources.Load<TextAsset>("Dictionaries/" + table).text))
+					Add<AudioSource>(audio.PrefabName, a => a.clip = new AudioClip { name = audio.Name, length = audio.Length });
 			Add<GUITooltipObject>("Prefabs/Tooltips/TooltipText");
 
 			Add<GamerScript>("Prefabs/Gamer/Gamer", Gamer);
