@@ -106,11 +106,9 @@ namespace Host
 		public static void Register()
 		{
 			Window<CommonPopupWindow>();
-			Window<MainAchievementsWindow>();
 			Window<MainCustomizeWindowV2>();
 			Window<MainMenuWindow>();
 			Window<MainSettingsWindow>();
-			Window<MainCollectionsWindow>();
 			Window<MapBriefingWindow>();
 			Window<MapStagesWindow>();
 			Window<StageDialogueWindow>(w =>
@@ -142,7 +140,6 @@ namespace Host
 				Animations(w, "topLeftPanelAnimation", "topRightPanelAnimation");
 			});
 			Window<StagePauseWindow>();
-			Window<TooltipAchievementsWindow>();
 			Window<TitersWindow>();
 
 			Add<GUIMapMarkerObject>("Prefabs/Map/MapMarker", Marker);
@@ -167,11 +164,31 @@ namespace Host
 			Add<BaseUsableObject>("Prefabs/Usable/Gift01", Usable);
 			Add<BaseBasketObject>("Prefabs/Baskets/Basket01", Basket);
 			Add<ParticleSystem>("Prefabs/wooden_poof");
-			Add<GUIAchievement>(GUIAchievement.PATH_TO_PREFAB);
 			Add<GUIDummyObject>(GUIDummyObject.PATH_TO_PREFAB);
-			Add<GUICollectionItem>(GUICollectionItem.PATH_TO_PREFAB);
 			Add<GUIOuterspaceObject>(GUIOuterspaceObject.PATH_TO_PREFAB);
 			Add<GUICustomizeItem>(GUICustomizeItem.PATH_TO_PREFAB);
+
+			// Achievements and collections: the toast, the two paged windows and their tiles, and the toys of other stages.
+			Window<TooltipAchievementsWindow>(w =>
+			{
+				// The labels ride on the container that slides in from hidePos to showPos.
+				Parts(w, "container", "nameLabel", "progressLabel");
+				w.hidePos = new Vector3(0, 500, 0);
+				w.showPos = new Vector3(0, 300, 0);
+			});
+			// A page of six achievements and one of four toys; nothing is drawn, so the tiles may share a position.
+			Window<MainAchievementsWindow>(w => Boot.Set(w, "achievementPositions", new Vector3[6]));
+			Add<GUIAchievement>(GUIAchievement.PATH_TO_PREFAB, a =>
+			{
+				a.panel = a.gameObject.AddComponent<UIPanel>();
+				a.cupSprite = Boot.Child(a.gameObject, "achievementCup").AddComponent<UISprite>();
+				a.backgroundActive = Boot.Child(a.gameObject, "background").AddComponent<UISprite>();
+				a.backgroundInactive = Boot.Child(a.gameObject, "backgroundSelected").AddComponent<UISprite>();
+			});
+			Window<MainCollectionsWindow>(w => Boot.Set(w, "itemPositions", new Vector3[4]));
+			Add<GUICollectionItem>(GUICollectionItem.PATH_TO_PREFAB, c => c.panel = c.gameObject.AddComponent<UIPanel>());
+			Add<BaseUsableObject>("Prefabs/Usable/Toy02", Usable);
+			Add<BaseUsableObject>("Prefabs/Usable/Toy03", Usable);
 		}
 	}
 }

@@ -1,0 +1,119 @@
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class AchievementsTests
+	{
+		// Stage 1 from the menu, the dialogue skipped and the camera's preview over.
+		static readonly string[] ToStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8" };
+		const string Down = "mouse down 512 583", Up = "mouse up 512 583", Basket = "touch CentralPoint Basket01(Clone)#1";
+
+		static string[] Play(params string[] commands) { return ToStage.Concat(commands).ToArray(); }
+
+		static string Yummy(int n) { return "touch CentralPoint Yummy01(Clone)#" + n; }
+
+		/// <summary>What each dump printed, in order.</summary>
+		static string[] Dumps(string output) { return output.Split("> dump").Skip(1).Select(d => d.Split("\n> ")[0]).ToArray(); }
+
+		static string Toast(string name, string progress) { return "Window TooltipAchievementsWindow\n  nameLabel: \"" + name + "\"\n  progressLabel: \"" + progress + "\""; }
+
+		static string Opened(int id) { return "Achievement opened: achId = " + id + ","; }
+
+		[Fact]
+		public void AnAchievementReachedInPlayPaysItsPrizeShowsTheToastAndStaysCompletedAfterARestart()
+		{
+			string folder = HostRun.NewFolder();
+			string[] dumps = Dumps(HostRun.RunIn(folder, Play(Down, Up, "wait 0.6", "dump", Basket, "wait 3", Down, Up, "wait 0.6", "dump")));
+
+			// Half of two jumps shows the toast; the second completes it.
+			Assert.Contains(Toast("Jumper", "1/2"), dumps[0]);
+			Assert.Contains("Money: 0", dumps[0]);
+			Assert.Contains(Toast("Jumper", "2/2"), dumps[1]);
+			// 20 for the first bonus basket, 100 for two jumps.
+			Assert.Contains("Money: 120", dumps[1]);
+
+			string restarted = HostRun.RunIn(folder, "wait 6", "press MainMenuWindow.OnPressAchievementsButton", "dump");
+			Assert.Contains("moneyLabel: \"0120\"", restarted);
+			Assert.Contains("achievementCup: sprite achievement_cup_01\n  backgroundSelected: sprite \n  completedLabel: \"Completed\"\n  nameLabel: \"Jumper\"\n  descriptionLabel: \"Jump 2 times.\"", restarted);
+			Assert.Contains("progressLabel: \"0/4\"\n  nameLabel: \"Sweet tooth\"", restarted);
+		}
+
+		[Fact]
+		public void TheAchievementsWindowPagesRoundAndCloses()
+		{
+			string[] dumps = Dumps(HostRun.Run("wait 6", "press MainMenuWindow.OnPressAchievementsButton", "dump",
+				"press MainAchievementsWindow.OnPressRightScroll", "dump", "press MainAchievementsWindow.OnPressRightScroll", "dump",
+				"press MainAchievementsWindow.OnPressLeftScroll", "dump", "press MainAchievementsWindow.OnPressCloseButton", "wait 1", "dump"));
+
+			// Eight enabled achievements on pages of six; the disabled one is not listed.
+			Assert.Contains("nameLabel: \"Jumper\"", dumps[0]);
+			Assert.Contains("nameLabel: \"First chapter\"", dumps[0]);
+			Assert.DoesNotContain("Second chapter", dumps[0]);
+			Assert.Contains("nameLabel: \"Second chapter\"", dumps[1]);
+			Assert.Contains("progressLabel: \"0/6\"\n  nameLabel: \"Star collector\"\n  descriptionLabel: \"Complete every stage with 3 stars.\"", dumps[1]);
+			Assert.DoesNotContain("Jumper", dumps[1]);
+			Assert.Equal(dumps[0], dumps[2]);
+			Assert.Equal(dumps[1], dumps[3]);
+			Assert.All(dumps, d => Assert.DoesNotContain("First jump", d));
+			Assert.DoesNotContain("MainAchievementsWindow", dumps[4]);
+		}
+
+		[Fact]
+		public void TheCollectionsWindowCountsAToyFoundOnACompletedStage()
+		{
+			string output = HostRun.Run(Play(Down, Up, Yummy(1), Yummy(2), Yummy(3), Yummy(4), "touch CentralPoint Toy01(Clone)", Basket, "wait 4",
+				"press StageResultWindow.OnPressPlayButton", "wait 6", "press MapStagesWindow.OnPressExitButton", "wait 4",
+				"press MainMenuWindow.OnPressCollectionsButton", "wait 1", "dump"));
+			string window = output.Substring(output.LastIndexOf("Window MainCollectionsWindow"));
+
+			// The teddy bear is in stages 1 and 2; the car, in two other stages, is still locked; the key is hidden.
+			Assert.Contains("title: \"Collections\"\n  backgroundOpened: sprite \n  itemSprite: sprite usable_toy_01\n  nameLabel: \"Teddy bear\"\n"
+				+ "  descriptionLabel: \"A soft toy hidden on the stage.\"\n  countDoneLabel: \"1/2\"\n"
+				+ "  backgroundLocked: sprite \n  nameLabel: \"Not found yet\"\n  descriptionLabel: \"Find this toy on the stages.\"\n  countLabel: \"0/2\"", window);
+			Assert.DoesNotContain("Golden key", window);
+		}
+
+		[Fact]
+		public void LifetimeCountersFromTheSaveCompleteEachTypeAtItsTargetButNotADisabledOne()
+		{
+			string saves = "{\"GAMER_STATISTIC_DATA\": \"{\\\"TotalJumpCount\\\": 1, \\\"TotalYummies\\\": {\\\"1\\\": 3}, \\\"TotalToys\\\": {\\\"2\\\": 1}}\"}";
+			string output = HostRun.RunWithPrefs(saves, Play(Down, Up, Yummy(1), "touch CentralPoint Toy01(Clone)", Basket, "wait 3", "dump"));
+
+			// Jumps 2/2, candies 4/4, teddy bears 2/2 and the first bonus basket; the disabled first jump pays nothing.
+			foreach (int id in new[] { 1, 2, 3, 4 }) Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, Opened(id)));
+			Assert.DoesNotContain(Opened(9), output);
+			// 220 in prizes, 1 for the candy, 5 for the bear.
+			Assert.Contains("Money: 226", output);
+		}
+
+		[Fact]
+		public void TheToastShowsOnlyAsProgressCrossesAPartAndAtCompletion()
+		{
+			string[] dumps = Dumps(HostRun.Run(Play(Down, Up, "wait 2", Yummy(1), "dump", Yummy(2), "dump", "wait 2", Yummy(1), "dump", Yummy(2), "dump")));
+
+			// The candies picked up are gone after the wait, so the third and fourth are then the first two.
+			Assert.DoesNotContain("TooltipAchievementsWindow", dumps[0]);
+			Assert.Contains(Toast("Sweet tooth", "2/4"), dumps[1]);
+			Assert.DoesNotContain("TooltipAchievementsWindow", dumps[2]);
+			Assert.Contains(Toast("Sweet tooth", "4/4"), dumps[3]);
+			Assert.Contains("Money: 54", dumps[3]);
+		}
+
+		[Fact]
+		public void AWonStageCompletesTheChaptersWhoseStagesAreAllDoneButNotAllStarsWithOneStageShort()
+		{
+			// Stage 1 has two stars, the others three; the last stage is open.
+			string holders = string.Join(",", new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id =>
+				"\\\"" + id + "\\\": {\\\"StageId\\\": " + id + ", \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": " + (id == 1001 ? 2 : 3) + "}"));
+			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {" + holders + ", \\\"2002\\\": {\\\"StageId\\\": 2002, \\\"IsOpened\\\": true}}}\"}";
+			string output = HostRun.RunWithPrefs(saves, "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18",
+				Down, Up, Yummy(1), Yummy(2), Yummy(3), Basket, "wait 4", "press StageResultWindow.OnPressPlayButton", "wait 6");
+
+			Assert.Contains("Stage completed: Id = 2002", output);
+			Assert.Contains(Opened(6), output);
+			Assert.Contains(Opened(7), output);
+			Assert.DoesNotContain(Opened(8), output);
+		}
+	}
+}
