@@ -94,9 +94,19 @@ namespace Host
 			MethodInfo m = Engine.FindMethod(component.GetType(), method);
 			if (m == null) { Console.WriteLine("press: " + who + " has no " + method); return; }
 			ParameterInfo[] ps = m.GetParameters();
+			string control;
+			if (arg != null && ps.Length == 0 && Prefabs.Controls.TryGetValue(method, out control)) SetControl(component, control, arg);
 			object[] values = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
 			try { m.Invoke(component, values); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+		}
+
+		/// <summary>Sets the toggle or slider that the handler reads, as the click or drag that calls it would.</summary>
+		static void SetControl(Component owner, string field, string value)
+		{
+			object control = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+			if (control is UIToggle) ((UIToggle)control).value = bool.Parse(value);
+			else ((UISlider)control).value = Number(value);
 		}
 
 		static object Convert(string text, Type type)

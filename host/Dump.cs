@@ -1,7 +1,8 @@
-// The start program's dump command: the current state, the money, and each visible window with
-// its active widgets.
+// The start program's dump command: the current state, the money, the screen and the audio, the
+// stage, and each visible window with its active widgets.
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace Host
@@ -12,14 +13,24 @@ namespace Host
 		{
 			Console.WriteLine("State: " + (GlobalSequenceController.currentState == null ? "none" : GlobalSequenceController.currentState.id.ToString()));
 			Console.WriteLine("Money: " + GamerController.gamer.GamerMoney.Money);
+			Console.WriteLine("Screen: " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " fullscreen" : " windowed")
+				+ ", sound " + Audio<SoundController>() + ", music " + Audio<MusicController>());
 			foreach (EasyFontTextMesh text in UnityEngine.Object.FindObjectsOfType<EasyFontTextMesh>())
 				Console.WriteLine("Text " + text.name + ": " + text.Text);
 			Transform stage = Stage2DController.StageTransform;
 			if (stage != null)
 				Console.WriteLine("Stage objects: " + string.Join(", ", stage.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.name)));
+			BaseBackgroundObject background = StageController.StageParameters == null ? null : StageController.StageParameters.Background;
+			if (background != null)
+				Console.WriteLine("Background: " + string.Join(", ", background.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name)));
 			GamerScript gamer = GamerController.gamer.GamerScript;
 			if (gamer != null)
-				Console.WriteLine("Gamer: " + gamer.State + " at screen " + (Vector2)Camera.main.WorldToScreenPoint(gamer.Position));
+			{
+				// The body's size on screen: its reference points' extent.
+				var body = gamer.jelly.ReferencePoints.Select(p => Camera.main.WorldToScreenPoint(p.GameObject.transform.position)).ToList();
+				Console.WriteLine("Gamer: " + gamer.State + " at screen " + (Vector2)Camera.main.WorldToScreenPoint(gamer.Position)
+					+ ", body " + Mathf.RoundToInt(body.Max(p => p.x) - body.Min(p => p.x)) + "x" + Mathf.RoundToInt(body.Max(p => p.y) - body.Min(p => p.y)));
+			}
 			foreach (BaseWindowV4 window in BaseWindowV4.ShowedWindows.Where(w => w != null))
 			{
 				Console.WriteLine("Window " + window.GetType().Name);
@@ -31,8 +42,17 @@ namespace Host
 			}
 		}
 
+		/// <summary>On or off, and the volume, of a sound or music controller.</summary>
+		static string Audio<T>() where T : BaseAudioController
+		{
+			T audio = UnityEngine.Object.FindObjectOfType<T>();
+			Func<string, object> get = name => typeof(BaseAudioController).GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(audio);
+			return ((bool)get("audioEnabled") ? "on " : "off ") + get("audioVolume");
+		}
+
 		static string Describe(Component c)
 		{
+			if (c is UIButton) return ((UIButton)c).isEnabled ? null : "disabled";
 			if (c is UILabel) return "\"" + ((UILabel)c).text + "\"";
 			if (c is UISprite) return "sprite " + ((UISprite)c).spriteName;
 			if (c is UIToggle) return "toggle " + ((UIToggle)c).value;

@@ -2,6 +2,7 @@
 // them; the engine stand-in names each after its path. Serialized fields left null get blank
 // placeholders from the engine stand-in.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -109,7 +110,6 @@ namespace Host
 			Window<MainAchievementsWindow>();
 			Window<MainCustomizeWindowV2>();
 			Window<MainMenuWindow>();
-			Window<MainSettingsWindow>();
 			Window<MainCollectionsWindow>();
 			Window<MapBriefingWindow>();
 			Window<MapStagesWindow>();
@@ -141,7 +141,6 @@ namespace Host
 				Engine.LeaveEmpty(w, "OnHideAnimation");
 				Animations(w, "topLeftPanelAnimation", "topRightPanelAnimation");
 			});
-			Window<StagePauseWindow>();
 			Window<TooltipAchievementsWindow>();
 			Window<TitersWindow>();
 
@@ -160,7 +159,7 @@ namespace Host
 				b.paralax00 = new[] { Boot.Child(b.gameObject, "paralax00") };
 				b.paralax01 = new[] { Boot.Child(b.gameObject, "paralax01") };
 				b.paralax02 = new[] { Boot.Child(b.gameObject, "paralax02") };
-				b.highQualityObjects = new GameObject[0];
+				b.highQualityObjects = new[] { Boot.Child(b.gameObject, "highQuality") };
 			});
 			Add<BaseUsableObject>("Prefabs/Usable/Yummy01", Usable);
 			Add<BaseUsableObject>("Prefabs/Usable/Toy01", Usable);
@@ -172,6 +171,29 @@ namespace Host
 			Add<GUICollectionItem>(GUICollectionItem.PATH_TO_PREFAB);
 			Add<GUIOuterspaceObject>(GUIOuterspaceObject.PATH_TO_PREFAB);
 			Add<GUICustomizeItem>(GUICustomizeItem.PATH_TO_PREFAB);
+
+			// Pause and settings: play stops while they are shown over a stage.
+			Window<StagePauseWindow>(w =>
+			{
+				w.StopPlayingIfShown = true;
+				// Map, Customize and Exit carry their label on the button itself.
+				foreach (string button in new[] { "buttonMap", "buttonCustomize", "buttonExit" })
+				{
+					GameObject go = Boot.Child(w.gameObject, button);
+					Boot.Set(w, button, go.AddComponent<UIButton>());
+					Boot.Set(w, button + "Label", go.AddComponent<UILabel>());
+				}
+			});
+			Window<MainSettingsWindow>(w => w.StopPlayingIfShown = true);
+			Window<MainSettingsWindowPC>(w => w.StopPlayingIfShown = true);
+			foreach (string handler in new[] { "OnPressMusicOnButton musicOnToggle", "OnPressMusicOffButton musicOffToggle",
+				"OnPressSoundOnButton soundOnToggle", "OnPressSoundOffButton soundOffToggle", "OnPressQualityHighButton qualityHighToggle",
+				"OnPressQualityLowButton qualityLowToggle", "OnSlideMusicVolume musicVolumeSlider", "OnSlideSoundVolume soundVolumeSlider",
+				"OnPressFullscreenButton fullscreenToggle" })
+				Controls[handler.Split(' ')[0]] = handler.Split(' ')[1];
 		}
+
+		/// <summary>The toggle or slider field each handler is wired to: a press with a value sets it first, as a click or a drag would.</summary>
+		public static readonly Dictionary<string, string> Controls = new Dictionary<string, string>();
 	}
 }

@@ -86,6 +86,8 @@ public class GamerScript : CachedBehaviour
 
 	private Dictionary<JellySprite.ReferencePoint, Vector3> savedLocalPosition = new Dictionary<JellySprite.ReferencePoint, Vector3>();
 
+	private Dictionary<JellySprite.ReferencePoint, RigidbodyConstraints> savedConstraints = new Dictionary<JellySprite.ReferencePoint, RigidbodyConstraints>();
+
 	private bool canPlaySound = true;
 
 	private float KEYBOARD_GYRO_DELTA_IN_SECONDS = 35f;
@@ -1074,9 +1076,13 @@ public class GamerScript : CachedBehaviour
 		{
 			if (newValue)
 			{
-				this.SetFreeze(false);
 				foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
 				{
+					// The freeze from before the pause comes back: a body frozen then stays so.
+					if (this.savedConstraints.ContainsKey(current))
+					{
+						current.Body3D.constraints = this.savedConstraints[current];
+					}
 					// Velocities are restored only on non-kinematic bodies; positions are restored
 					// regardless.
 					if (this.savedVelocity.ContainsKey(current) && !current.Body3D.isKinematic)
@@ -1100,8 +1106,10 @@ public class GamerScript : CachedBehaviour
 				this.savedVelocity.Clear();
 				this.savedAngularVelocity.Clear();
 				this.savedLocalPosition.Clear();
+				this.savedConstraints.Clear();
 				foreach (JellySprite.ReferencePoint current2 in this.jelly.ReferencePoints)
 				{
+					this.savedConstraints.Add(current2, current2.Body3D.constraints);
 					this.savedVelocity.Add(current2, current2.Body3D.velocity);
 					this.savedAngularVelocity.Add(current2, current2.Body3D.angularVelocity);
 					this.savedLocalPosition.Add(current2, current2.GameObject.transform.localPosition);

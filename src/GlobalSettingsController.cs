@@ -268,7 +268,11 @@ public class GlobalSettingsController : MonoBehaviour
 
     public static void ShowSettingsWindow()
     {
-        MainSettingsWindow.ShowWindow();
+        // Resolution and fullscreen apply only in desktop players, as ScreenController does.
+        if (!Application.isEditor && !Application.isMobilePlatform)
+            MainSettingsWindowPC.ShowWindow();
+        else
+            MainSettingsWindow.ShowWindow();
     }
 
     #endregion

@@ -36,7 +36,8 @@ namespace UnityEngine
 	{
 		public static string loadedLevelName { get; internal set; }
 		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
+		/// <summary>A mobile player unless the start program plays a desktop one.</summary>
+		public static bool isMobilePlatform { get; set; } = true;
 		public static bool runInBackground;
 		/// <summary>Licence checks keep refusing here.</summary>
 		public static bool genuineCheckAvailable { get { return true; } }

@@ -24,8 +24,13 @@ namespace Game.Tests
 			return folder;
 		}
 
+		/// <summary>Runs as a desktop player rather than a mobile one.</summary>
+		public static string RunDesktop(params string[] commands) { return Start(NewFolder(), commands, "--desktop"); }
+
 		/// <summary>Runs in a folder of NewFolder, keeping the progress of the runs before it there.</summary>
-		public static string RunIn(string folder, params string[] commands)
+		public static string RunIn(string folder, params string[] commands) { return Start(folder, commands); }
+
+		static string Start(string folder, string[] commands, params string[] options)
 		{
 			string script = Path.Combine(folder, "script.txt");
 			File.WriteAllLines(script, commands);
@@ -40,6 +45,7 @@ namespace Game.Tests
 			info.ArgumentList.Add(script);
 			info.ArgumentList.Add("--prefs");
 			info.ArgumentList.Add(Path.Combine(folder, "prefs"));
+			foreach (string option in options) info.ArgumentList.Add(option);
 			using (Process process = Process.Start(info))
 			{
 				var error = process.StandardError.ReadToEndAsync();
