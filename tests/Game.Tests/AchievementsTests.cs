@@ -51,7 +51,7 @@ namespace Game.Tests
 			Assert.Contains("nameLabel: \"First chapter\"", dumps[0]);
 			Assert.DoesNotContain("Second chapter", dumps[0]);
 			Assert.Contains("nameLabel: \"Second chapter\"", dumps[1]);
-			Assert.Contains("progressLabel: \"0/6\"\n  nameLabel: \"Star collector\"\n  descriptionLabel: \"Complete every stage with 3 stars.\"", dumps[1]);
+			Assert.Contains("progressLabel: \"0/5\"\n  nameLabel: \"Star collector\"\n  descriptionLabel: \"Complete every stage with 3 stars.\"", dumps[1]);
 			Assert.DoesNotContain("Jumper", dumps[1]);
 			Assert.Equal(dumps[0], dumps[2]);
 			Assert.Equal(dumps[1], dumps[3]);
@@ -68,7 +68,7 @@ namespace Game.Tests
 			string window = output.Substring(output.LastIndexOf("Window MainCollectionsWindow"));
 
 			// The teddy bear is in stages 1 and 2; the car, in two other stages, is still locked; the key is hidden.
-			Assert.Contains("title: \"Collections\"\n  backgroundOpened: sprite \n  itemSprite: sprite usable_toy_01\n  nameLabel: \"Teddy bear\"\n"
+			Assert.Contains("title: \"Collections\"\n  leftScroll: disabled\n  rightScroll: disabled\n  backgroundOpened: sprite \n  itemSprite: sprite usable_toy_01\n  nameLabel: \"Teddy bear\"\n"
 				+ "  descriptionLabel: \"A soft toy hidden on the stage.\"\n  countDoneLabel: \"1/2\"\n"
 				+ "  backgroundLocked: sprite \n  nameLabel: \"Not found yet\"\n  descriptionLabel: \"Find this toy on the stages.\"\n  countLabel: \"0/2\"", window);
 			Assert.DoesNotContain("Golden key", window);
