@@ -172,6 +172,11 @@ namespace Host
 			Add<GUICollectionItem>(GUICollectionItem.PATH_TO_PREFAB);
 			Add<GUIOuterspaceObject>(GUIOuterspaceObject.PATH_TO_PREFAB);
 			Add<GUICustomizeItem>(GUICustomizeItem.PATH_TO_PREFAB);
+
+			// Customizing: a second gift, and each item's model, put on the gamer's customize point when worn.
+			Add<BaseUsableObject>("Prefabs/Usable/Gift02", Usable);
+			foreach (GameEntities.CustomizeEntity customize in JsonFx.Json.JsonReader.Deserialize<GameEntities.CustomizeEntity[]>(Resources.Load<TextAsset>("Dictionaries/CustomizeEntity").text))
+				Add<SpriteRenderer>(customize.PrefabName, s => s.gameObject.layer = 0);
 		}
 	}
 }
