@@ -188,9 +188,7 @@ public class MainCustomizeWindowV2 : BaseWindowV4
             {
                 currentMode = entity.Type;
                 tempCustomize[entity.Type] = entity.Id;
-                // fromTemp is false here, so the selection comes from the saved item, not the
-                // notified one just placed in tempCustomize.
-                SetCustomizeMode(currentMode, false);
+                SetCustomizeMode(currentMode);
             }
             else
             {

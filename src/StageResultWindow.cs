@@ -852,6 +852,7 @@ public class StageResultWindow : BaseWindowV4
 		customizeSubAnimation.Play();
 
 		// Unknown customize ids are skipped. Each known one is put on the dummy in turn.
+		dummy.RemoveItems();
 		foreach (var customizeId in result.Customizes)
 		{
 			CustomizeEntity customize = GameDictionaries.GetCustomizeById(customizeId);
@@ -860,7 +861,7 @@ public class StageResultWindow : BaseWindowV4
 				continue;
 			}
 
-			dummy.TryItem(customize);
+			dummy.UpdateItem(customize.Type, customize);
 		}
 	}
 	
