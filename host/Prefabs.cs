@@ -208,6 +208,11 @@ namespace Host
 				"OnPressQualityLowButton qualityLowToggle", "OnSlideMusicVolume musicVolumeSlider", "OnSlideSoundVolume soundVolumeSlider",
 				"OnPressFullscreenButton fullscreenToggle" })
 				Controls[handler.Split(' ')[0]] = handler.Split(' ')[1];
+
+			// Customizing: a second gift, and each item's model, put on the gamer's customize point when worn.
+			Add<BaseUsableObject>("Prefabs/Usable/Gift02", Usable);
+			foreach (GameEntities.CustomizeEntity customize in JsonFx.Json.JsonReader.Deserialize<GameEntities.CustomizeEntity[]>(Resources.Load<TextAsset>("Dictionaries/CustomizeEntity").text))
+				Add<SpriteRenderer>(customize.PrefabName, s => s.gameObject.layer = 0);
 		}
 
 		/// <summary>The toggle or slider field each handler is wired to: a press with a value sets it first, as a click or a drag would.</summary>

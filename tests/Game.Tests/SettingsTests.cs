@@ -40,8 +40,8 @@ namespace Game.Tests
 				Pause, "press StagePauseWindow.OnPressExitButton", "wait 1", "press CommonPopupWindow.OnPressOkButton", "wait 5", "dump" }).ToArray());
 
 			string[] dumps = Dumps(output);
-			// Nothing opened yet: only Customize is off.
-			Assert.Contains("buttonCustomize: disabled", dumps[0]);
+			// Some items are open from the start, so no button is off.
+			Assert.DoesNotContain("buttonCustomize: disabled", dumps[0]);
 			Assert.DoesNotContain("buttonMap: disabled", dumps[0]);
 			Assert.DoesNotContain("buttonExit: disabled", dumps[0]);
 			Assert.Contains("title: \"Exit to menu\"", dumps[1]);
