@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's built-in components and assets (UnityEngine): plain physics
 // (rigidbodies moved by velocity and gravity, colliders with bounds, ray tests), renderers and
 // materials that draw nothing, an orthographic camera, clip-timed Animation, and an AudioSource
-// that prints what it plays.
+// that prints what it plays and at what volume.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -323,6 +323,7 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		float startedAt = -1;
+		bool unheard;
 		public AudioClip clip;
 		public float volume = 1, pitch = 1;
 		public bool loop, mute, playOnAwake = true;
@@ -332,10 +333,18 @@ namespace UnityEngine
 		{
 			if (clip == null) return;
 			startedAt = Time.realtimeSinceStartup;
-			Console.WriteLine("Audio: " + clip.name);
+			unheard = true;
 		}
 		public void Stop() { startedAt = -1; }
 		void OnEnable() { if (playOnAwake) Play(); }
+		// A sound started in a frame is printed with the volume the frame's scripts leave it at, as it is heard.
+		void LateUpdate() { Heard(); }
+		void OnDisable() { Heard(); }
+		void Heard()
+		{
+			if (unheard) Console.WriteLine("Audio: " + clip.name + " (volume " + volume.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")");
+			unheard = false;
+		}
 	}
 
 	public class ParticleSystem : Component

@@ -9,7 +9,7 @@ namespace Game.Tests
 	{
 		// Stage 1 from the menu, the dialogue skipped and the camera's preview over.
 		static readonly string[] ToStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8" };
-		const string Down = "mouse down 512 583", Up = "mouse up 512 583", Basket = "touch CentralPoint Basket01(Clone)#1";
+		const string Down = "mouse down 512 583", Up = "mouse up 512 583", Basket = "touch CentralPoint Basket01(Clone)#2";
 		static readonly string[] Jump = { Down, Up };
 		static readonly string[] Attempt = { Down, Up, Basket, "wait 3" };
 
@@ -46,8 +46,8 @@ namespace Game.Tests
 				"touch CentralPoint Toy01(Clone)", "touch CentralPoint Gift01(Clone)", "dump"));
 
 			// Stage 1 gives a star at 2, 3 and 4 yummies.
-			Assert.Contains("> " + Yummy(1) + "\nAudio: stage_yummy\n> " + Yummy(2) + "\nAudio: stage_yummy\nAudio: stage_star_one\n> "
-				+ Yummy(3) + "\nAudio: stage_yummy\nAudio: stage_star_two\n", output);
+			Assert.Contains("> " + Yummy(1) + "\nAudio: stage_yummy (volume 1)\n> " + Yummy(2) + "\nAudio: stage_yummy (volume 1)\nAudio: stage_star_one (volume 1)\n> "
+				+ Yummy(3) + "\nAudio: stage_yummy (volume 1)\nAudio: stage_star_two (volume 1)\n", output);
 			Assert.Contains("Audio: stage_combo", output);
 			Assert.Contains("label: \"+30 for a x3 combo!\"", output);
 			Assert.Contains("bottomLabelScore: \"Score: 60\"", output);
@@ -80,7 +80,7 @@ namespace Game.Tests
 				"press StageResultWindow.OnPressPlayButton", "wait 6", "dump"));
 
 			Assert.Contains("StageResult: type = WIN, Attempts Left = 2", output);
-			Assert.Contains("Audio: stage_result_window_star_one\nAudio: stage_result_window_star_two\nAudio: stage_result_window_star_three", output);
+			Assert.Contains("Audio: stage_result_window_star_one (volume 1)\nAudio: stage_result_window_star_two (volume 1)\nAudio: stage_result_window_star_three (volume 1)", output);
 			Assert.Contains("titleWin: \"Stage 1 complete!\"", output);
 			// 340 played (a x5 combo among it), 150 for three stars, 125 for two unused attempts.
 			Assert.Contains("labelScore: \"Score: 615\"", output);

@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class SavesTests
+	{
+		static readonly string[] Jump = { "mouse down 512 583", "mouse up 512 583" };
+		// Stage 1 from the dialogue's skip: everything picked up, then a basket wins it.
+		static readonly string[] WinStage1 = new[] { "press StageDialogueWindow.OnPressSkipButton", "wait 8" }.Concat(Jump)
+			.Concat(Enumerable.Range(1, 4).Select(n => "touch CentralPoint Yummy01(Clone)#" + n))
+			.Concat(new[] { "touch CentralPoint Toy01(Clone)", "touch CentralPoint Gift01(Clone)", "touch CentralPoint Basket01(Clone)#1", "wait 4" }).ToArray();
+
+		static string[] Commands(params object[] parts) { return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray(); }
+
+		// From the map to stage 1, won, then Play for the map; the next track is waited for at the results.
+		static readonly Lazy<string> WonFromTheMap = new Lazy<string>(() => HostRun.Run(Commands("wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4",
+			"press GUIMapMarkerObject#3.OnPress", "wait 1", "press MapBriefingWindow.OnPressPlayButton", "wait 10", WinStage1, "wait 10",
+			"press StageResultWindow.OnPressPlayButton", "wait 6", "quit")));
+
+		[Fact]
+		public void AStagePlaysItsSoundsAndNoneWithSoundOff()
+		{
+			string[] lose = Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8",
+				Jump, "touch CentralPoint Yummy01(Clone)#1", "touch CentralPoint Basket01(Clone)#1", "wait 3",
+				Jump, "touch CentralPoint Basket01(Clone)#1", "wait 3", Jump, "touch CentralPoint Basket01(Clone)#1", "wait 4",
+				"press StageResultWindow.OnPressRetryButton", "wait 1", "quit");
+			string on = HostRun.Run(lose);
+			Assert.Contains("Audio: stage_started (volume 1)", on);
+			Assert.Contains("> touch CentralPoint Yummy01(Clone)#1\nAudio: stage_yummy (volume 1)\n", on);
+			Assert.Contains("Audio: stage_jump (volume 1)", on);
+			Assert.Contains("Audio: stage_failed (volume 1)", on);
+			Assert.Contains("Audio: stage_retried (volume 1)\nAudio: stage_try_again (volume 1)", on);
+
+			string off = HostRun.RunWithPrefs("{\"GAMER_SETTINGS_DATA\": \"{\\\"Language\\\": \\\"en_US\\\", \\\"SoundEnabled\\\": false, \\\"MusicEnabled\\\": true, \\\"MusicVolume\\\": 1}\"}", lose);
+			Assert.Contains("Stage retried", off);
+			Assert.Contains("Audio: menu_music", off);
+			Assert.DoesNotContain(off.Split('\n'), line => line.StartsWith("Audio:") && !line.Contains("_music"));
+		}
+
+		[Fact]
+		public void MenuMusicCarriesOnToTheMapAndStageTracksChangeAndQuietenAtTheResults()
+		{
+			string output = WonFromTheMap.Value;
+			string menuToMap = output.Substring(0, output.IndexOf("> press GUIMapMarkerObject"));
+			Assert.Single(Regex.Matches(menuToMap, "Audio: menu_music \\(volume 1\\)"));
+			var stage = Regex.Matches(output, "Audio: (stage_music_0\\d) \\(volume ([\\d.]+)\\)").Select(m => m.Groups).ToList();
+			Assert.Equal(2, stage.Count);
+			Assert.NotEqual(stage[0][1].Value, stage[1][1].Value);
+			// At the results: min(music 1, sound 1 x StageResultMusicVolumePercent 0.5).
+			Assert.Equal("0.5", stage[1][2].Value);
+			Assert.Contains("GlobalStateMap.ActivateState\nLoadScene: SceneMap", output.Substring(output.LastIndexOf("Audio: stage_music")));
+			Assert.Contains("Audio: menu_music", output.Substring(output.LastIndexOf("GlobalStateMap.ActivateState")));
+		}
+
+		[Fact]
+		public void AWonStageIsLoggedToFlurryAndGoogleAnalyticsInOneSession()
+		{
+			string output = WonFromTheMap.Value;
+			Assert.Contains("Flurry: StartSession YOUR_FLURRY_API_KEY", output);
+			Assert.Contains("Flurry: LogEvent Loading time {Loading time=", output);
+			Assert.Contains("Analytics: GAMER / Customize opened as reward / id = 1,", output);
+			Assert.Contains("Flurry: LogEvent Stage completed {Stage completed=Id = 1001, Score = ", output);
+			Assert.Contains("Analytics: STAGE / Stage completed / Id = 1001, Score = ", output);
+			Assert.Contains("Flurry: LogEvent Stage statistic {Stage id=1001, Jumps=1, Jump outs=0, Baskets=", output);
+			Assert.Single(Regex.Matches(output, "Flurry: EndSession"));
+			Assert.True(output.IndexOf("Flurry: EndSession") > output.IndexOf("Stage statistic"));
+		}
+
+		static object Call(object target, string method, params object[] args)
+		{
+			return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
+		}
+
+		static System.Collections.Generic.List<GameEntities.MusicEntity> Tracks(params long[] ids)
+		{
+			return ids.Select(id => new GameEntities.MusicEntity { Id = id, Name = "track" + id }).ToList();
+		}
+
+		[Fact]
+		public void TheNextTrackIsNeverTheLastUnlessItIsTheOnlyOne()
+		{
+			var music = new MusicController();
+			Func<long> next = () => ((GameEntities.AudioEntity)Call(music, "GetNextRandomMusic")).Id;
+			Call(music, "PrepareMusic", Tracks(2, 3));
+			long last = next();
+			for (int i = 0; i < 10; i++)
+			{
+				long id = next();
+				Assert.NotEqual(last, id);
+				last = id;
+			}
+			Call(music, "PrepareMusic", Tracks(4));
+			Assert.Equal(4, next());
+			Assert.Equal(4, next());
+		}
+	}
+}
