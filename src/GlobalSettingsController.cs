@@ -80,7 +80,9 @@ public class GlobalSettingsController : MonoBehaviour
         _gamerMoneyHolder = LoadPlayerPrefsObject<GamerMoney>(PLAYER_PREFS_GAMER_MONEY_KEY);
         _gamerSettingsHolder = LoadPlayerPrefsObject<GamerSettings>(PLAYER_PREFS_GAMER_SETTINGS_KEY);
         _gamerCustomizeHolder = LoadPlayerPrefsObject<GamerCustomize>(PLAYER_PREFS_GAMER_CUSTOMIZE_KEY);
+        _existGamerMaps = GlobalPrefs.HasKey(PLAYER_PREFS_GAMER_MAPS_KEY);
         _gamerStagesHolder = LoadPlayerPrefsObject<GamerStages>(PLAYER_PREFS_GAMER_MAPS_KEY);
+        _initializedGamerMaps = _gamerStagesHolder != null;
 
         // Runs after the holders are filled, so the gamer data load can read them.
         GamerController.gamer.LoadData();
