@@ -1,7 +1,8 @@
 // The start program: plays Unity's part for the game. It builds the boot scene, registers the
 // scene and prefab builders, runs frames of simulated time and reads one command a line from
 // standard input or from the file named as its first argument.
-// Usage: Host [SCRIPT] [--prefs DIR]
+// Usage: Host [SCRIPT] [--prefs DIR] [--data DIR]
+// (--data: a folder of data files, Dictionaries/<Name>.json and the like, read before the game's own.)
 using System;
 using System.IO;
 using UnityEngine;
@@ -16,6 +17,7 @@ namespace Host
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--prefs" && i + 1 < args.Length) PlayerPrefs.Folder = args[++i];
+				else if (args[i] == "--data" && i + 1 < args.Length) Resources.DataFolder = args[++i];
 				else script = args[i];
 			}
 			TextReader input = script == null ? Console.In : new StreamReader(script);

@@ -178,9 +178,17 @@ namespace UnityEngine
 			return op;
 		}
 
+		/// <summary>A folder whose files are read before the game's own, as another build's data would be (the start program's --data).</summary>
+		public static string DataFolder;
+
 		static TextAsset LoadText(string path)
 		{
-			string full = Path.Combine(AppContext.BaseDirectory, "Resources", path);
+			return (DataFolder == null ? null : LoadText(DataFolder, path)) ?? LoadText(Path.Combine(AppContext.BaseDirectory, "Resources"), path);
+		}
+
+		static TextAsset LoadText(string root, string path)
+		{
+			string full = Path.Combine(root, path);
 			string dir = Path.GetDirectoryName(full);
 			if (!Directory.Exists(dir)) return null;
 			string file = Directory.GetFiles(dir, Path.GetFileName(full) + ".*").OrderBy(f => f).FirstOrDefault();

@@ -40,6 +40,8 @@ namespace Game.Tests
 			info.ArgumentList.Add(script);
 			info.ArgumentList.Add("--prefs");
 			info.ArgumentList.Add(Path.Combine(folder, "prefs"));
+			// A "data" folder there holds data files read before the game's own.
+			if (Directory.Exists(Path.Combine(folder, "data"))) { info.ArgumentList.Add("--data"); info.ArgumentList.Add(Path.Combine(folder, "data")); }
 			using (Process process = Process.Start(info))
 			{
 				var error = process.StandardError.ReadToEndAsync();

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -20,6 +21,35 @@ namespace Game.Tests
 		static readonly Lazy<string> WonFromTheMap = new Lazy<string>(() => HostRun.Run(Commands("wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4",
 			"press GUIMapMarkerObject#3.OnPress", "wait 1", "press MapBriefingWindow.OnPressPlayButton", "wait 10", WinStage1, "wait 10",
 			"press StageResultWindow.OnPressPlayButton", "wait 6", "quit")));
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void ARestartKeepsMoneyProgressAWornItemAndASetting(bool obscured)
+		{
+			string folder = HostRun.NewFolder();
+			if (obscured)
+			{
+				string settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Dictionaries", "GlobalSettingsEntity.json"));
+				Directory.CreateDirectory(Path.Combine(folder, "data", "Dictionaries"));
+				File.WriteAllText(Path.Combine(folder, "data", "Dictionaries", "GlobalSettingsEntity.json"), settings.Replace("\"GamePrefsObscured\": false", "\"GamePrefsObscured\": true"));
+			}
+			string first = HostRun.RunIn(folder, Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", WinStage1, "dump",
+				"press StageResultWindow.OnPressPlayButton", "wait 6", "press MapStagesWindow.OnPressExitButton", "wait 4",
+				"press MainMenuWindow.OnPressCustomizeButton", "wait 1", "press GUICustomizeItem#2.OnPressButton", "press MainCustomizeWindowV2.OnPressOkButton", "wait 1",
+				"press MainMenuWindow.OnPressSettingsButton", "wait 1", "press MainSettingsWindow.OnLanguageScrollRight", "press MainSettingsWindow.OnPressOkButton", "wait 1", "quit"));
+			string score = Regex.Match(first, "labelScore: \"Score: (\\d+)\"").Groups[1].Value;
+			// Obscured saves keep no plain key.
+			Assert.Equal(!obscured, File.ReadAllText(Path.Combine(folder, "prefs", "playerprefs.json")).Contains("GAMER_MONEY_DATA"));
+
+			string restarted = HostRun.RunIn(folder, "wait 6", "dump", "press MainMenuWindow.OnPressCustomizeButton", "wait 1", "dump",
+				"press MainCustomizeWindowV2.OnPressCloseButton", "wait 1", "press MainMenuWindow.OnPressMapButton", "wait 4", "press GUIMapMarkerObject#3.OnPress", "wait 1", "dump");
+			Assert.Contains("strings for ru_RU", restarted);
+			Assert.Contains("Money: 9\n", restarted);
+			Assert.Contains("hatIcon: sprite customize_hat_01", restarted);
+			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_available\n  label: \"2\"", restarted);
+			Assert.Contains("labelBestScore: \"Best score: " + score + "\"", restarted);
+		}
 
 		[Fact]
 		public void AStagePlaysItsSoundsAndNoneWithSoundOff()
@@ -68,6 +98,23 @@ namespace Game.Tests
 			Assert.Contains("Flurry: LogEvent Stage statistic {Stage id=1001, Jumps=1, Jump outs=0, Baskets=", output);
 			Assert.Single(Regex.Matches(output, "Flurry: EndSession"));
 			Assert.True(output.IndexOf("Flurry: EndSession") > output.IndexOf("Stage statistic"));
+		}
+
+		[Fact]
+		public void WithoutANetworkTheResultHidesTheShareOptions()
+		{
+			// Stages 1 and 2 done: Continue loads stage 3, SocialNetworksMinStage.
+			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {"
+				+ "\\\"1001\\\": {\\\"StageId\\\": 1001, \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true},"
+				+ "\\\"1002\\\": {\\\"StageId\\\": 1002, \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true},"
+				+ "\\\"1003\\\": {\\\"StageId\\\": 1003, \\\"IsOpened\\\": true}}}\"}";
+			string output = HostRun.RunWithPrefs(saves, Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 16", Jump,
+				"touch CentralPoint Yummy01(Clone)#1", "touch CentralPoint Yummy01(Clone)#2", "touch CentralPoint Yummy01(Clone)#3",
+				"touch CentralPoint Basket01(Clone)", "wait 4", "dump"));
+
+			Assert.Contains("titleWin: \"Stage 3 complete!\"", output);
+			Assert.DoesNotContain("buttonFacebookChecker", output);
+			Assert.DoesNotContain("buttonTwitterChecker", output);
 		}
 
 		static object Call(object target, string method, params object[] args)
