@@ -7,7 +7,7 @@ namespace Game.Tests
 	{
 		// Stage 1 from the menu, the dialogue skipped and the camera's preview over.
 		static readonly string[] ToStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8" };
-		const string Down = "mouse down 512 583", Up = "mouse up 512 583", Basket = "touch CentralPoint Basket01(Clone)#1";
+		const string Down = "mouse down 512 583", Up = "mouse up 512 583", Basket = "touch CentralPoint Basket01(Clone)#2";
 
 		static string[] Play(params string[] commands) { return ToStage.Concat(commands).ToArray(); }
 
@@ -108,7 +108,7 @@ namespace Game.Tests
 				"\\\"" + id + "\\\": {\\\"StageId\\\": " + id + ", \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": " + (id == 1001 ? 2 : 3) + "}"));
 			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {" + holders + ", \\\"2002\\\": {\\\"StageId\\\": 2002, \\\"IsOpened\\\": true}}}\"}";
 			string output = HostRun.RunWithPrefs(saves, "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18",
-				Down, Up, Yummy(1), Yummy(2), Yummy(3), Basket, "wait 4", "press StageResultWindow.OnPressPlayButton", "wait 6");
+				Down, Up, Yummy(1), Yummy(2), Yummy(3), "touch CentralPoint Basket01(Clone)", "wait 4", "press StageResultWindow.OnPressPlayButton", "wait 6");
 
 			Assert.Contains("Stage completed: Id = 2002", output);
 			Assert.Contains(Opened(6), output);
