@@ -22,7 +22,7 @@ namespace Host
 				case "mouse": Mouse(words[1], Number(words[2]), Number(words[3])); break;
 				case "tilt": Input.acceleration.x = Number(words[1]); break;
 				case "touch": Touch(words[1], words[2]); break;
-				case "dump": Dump.Print(); break;
+				case "dump": if (words.Length > 1) Dump.Print(words[1]); else Dump.Print(); break;
 				case "quit": Application.Quit(); break;
 				default: Console.WriteLine("Unknown command: " + words[0]); break;
 			}

@@ -31,6 +31,27 @@ namespace Host
 			}
 		}
 
+		/// <summary>The active objects of that name: where each is, its turn, its parts' states and its hidden children.</summary>
+		public static void Print(string name)
+		{
+			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == name))
+				Console.WriteLine("Object " + name + ": at " + (Vector2)go.transform.position + ", angle " + go.transform.eulerAngles.z.ToString("0")
+					+ string.Concat(go.GetComponents<Component>().Select(State).Where(s => s != null).Select(s => ", " + s))
+					+ string.Concat(go.transform.Cast<Transform>().Where(t => !t.gameObject.activeSelf).Select(t => ", " + t.name + " hidden")));
+		}
+
+		static string State(Component c)
+		{
+			if (c is Collider) return "collider " + (((Collider)c).enabled ? "on" : "off");
+			if (c is SpriteRenderer) return "alpha " + ((SpriteRenderer)c).color.a.ToString("0.00") + (((Renderer)c).enabled ? "" : " hidden");
+			if (c is Rigidbody) return "velocity " + (Vector2)((Rigidbody)c).velocity + ", spin " + ((Rigidbody)c).angularVelocity.z.ToString("0.0");
+			if (c is AudioSource) return "volume " + ((AudioSource)c).volume.ToString("0.00");
+			Animation animation = c as Animation;
+			if (animation == null) return null;
+			string playing = string.Join(" ", animation.Cast<AnimationState>().Where(s => animation.IsPlaying(s.name)).Select(s => s.name + (s.speed < 0 ? " backwards" : "")));
+			return playing.Length == 0 ? null : "playing " + playing;
+		}
+
 		static string Describe(Component c)
 		{
 			if (c is UILabel) return "\"" + ((UILabel)c).text + "\"";

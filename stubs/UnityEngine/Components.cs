@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's built-in components and assets (UnityEngine): plain physics
-// (rigidbodies moved by velocity and gravity, colliders with bounds, ray tests), renderers and
-// materials that draw nothing, an orthographic camera, clip-timed Animation, and an AudioSource
-// that prints what it plays.
+// (rigidbodies moved by velocity and gravity and turned by the bodies that hit them, colliders with
+// bounds, ray tests), renderers and materials that draw nothing, an orthographic camera,
+// clip-timed Animation, and an AudioSource that prints what it plays.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -146,9 +146,19 @@ namespace UnityEngine
 			else
 			{
 				string message = enter ? "OnCollisionEnter" : "OnCollisionExit";
+				if (enter) { Hit(ca, cb); Hit(cb, ca); }
 				a.SendMessage(message, new Collision(ca, cb), SendMessageOptions.DontRequireReceiver);
 				b.SendMessage(message, new Collision(cb, ca), SendMessageOptions.DontRequireReceiver);
 			}
+		}
+
+		/// <summary>A body hit by another turns about its centre by the other's momentum at the contact: a hinged part swings.</summary>
+		static void Hit(Collider self, Collider other)
+		{
+			Rigidbody body = self.attachedRigidbody, by = other.attachedRigidbody;
+			if (body == null || by == null || body.isKinematic) return;
+			Vector3 arm = other.bounds.center - body.position;
+			body.angularVelocity += Vector3.Cross(arm, by.velocity * by.mass) / (body.mass * Mathf.Max(arm.sqrMagnitude, 0.01f));
 		}
 	}
 
