@@ -56,9 +56,16 @@ namespace Host
 			foreach (string point in new[] { "hat_GO", "face_GO", "hand_GO" }) Boot.Child(root, point).AddComponent<GamerCustomizePoint>();
 			Boot.Set(gamer, "rope", Boot.Child(root, "rope").AddComponent<SpriteRenderer>());
 			Animation face = Boot.Child(gamer.partsGO, "animationGO").AddComponent<Animation>();
-			foreach (string clip in new[] { "panda_idle01", "panda_hit01" }) face.AddClip(new AnimationClip { name = clip }, clip);
+			foreach (string clip in new[] { "panda_idle01", "panda_hit01" }) face.AddClip(new AnimationClip { name = clip, length = clip == "panda_hit01" ? 0.5f : 0 }, clip);
 			Boot.Set(gamer, "animationGO", face);
 			gamer.alarm = Boot.Child(gamer.partsGO, "alarm").AddComponent<Animation>();
+		}
+
+		/// <summary>Puts a stage object's prefab on the stage's layer; returns its object.</summary>
+		static GameObject Stage(Component c)
+		{
+			c.gameObject.layer = 0;
+			return c.gameObject;
 		}
 
 		static void Usable(BaseUsableObject usable)
@@ -141,7 +148,7 @@ namespace Host
 				Engine.LeaveEmpty(w, "OnHideAnimation");
 				Animations(w, "topLeftPanelAnimation", "topRightPanelAnimation");
 			});
-			Window<StagePauseWindow>();
+			Window<StagePauseWindow>(w => w.StopPlayingIfShown = true);
 			Window<TooltipAchievementsWindow>();
 			Window<TitersWindow>();
 
@@ -161,17 +168,98 @@ namespace Host
 				b.paralax01 = new[] { Boot.Child(b.gameObject, "paralax01") };
 				b.paralax02 = new[] { Boot.Child(b.gameObject, "paralax02") };
 				b.highQualityObjects = new GameObject[0];
+				foreach (string coef in new[] { "paralax00coefX", "paralax00coefY", "paralax01coefX", "paralax01coefY" }) Boot.Set(b, coef, coef.StartsWith("paralax00") ? 2f : 4f);
+				// The ambient loop is loudest at the bottom of the stage, where the background sits.
+				GameObject ambient = Boot.Child(b.gameObject, "ambient");
+				ambient.AddComponent<AudioSource>().clip = new AudioClip { name = "ambient" };
+				Boot.Set(ambient.AddComponent<AmbientBackgroundObject>(), "radius", 20f);
 			});
 			Add<BaseUsableObject>("Prefabs/Usable/Yummy01", Usable);
 			Add<BaseUsableObject>("Prefabs/Usable/Toy01", Usable);
 			Add<BaseUsableObject>("Prefabs/Usable/Gift01", Usable);
 			Add<BaseBasketObject>("Prefabs/Baskets/Basket01", Basket);
-			Add<ParticleSystem>("Prefabs/wooden_poof");
+			Add<ParticleSystem>("Prefabs/wooden_poof", p => p.duration = 1);
 			Add<GUIAchievement>(GUIAchievement.PATH_TO_PREFAB);
 			Add<GUIDummyObject>(GUIDummyObject.PATH_TO_PREFAB);
 			Add<GUICollectionItem>(GUICollectionItem.PATH_TO_PREFAB);
 			Add<GUIOuterspaceObject>(GUIOuterspaceObject.PATH_TO_PREFAB);
 			Add<GUICustomizeItem>(GUICustomizeItem.PATH_TO_PREFAB);
+
+			// Stage objects and skills: obstacles, hinges, portals, trampolines, signs, the carousel and its cart,
+			// generators and their items, blinkers, and the skills' objects.
+			Add<BaseBarrierObject>("Prefabs/Barriers/Barrier01", b => Stage(b).AddComponent<BoxCollider>());
+			Add<BaseBarrierObject>("Prefabs/Barriers/BarrierMovable01", b => Stage(b).AddComponent<BoxCollider>().gameObject.AddComponent<BaseMovableModificator>());
+			Add<BaseBarrierObject>("Prefabs/Barriers/BarrierRotatable01", b => Stage(b).AddComponent<BoxCollider>().gameObject.AddComponent<BaseRotatableModificator>());
+			Add<BaseHingeObject>("Prefabs/Hinges/Hinge01", h =>
+			{
+				Stage(h);
+				h.hinge_GO = Boot.Child(h.gameObject, "hinge_GO").AddComponent<BaseHingePart>();
+				h.hinge_GO.GetComponent<Rigidbody>().useGravity = false;
+			});
+			Add<BasePortalObject>("Prefabs/Portals/Portal01", p =>
+			{
+				Stage(p);
+				BasePortalPart part = Boot.Child(p.gameObject, "portalPart_GO").AddComponent<BasePortalPart>();
+				part.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+				Animations(part, "partAnimation");
+				p.portalPart_GO = part.gameObject;
+			});
+			Add<BaseTrampolineObject>("Prefabs/Trampolines/Trampoline01", t =>
+			{
+				Stage(t).GetComponent<Rigidbody>().isKinematic = true;
+				t.trampolineCollider = t.GetComponent<CapsuleCollider>();
+				Animations(t, "animation");
+				t.animation.clip.length = 0.5f;
+			});
+			Add<BaseTutorialObject>("Prefabs/Tutorial/TutorialSign01", s =>
+			{
+				Stage(s);
+				s.lables = new[] { Boot.Child(s.gameObject, "line1").AddComponent<EasyFontTextMesh>(), Boot.Child(s.gameObject, "line2").AddComponent<EasyFontTextMesh>() };
+			});
+			Add<CaruselUniqueObject>("Prefabs/Unique/Carusel01", c =>
+			{
+				Stage(c).AddComponent<SphereCollider>();
+				c.base_GO = Boot.Child(c.gameObject, "base_GO");
+				for (int i = 1; i <= 2; i++)
+				{
+					GameObject socket = Boot.Child(c.base_GO, "socket" + i);
+					socket.transform.localPosition = new Vector3(i == 1 ? -1.5f : 1.5f, 0, 0);
+					socket.AddComponent<Rigidbody>().isKinematic = true;
+				}
+				c.stems_GO = new[] { Boot.Child(c.base_GO, "stem1"), Boot.Child(c.base_GO, "stem2") };
+				c.trigger = Boot.Child(c.gameObject, "trigger").AddComponent<CaruselUniqueTrigger>();
+				c.trigger.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			});
+			Add<CaruselUniqueCart>("Prefabs/Unique/Cart01", c =>
+			{
+				Stage(c);
+				c.triggerCollider = Boot.Child(c.gameObject, "cartTrigger");
+				c.triggerCollider.AddComponent<BoxCollider>().isTrigger = true;
+				foreach (string door in new[] { "leftDoor", "rightDoor" })
+				{
+					AnimationBehaviour behaviour = Boot.Child(c.gameObject, door).AddComponent<AnimationBehaviour>();
+					behaviour.clip = new AnimationClip { name = door + "Open", length = 0.5f };
+					behaviour.EndFrame = 15;
+					Boot.Set(c, door, behaviour);
+				}
+				c.colliderDoor = Boot.Child(c.gameObject, "colliderDoor").AddComponent<BoxCollider>();
+				c.socketRigidbody = Boot.Child(c.gameObject, "socketRigidbody").AddComponent<Rigidbody>();
+				c.socketRigidbody.isKinematic = true;
+				c.socketRigidbody.gameObject.AddComponent<HingeJoint>();
+			});
+			Add<BaseGeneratorObject>("Prefabs/Generators/Generator01", g => Stage(g));
+			Add<SpriteRenderer>("Prefabs/Generators/Leaf01", s => Stage(s).AddComponent<Rigidbody>());
+			Add<BaseBlinkObject>("Prefabs/Blinkers/Blinker01", b =>
+			{
+				Boot.Set(b, "collider", Stage(b).GetComponent<BoxCollider>());
+				Parts(b, "container", "sprite");
+				Boot.Set(b, "blinkClip", new AnimationClip { name = "blink", length = 0.5f });
+			});
+			Add<BaseUsableObject>("Prefabs/Usable/Rocket01", Usable);
+			Add<BaseUsableObject>("Prefabs/Usable/Antigravity01", Usable);
+			Add<RocketSkillObject>("Prefabs/Skills/RocketSkillObject");
+			Add<AntigravitySkillObject>("Prefabs/Skills/AntigravitySkillObject");
+			Add<AntigravitySkillBaloon>("Prefabs/Skills/AntigravitySkillBaloon");
 		}
 	}
 }

@@ -41,6 +41,14 @@ namespace Host
 					Mark(root, "MarkStart", 0, 4);
 					Mark(root, "_LeftCollider", -4.5f, 0).AddComponent<BoxCollider>().size = new Vector3(1, 20, 1);
 					Mark(root, "_RightCollider", 4.5f, 0).AddComponent<BoxCollider>().size = new Vector3(1, 20, 1);
+					// Past each side, a trigger counts the gamer's jump out of the playfield.
+					foreach (GameObject side in new[] { Mark(root, "_LeftJumpOutTrigger", -5.5f, 0), Mark(root, "_RightJumpOutTrigger", 5.5f, 0) })
+					{
+						BoxCollider trigger = side.AddComponent<BoxCollider>();
+						trigger.size = new Vector3(1, 20, 1);
+						trigger.isTrigger = true;
+						side.AddComponent<JumpOutTriggerObject>();
+					}
 					Mark(root, "StageHolder", 0, 0);
 				});
 				Boot.Make<StageGUIController>("StageGUIController");

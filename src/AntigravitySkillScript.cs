@@ -154,6 +154,24 @@ public class AntigravitySkillScript : CachedBehaviour, ISkillScript
 					Destroy(antigravityBaloonGO);
 				}
 			}
+
+			GameObject antigravityObjectGO = (GameObject)Instantiate(AssetController.Load(uniqueData.PrefabName));
+
+			if (antigravityObjectGO != null)
+			{
+				antigravitySkillObject = antigravityObjectGO.GetComponent<AntigravitySkillObject>();
+
+				if (antigravitySkillObject != null)
+				{
+					antigravitySkillObject.SetupScript(this);
+				}
+				else
+				{
+					Debug.LogError("AntigravitySkillScript.SetupScript antigravitySkillObject is null on prefab = " + uniqueData.PrefabName);
+
+					Destroy(antigravityObjectGO);
+				}
+			}
 		}
 		catch (Exception e)
 		{

@@ -21,9 +21,11 @@ public class BaseGeneratorPart : CachedBehaviour {
     }
 
     /// <summary>
-    /// Pooled objects come back still faded, so full alpha is set again each time one is enabled.
+    /// Pooled objects come back still faded and marked as destroyed, so full alpha and the fade
+    /// are set again each time one is enabled.
     /// </summary>
     void OnEnable() {
+        isDestroyNow = false;
         UpdateColor(1);
     }
 

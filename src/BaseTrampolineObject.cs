@@ -22,10 +22,12 @@ public class BaseTrampolineObject : BaseGameObject<TrampolineObjectEntity> {
 	/// Set to the creation time, so the first jump must still wait one interval after the object is
 	/// created.
 	/// </summary>
-	private DateTime lastJumpTime = DateTime.Now;
+	private float lastJumpTime;
 
 	void Awake()
 	{
+		lastJumpTime = Time.time;
+
 		// Falls back to the attached collider only when it is a capsule.
 		if (trampolineCollider == null && collider is CapsuleCollider)
 		{
@@ -57,7 +59,7 @@ public class BaseTrampolineObject : BaseGameObject<TrampolineObjectEntity> {
 
 		// Example: a 0.6 s clip and a 0.3 s delay give a 0.6 s interval.
 		float interval = Math.Max(animationLength, delayBetweenForceInSeconds);
-		bool canJump = DateTime.Now.Subtract(lastJumpTime).TotalSeconds >= interval;
+		bool canJump = Time.time - lastJumpTime >= interval;
 
 		if (canJump)
 		{
@@ -68,7 +70,7 @@ public class BaseTrampolineObject : BaseGameObject<TrampolineObjectEntity> {
 			gamerScript.SetCollision();
 			animation.Play(PlayMode.StopSameLayer);
 			SoundController.PlaySoundSingle("trampoline");
-			lastJumpTime = DateTime.Now;
+			lastJumpTime = Time.time;
 		}
 		else
 		{
