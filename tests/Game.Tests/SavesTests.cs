@@ -69,7 +69,8 @@ namespace Game.Tests
 			string off = HostRun.RunWithPrefs("{\"GAMER_SETTINGS_DATA\": \"{\\\"Language\\\": \\\"en_US\\\", \\\"SoundEnabled\\\": false, \\\"MusicEnabled\\\": true, \\\"MusicVolume\\\": 1}\"}", lose);
 			Assert.Contains("Stage retried", off);
 			Assert.Contains("Audio: menu_music", off);
-			Assert.DoesNotContain(off.Split('\n'), line => line.StartsWith("Audio:") && !line.Contains("_music"));
+			// Only the music, and the background's ambient loop at no volume.
+			Assert.DoesNotContain(off.Split('\n'), line => line.StartsWith("Audio:") && !line.Contains("_music") && !line.EndsWith("(volume 0)"));
 		}
 
 		[Fact]

@@ -48,7 +48,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("Window StagePauseWindow", dumps[1]);
 			Assert.Contains("Window StagePauseWindow", dumps[2]);
 			Assert.Contains("Stage retried", output);
-			Assert.Contains("Background: paralax00, paralax01, paralax02\n", dumps[3]);
+			Assert.Contains("Background: paralax00, paralax01, paralax02, ambient\n", dumps[3]);
 			Assert.Contains("State: MENU", dumps[4]);
 		}
 
@@ -89,7 +89,7 @@ namespace Game.Tests
 			Assert.Contains("musicOffToggle: toggle True", restarted[1]);
 			Assert.Contains("qualityLowToggle: toggle True", restarted[1]);
 			Assert.Contains("languageLabel: \"Русский\"", restarted[1]);
-			Assert.Contains("Background: paralax00, paralax01, paralax02\n", restarted[2]);
+			Assert.Contains("Background: paralax00, paralax01, paralax02, ambient\n", restarted[2]);
 		}
 
 		[Fact]
