@@ -51,7 +51,7 @@ namespace Game.Tests
 			Assert.Contains("nameLabel: \"First chapter\"", dumps[0]);
 			Assert.DoesNotContain("Second chapter", dumps[0]);
 			Assert.Contains("nameLabel: \"Second chapter\"", dumps[1]);
-			Assert.Contains("progressLabel: \"0/5\"\n  nameLabel: \"Star collector\"\n  descriptionLabel: \"Complete every stage with 3 stars.\"", dumps[1]);
+			Assert.Contains("progressLabel: \"0/3\"\n  nameLabel: \"Star collector\"\n  descriptionLabel: \"Complete every stage with 3 stars.\"", dumps[1]);
 			Assert.DoesNotContain("Jumper", dumps[1]);
 			Assert.Equal(dumps[0], dumps[2]);
 			Assert.Equal(dumps[1], dumps[3]);
@@ -62,22 +62,26 @@ namespace Game.Tests
 		[Fact]
 		public void TheCollectionsWindowCountsAToyFoundOnACompletedStage()
 		{
-			string output = HostRun.Run(Play(Down, Up, Yummy(1), Yummy(2), Yummy(3), Yummy(4), "touch CentralPoint Toy01(Clone)", Basket, "wait 4",
+			// Stage 2001, the first plain stage: Play goes to the map.
+			string output = HostRun.RunWithPrefs(HostRun.PastTheTutorials, "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18",
+				Down, Up, Yummy(1), Yummy(2), Yummy(3), Yummy(4), "touch CentralPoint Toy01(Clone)", Basket, "wait 4",
 				"press StageResultWindow.OnPressPlayButton", "wait 6", "press MapStagesWindow.OnPressExitButton", "wait 4",
-				"press MainMenuWindow.OnPressCollectionsButton", "wait 1", "dump"));
+				"press MainMenuWindow.OnPressCollectionsButton", "wait 1", "dump");
 			string window = output.Substring(output.LastIndexOf("Window MainCollectionsWindow"));
 
-			// The teddy bear is in stages 1 and 2; the car, in two other stages, is still locked; the key is hidden.
+			// The teddy bear is in stages 1001, 1002 and 2001; the car, in stage 1003, is still locked; the key is hidden.
 			Assert.Contains("title: \"Collections\"\n  leftScroll: disabled\n  rightScroll: disabled\n  backgroundOpened: sprite \n  itemSprite: sprite usable_toy_01\n  nameLabel: \"Teddy bear\"\n"
-				+ "  descriptionLabel: \"A soft toy hidden on the stage.\"\n  countDoneLabel: \"1/2\"\n"
-				+ "  backgroundLocked: sprite \n  nameLabel: \"Not found yet\"\n  descriptionLabel: \"Find this toy on the stages.\"\n  countLabel: \"0/2\"", window);
+				+ "  descriptionLabel: \"A soft toy hidden on the stage.\"\n  countDoneLabel: \"1/3\"\n"
+				+ "  backgroundLocked: sprite \n  nameLabel: \"Not found yet\"\n  descriptionLabel: \"Find this toy on the stages.\"\n  countLabel: \"0/1\"", window);
 			Assert.DoesNotContain("Golden key", window);
 		}
 
 		[Fact]
 		public void LifetimeCountersFromTheSaveCompleteEachTypeAtItsTargetButNotADisabledOne()
 		{
-			string saves = "{\"GAMER_STATISTIC_DATA\": \"{\\\"TotalJumpCount\\\": 1, \\\"TotalYummies\\\": {\\\"1\\\": 3}, \\\"TotalToys\\\": {\\\"2\\\": 1}}\"}";
+			// A later launch with the tutorials passed (else they are opened as skipped and Continue loads the third).
+			string saves = "{\"GAMER_STATISTIC_DATA\": \"{\\\"TotalJumpCount\\\": 1, \\\"TotalYummies\\\": {\\\"1\\\": 3}, \\\"TotalToys\\\": {\\\"2\\\": 1}}\","
+				+ " \"GAMER_SETTINGS_DATA\": \"{\\\"Language\\\": \\\"en_US\\\", \\\"TutorialsPassed\\\": [1001, 1002, 1003]}\"}";
 			string output = HostRun.RunWithPrefs(saves, Play(Down, Up, Yummy(1), "touch CentralPoint Toy01(Clone)", Basket, "wait 3", "dump"));
 
 			// Jumps 2/2, candies 4/4, teddy bears 2/2 and the first bonus basket; the disabled first jump pays nothing.
@@ -103,9 +107,9 @@ namespace Game.Tests
 		[Fact]
 		public void AWonStageCompletesTheChaptersWhoseStagesAreAllDoneButNotAllStarsWithOneStageShort()
 		{
-			// Stage 1 has two stars, the others three; the last stage is open.
+			// The bonus stage has two stars, the others three; the last stage is open.
 			string holders = string.Join(",", new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id =>
-				"\\\"" + id + "\\\": {\\\"StageId\\\": " + id + ", \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": " + (id == 1001 ? 2 : 3) + "}"));
+				"\\\"" + id + "\\\": {\\\"StageId\\\": " + id + ", \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": " + (id == 1004 ? 2 : 3) + "}"));
 			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {" + holders + ", \\\"2002\\\": {\\\"StageId\\\": 2002, \\\"IsOpened\\\": true}}}\"}";
 			string output = HostRun.RunWithPrefs(saves, "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18",
 				Down, Up, Yummy(1), Yummy(2), Yummy(3), "touch CentralPoint Basket01(Clone)", "wait 4", "press StageResultWindow.OnPressPlayButton", "wait 6");

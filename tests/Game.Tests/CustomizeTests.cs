@@ -68,9 +68,10 @@ namespace Game.Tests
 		[Fact]
 		public void GiftsWonOnAStageAreWornInTheResultAndWaitOpenedInTheShopWithTheirBadgeAfterARestart()
 		{
-			// Stage 3, the last opened, holds the hat's and the bow tie's gifts beside its toy.
+			// Stage 3, the last opened and the last tutorial (the first two passed), holds the hat's and the bow tie's gifts beside its toy.
 			string folder = FolderWith(Saves("GAMER_MAPS_DATA", "{'stageHolders': {'1001': {'StageId': 1001, 'IsCompleted': true, 'IsOpened': true},"
-				+ " '1002': {'StageId': 1002, 'IsCompleted': true, 'IsOpened': true}, '1003': {'StageId': 1003, 'IsOpened': true}}}"));
+				+ " '1002': {'StageId': 1002, 'IsCompleted': true, 'IsOpened': true}, '1003': {'StageId': 1003, 'IsOpened': true}}}",
+				"GAMER_SETTINGS_DATA", "{'Language': 'en_US', 'TutorialsPassed': [1001, 1002]}"));
 			string output = HostRun.RunIn(folder, "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18", "mouse down 512 583", "mouse up 512 583",
 				"touch CentralPoint Yummy01(Clone)#1", "touch CentralPoint Yummy01(Clone)#2", "touch CentralPoint Yummy01(Clone)#3",
 				"touch CentralPoint Toy02(Clone)", "touch CentralPoint Gift01(Clone)", "touch CentralPoint Gift02(Clone)", "touch CentralPoint Basket01(Clone)", "wait 4", "dump",
@@ -95,8 +96,9 @@ namespace Game.Tests
 		[Fact]
 		public void ANewItemLightsTheBadgeOnTheHudAndPauseUntilTheShopShowsIt()
 		{
-			string output = HostRun.RunWithPrefs(Saves("GAMER_CUSTOMIZE_DATA", "{'customizes': {'3': {'Id': 3, 'IsOpened': true, 'IsNeedToShowNotify': true}}}"),
-				"wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8",
+			// On stage 2001: a tutorial's pause turns the Customize button off.
+			string output = HostRun.RunWithPrefs(Saves("GAMER_CUSTOMIZE_DATA", "{'customizes': {'3': {'Id': 3, 'IsOpened': true, 'IsNeedToShowNotify': true}}}",
+				"GAMER_MAPS_DATA", HostRun.PastTheTutorialsMaps), "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18",
 				"press StageScoreWindowV2.OnPressPauseButton", "wait 1", "dump", "press StagePauseWindow.OnPressCustomizeButton", "wait 1", "dump",
 				"press MainCustomizeWindowV2.OnPressCloseButton", "wait 1", "dump");
 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 namespace Game.Tests
 {
@@ -9,18 +10,19 @@ namespace Game.Tests
 	{
 		public static string Run(params string[] commands) { return RunWithPrefs(null, commands); }
 
-		/// <summary>Runs with a prefs file holding the given saves (key to JSON text), as a player's earlier progress would.</summary>
-		public static string RunWithPrefs(string prefsJson, params string[] commands)
-		{
-			string folder = NewFolder();
-			if (prefsJson != null) File.WriteAllText(Path.Combine(folder, "prefs", "playerprefs.json"), prefsJson);
-			return RunIn(folder, commands);
-		}
+		/// <summary>The map save (' for ") with the stages before 2001 open, the bonus one with its three stars: Continue loads stage 2001, the first plain stage (no dialogue).</summary>
+		public static readonly string PastTheTutorialsMaps = "{'stageHolders': {" + string.Join(", ", new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id =>
+			"'" + id + "': {'StageId': " + id + ", 'IsOpened': true, 'BestStars': " + (id == 1004 ? 3 : 0) + "}")) + "}}";
+		public static readonly string PastTheTutorials = "{\"GAMER_MAPS_DATA\": \"" + PastTheTutorialsMaps.Replace("'", "\\\"") + "\"}";
 
-		public static string NewFolder()
+		/// <summary>Runs with a prefs file holding the given saves (key to JSON text), as a player's earlier progress would.</summary>
+		public static string RunWithPrefs(string prefsJson, params string[] commands) { return RunIn(NewFolder(prefsJson), commands); }
+
+		public static string NewFolder(string prefsJson = null)
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(folder, "prefs"));
+			if (prefsJson != null) File.WriteAllText(Path.Combine(folder, "prefs", "playerprefs.json"), prefsJson);
 			return folder;
 		}
 

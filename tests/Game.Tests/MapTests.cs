@@ -32,16 +32,16 @@ namespace Game.Tests
 			Assert.Contains("Can't load stage 1-1003. Stage unavailable to gamer", locked);
 			Assert.DoesNotContain("Window MapBriefingWindow", locked);
 
-			// Stages 1 to 3 done with one star in all: the bonus stage is open but needs three.
+			// Stages 1 to 3 done with one star in all: the bonus stage is open but needs three, and tutorials' stars don't count.
 			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {"
 				+ "\\\"1001\\\": {\\\"StageId\\\": 1001, \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": 1},"
 				+ "\\\"1002\\\": {\\\"StageId\\\": 1002, \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true},"
 				+ "\\\"1003\\\": {\\\"StageId\\\": 1003, \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true},"
 				+ "\\\"1004\\\": {\\\"StageId\\\": 1004, \\\"IsOpened\\\": true}}}\"}";
 			string bonus = HostRun.RunWithPrefs(saves, "wait 6", ToMap, "wait 4", "press GUIMapMarkerBonusObject.OnPress", "wait 1", "dump");
-			Assert.Contains("label: \"1/3\"", bonus);
+			Assert.Contains("label: \"0/3\"", bonus);
 			Assert.Contains("title: \"Not enough stars\"", bonus);
-			Assert.Contains("description: \"You need 2 more stars.\"", bonus);
+			Assert.Contains("description: \"You need 3 more stars.\"", bonus);
 			Assert.DoesNotContain("Window MapBriefingWindow", bonus);
 		}
 	}

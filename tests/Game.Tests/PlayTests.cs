@@ -13,9 +13,16 @@ namespace Game.Tests
 		static readonly string[] Jump = { Down, Up };
 		static readonly string[] Attempt = { Down, Up, Basket, "wait 3" };
 
-		static string[] Play(params object[] commands)
+		// Stage 2001, the first plain stage (stage 1 is a tutorial), from HostRun.PastTheTutorials's saves; it has no dialogue.
+		static readonly string[] ToPlainStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18" };
+
+		static string[] Play(params object[] commands) { return Join(ToStage, commands); }
+
+		static string[] PlayPlain(params object[] commands) { return Join(ToPlainStage, commands); }
+
+		static string[] Join(string[] start, object[] commands)
 		{
-			return ToStage.Concat(commands.SelectMany(c => c as string[] ?? new[] { (string)c })).ToArray();
+			return start.Concat(commands.SelectMany(c => c as string[] ?? new[] { (string)c })).ToArray();
 		}
 
 		static string Yummy(int n) { return "touch CentralPoint Yummy01(Clone)#" + n; }
@@ -74,8 +81,8 @@ namespace Game.Tests
 		[Fact]
 		public void AWinShowsTheResultAndPlaySavesTheStageAndOpensTheNextOnTheMap()
 		{
-			string folder = HostRun.NewFolder();
-			string output = HostRun.RunIn(folder, Play(Jump, Yummy(1), Yummy(2), Yummy(3), Yummy(4),
+			string folder = HostRun.NewFolder(HostRun.PastTheTutorials);
+			string output = HostRun.RunIn(folder, PlayPlain(Jump, Yummy(1), Yummy(2), Yummy(3), Yummy(4),
 				"touch CentralPoint Toy01(Clone)", "touch CentralPoint Gift01(Clone)", Basket, "wait 4", "dump",
 				"press StageResultWindow.OnPressPlayButton", "wait 6", "dump"));
 
@@ -92,7 +99,7 @@ namespace Game.Tests
 			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_available\n  label: \"2\"", map);
 
 			string restarted = HostRun.RunIn(folder, "wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4", "dump",
-				"press GUIMapMarkerObject#3.OnPress", "wait 1", "dump");
+				"press GUIMapMarkerObject#2.OnPress", "wait 1", "dump");
 			Assert.Contains("star3: sprite \n  label: \"1\"", restarted);
 			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_available\n  label: \"2\"", restarted);
 			Assert.Contains("labelBestScore: \"Best score: 615\"", restarted);
@@ -101,7 +108,7 @@ namespace Game.Tests
 		[Fact]
 		public void ALossForAMissingToyShowsItsReasonAndRetryRestartsTheStage()
 		{
-			string output = HostRun.Run(Play(Attempt, Attempt, Down, Up, Basket, "wait 4", "dump",
+			string output = HostRun.RunWithPrefs(HostRun.PastTheTutorials, PlayPlain(Attempt, Attempt, Down, Up, Basket, "wait 4", "dump",
 				"press StageResultWindow.OnPressRetryButton", "wait 1", "dump"));
 
 			Assert.Contains("StageResult: type = LOSE, Attempts Left = -1", output);
@@ -110,7 +117,9 @@ namespace Game.Tests
 			Assert.Contains("Stage retried", output);
 			string retried = After(output, "dump");
 			Assert.DoesNotContain("Window StageResultWindow", retried);
-			Assert.Contains("Stage objects: Yummy01(Clone), Yummy01(Clone), Yummy01(Clone), Yummy01(Clone), Toy01(Clone), Gift01(Clone), Basket01(Clone), Basket01(Clone)", retried);
+			Assert.Contains("Stage objects: Yummy01(Clone), Yummy01(Clone), Yummy01(Clone), Basket01(Clone), Toy02(Clone), Barrier01(Clone), BarrierMovable01(Clone), BarrierRotatable01(Clone), "
+				+ "Hinge01(Clone), Portal01(Clone), portalPart_GO(Clone), portalPart_GO(Clone), Trampoline01(Clone), TutorialSign01(Clone), Generator01(Clone), Blinker01(Clone), "
+				+ "BarrierMovable01(Clone), BarrierRotatable01(Clone), Basket01(Clone), Yummy01(Clone), Toy01(Clone), Gift01(Clone)", retried);
 			Assert.Contains("Gamer: PREPARE", retried);
 			Assert.Contains("bottomLabelScore: \"Score: 0\"\n  leftAttemptsLabel: \"Lives: 2\"", retried);
 			Assert.Contains("label: \"Stage 1: try again\"", retried);
@@ -119,7 +128,7 @@ namespace Game.Tests
 		[Fact]
 		public void OutOfAttemptsTheCollectedToyMakesAWinWithTheStarsEarned()
 		{
-			string output = HostRun.Run(Play(Jump, "touch CentralPoint Toy01(Clone)", Yummy(1), Yummy(2), Basket, "wait 3",
+			string output = HostRun.RunWithPrefs(HostRun.PastTheTutorials, PlayPlain(Jump, "touch CentralPoint Toy01(Clone)", Yummy(1), Yummy(2), Basket, "wait 3",
 				Attempt, Down, Up, Basket, "wait 4", "dump"));
 
 			Assert.Contains("StageResult: type = WIN, Attempts Left = -1", output);

@@ -10,16 +10,16 @@ namespace Game.Tests
 	public class SavesTests
 	{
 		static readonly string[] Jump = { "mouse down 512 583", "mouse up 512 583" };
-		// Stage 1 from the dialogue's skip: everything picked up, then a basket wins it.
-		static readonly string[] WinStage1 = new[] { "press StageDialogueWindow.OnPressSkipButton", "wait 8" }.Concat(Jump)
+		// Stage 1, or stage 2001 past the tutorials, once started: everything picked up, then a basket wins it.
+		static readonly string[] WinStage1 = Jump
 			.Concat(Enumerable.Range(1, 4).Select(n => "touch CentralPoint Yummy01(Clone)#" + n))
 			.Concat(new[] { "touch CentralPoint Toy01(Clone)", "touch CentralPoint Gift01(Clone)", "touch CentralPoint Basket01(Clone)#1", "wait 4" }).ToArray();
 
 		static string[] Commands(params object[] parts) { return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray(); }
 
-		// From the map to stage 1, won, then Play for the map; the next track is waited for at the results.
-		static readonly Lazy<string> WonFromTheMap = new Lazy<string>(() => HostRun.Run(Commands("wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4",
-			"press GUIMapMarkerObject#3.OnPress", "wait 1", "press MapBriefingWindow.OnPressPlayButton", "wait 10", WinStage1, "wait 10",
+		// From the map to stage 2001, won, then Play for the map; the next track is waited for at the results.
+		static readonly Lazy<string> WonFromTheMap = new Lazy<string>(() => HostRun.RunWithPrefs(HostRun.PastTheTutorials, Commands("wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4",
+			"press GUIMapMarkerObject#2.OnPress", "wait 1", "press MapBriefingWindow.OnPressPlayButton", "wait 18", WinStage1, "wait 10",
 			"press StageResultWindow.OnPressPlayButton", "wait 6", "quit")));
 
 		[Theory]
@@ -27,14 +27,13 @@ namespace Game.Tests
 		[InlineData(true)]
 		public void ARestartKeepsMoneyProgressAWornItemAndASetting(bool obscured)
 		{
+			// A build without tutorials (saved progress can't be given to obscured prefs), so stage 1's Play goes to the map.
 			string folder = HostRun.NewFolder();
-			if (obscured)
-			{
-				string settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Dictionaries", "GlobalSettingsEntity.json"));
-				Directory.CreateDirectory(Path.Combine(folder, "data", "Dictionaries"));
-				File.WriteAllText(Path.Combine(folder, "data", "Dictionaries", "GlobalSettingsEntity.json"), settings.Replace("\"GamePrefsObscured\": false", "\"GamePrefsObscured\": true"));
-			}
-			string first = HostRun.RunIn(folder, Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", WinStage1, "dump",
+			string settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Dictionaries", "GlobalSettingsEntity.json"));
+			Directory.CreateDirectory(Path.Combine(folder, "data", "Dictionaries"));
+			File.WriteAllText(Path.Combine(folder, "data", "Dictionaries", "GlobalSettingsEntity.json"),
+				settings.Replace("\"GamePrefsObscured\": false", "\"GamePrefsObscured\": " + (obscured ? "true" : "false")).Replace("[1001, 1002, 1003]", "[]"));
+			string first = HostRun.RunIn(folder, Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8", WinStage1, "dump",
 				"press StageResultWindow.OnPressPlayButton", "wait 6", "press MapStagesWindow.OnPressExitButton", "wait 4",
 				"press MainMenuWindow.OnPressCustomizeButton", "wait 1", "press GUICustomizeItem#2.OnPressButton", "press MainCustomizeWindowV2.OnPressOkButton", "wait 1",
 				"press MainMenuWindow.OnPressSettingsButton", "wait 1", "press MainSettingsWindow.OnLanguageScrollRight", "press MainSettingsWindow.OnPressOkButton", "wait 1", "quit"));
@@ -95,9 +94,9 @@ namespace Game.Tests
 			Assert.Contains("Flurry: StartSession YOUR_FLURRY_API_KEY", output);
 			Assert.Contains("Flurry: LogEvent Loading time {Loading time=", output);
 			Assert.Contains("Analytics: GAMER / Customize opened as reward / id = 1,", output);
-			Assert.Contains("Flurry: LogEvent Stage completed {Stage completed=Id = 1001, Score = ", output);
-			Assert.Contains("Analytics: STAGE / Stage completed / Id = 1001, Score = ", output);
-			Assert.Contains("Flurry: LogEvent Stage statistic {Stage id=1001, Jumps=1, Jump outs=0, Baskets=", output);
+			Assert.Contains("Flurry: LogEvent Stage completed {Stage completed=Id = 2001, Score = ", output);
+			Assert.Contains("Analytics: STAGE / Stage completed / Id = 2001, Score = ", output);
+			Assert.Contains("Flurry: LogEvent Stage statistic {Stage id=2001, Jumps=1, Jump outs=0, Baskets=", output);
 			Assert.Single(Regex.Matches(output, "Flurry: EndSession"));
 			Assert.True(output.IndexOf("Flurry: EndSession") > output.IndexOf("Stage statistic"));
 		}

@@ -6,7 +6,8 @@ namespace Game.Tests
 {
 	public class SettingsTests
 	{
-		static readonly string[] ToStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8" };
+		// Stage 2001, the first plain stage, from HostRun.PastTheTutorials's saves: a tutorial's pause turns off some buttons.
+		static readonly string[] ToStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18" };
 		const string Pause = "press StageScoreWindowV2.OnPressPauseButton", Cancel = "press StagePauseWindow.OnPressCancelButton";
 		const string Settings = "press MainMenuWindow.OnPressSettingsButton", Window = "press MainSettingsWindow.";
 
@@ -16,7 +17,7 @@ namespace Game.Tests
 		[Fact]
 		public void PauseHoldsTheJumpUntilCancelAndKeepsTheBodyFrozenBeforeIt()
 		{
-			string[] dumps = Dumps(HostRun.Run(ToStage.Concat(new[] { Pause, "wait 2", Cancel, "wait 2", "mouse down 512 583", "mouse up 512 583",
+			string[] dumps = Dumps(HostRun.RunWithPrefs(HostRun.PastTheTutorials, ToStage.Concat(new[] { Pause, "wait 2", Cancel, "wait 2", "mouse down 512 583", "mouse up 512 583",
 				"wait 0.3", Pause, "dump", "wait 2", "dump", Cancel, "wait 0.3", "dump", Pause, "press StagePauseWindow.OnPressMapButton", "wait 5", "dump" }).ToArray()));
 
 			var gamer = dumps.Take(3).Select(d => Regex.Match(d, "Gamer: .*").Value).ToList();
@@ -33,7 +34,7 @@ namespace Game.Tests
 		[Fact]
 		public void PauseExitAsksAndDecliningReopensRetryRestartsAndSettingsApplyQualityAtOnce()
 		{
-			string output = HostRun.Run(ToStage.Concat(new[] { Pause, "wait 1", "dump", "press StagePauseWindow.OnPressExitButton", "wait 1", "dump",
+			string output = HostRun.RunWithPrefs(HostRun.PastTheTutorials, ToStage.Concat(new[] { Pause, "wait 1", "dump", "press StagePauseWindow.OnPressExitButton", "wait 1", "dump",
 				"press CommonPopupWindow.OnPressCancelButton", "wait 1", "dump", "press StagePauseWindow.OnPressRetryButton", "wait 1",
 				"press CommonPopupWindow.OnPressOkButton", "wait 2", Pause, "press StagePauseWindow.OnPressSettingsButton", "wait 1",
 				Window + "OnPressQualityLowButton true", Window + "OnPressOkButton", "wait 1", "dump",

@@ -13,7 +13,8 @@ namespace Game.Tests
 			Assert.Contains("toyProgressBar: sprite", output);
 			Assert.Contains("phraseLabel: \"[ffcc00]Panda:[-] [ffffff]Have you seen my teddy bear?[-]\"", output);
 			Assert.Contains("StageController.SetStatus newStatus=ACTIVE", output);
-			Assert.Contains("label: \"Stage 1\"", output);
+			// Stage 1 is the first tutorial.
+			Assert.Contains("label: \"Tutorial 1\"", output);
 		}
 
 		[Fact]
