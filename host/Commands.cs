@@ -1,10 +1,11 @@
-// The start program's commands: each line is one of wait, press, key, mouse, tilt, touch, dump
-// and quit, run between frames.
+// The start program's commands: each line is one of wait, press, key, mouse, tilt, touch, gui,
+// dump and quit, run between frames.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace Host
@@ -22,6 +23,7 @@ namespace Host
 				case "mouse": Mouse(words[1], Number(words[2]), Number(words[3])); break;
 				case "tilt": Input.acceleration.x = Number(words[1]); break;
 				case "touch": Touch(words[1], words[2]); break;
+				case "gui": Gui(Regex.Matches(line, "\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray()); break;
 				case "dump": if (words.Length > 1) Dump.Print(words[1]); else Dump.Print(); break;
 				case "quit": Application.Quit(); break;
 				default: Console.WriteLine("Unknown command: " + words[0]); break;
@@ -39,6 +41,13 @@ namespace Host
 			Input.Press(key, true);
 			Engine.Frame();
 			Input.Press(key, false);
+			Engine.Frame();
+		}
+
+		/// <summary>In the next frame, presses the immediate-mode button or toggle showing LABEL, or types TEXT into the field after label LABEL.</summary>
+		static void Gui(string[] quoted)
+		{
+			GUI.Command(quoted[0], quoted.Length > 1 ? quoted[1] : null);
 			Engine.Frame();
 		}
 

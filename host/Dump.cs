@@ -71,10 +71,14 @@ namespace Host
 			return playing.Length == 0 ? null : "playing " + playing;
 		}
 
+		/// <summary>A widget's alpha, when it isn't the full 1 (a fade); a texture is listed only then.</summary>
+		static string Alpha(UIWidget widget) { return widget.alpha == 1 ? "" : ", alpha " + widget.alpha.ToString("0.00"); }
+
 		static string Describe(Component c)
 		{
 			if (c is UIButton) return ((UIButton)c).isEnabled ? null : "disabled";
-			if (c is UILabel) return "\"" + ((UILabel)c).text + "\"";
+			if (c is UILabel) return "\"" + ((UILabel)c).text + "\"" + Alpha((UIWidget)c);
+			if (c is UITexture) return ((UIWidget)c).alpha == 1 ? null : "texture" + Alpha((UIWidget)c);
 			if (c is UISprite) return "sprite " + ((UISprite)c).spriteName;
 			if (c is UIToggle) return "toggle " + ((UIToggle)c).value;
 			if (c is UISlider) return "slider " + ((UISlider)c).value;

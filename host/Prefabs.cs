@@ -146,7 +146,8 @@ namespace Host
 				Engine.LeaveEmpty(w, "OnHideAnimation");
 				Animations(w, "topLeftPanelAnimation", "topRightPanelAnimation");
 			});
-			Window<TitersWindow>();
+			// The credits' job line is the child "label".
+			Window<TitersWindow>(w => w.jobLabel = Boot.Child(w.gameObject, "label").AddComponent<UILabel>());
 
 			Add<GUIMapMarkerObject>("Prefabs/Map/MapMarker", Marker);
 			Add<GUIMapMarkerBonusObject>("Prefabs/Map/MapMarkerBonus", Marker);
@@ -301,6 +302,9 @@ namespace Host
 			Add<RocketSkillObject>("Prefabs/Skills/RocketSkillObject");
 			Add<AntigravitySkillObject>("Prefabs/Skills/AntigravitySkillObject");
 			Add<AntigravitySkillBaloon>("Prefabs/Skills/AntigravitySkillBaloon");
+
+			// Tutorials, credits and the menu's debug keys: the review prompt (its labels are placeholders).
+			Window<MapReviewAppWindow>();
 		}
 
 		/// <summary>The toggle or slider field each handler is wired to: a press with a value sets it first, as a click or a drag would.</summary>

@@ -53,7 +53,7 @@ namespace Host
 				});
 				Boot.Make<StageGUIController>("StageGUIController");
 			});
-			Engine.RegisterScene("SceneTiters", () => { });
+			Engine.RegisterScene("SceneTiters", () => Boot.Make<TitersGUIController>("TitersGUIController"));
 		}
 	}
 }

@@ -185,7 +185,6 @@ public class StageController : MonoBehaviour
 
         stageParameters = new StageParameters(instance.currentStage);
         stageParameters
-            .LoadGamer()
             .LoadGamerParameters()
             .LoadStageObjects();
 

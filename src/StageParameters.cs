@@ -200,7 +200,7 @@ public class StageParameters{
     /// </summary>
     public void UnInitBackground(){
         if (background != null){
-            Object.Destroy(background);
+            Object.Destroy(background.gameObject);
         }
     }
 

@@ -244,10 +244,6 @@ public class TitersWindow : BaseWindowV4 {
 			onStart();
 		}
 
-		// This flag chooses the formula. For a fade in, it assumes alphaSrc is 0: from 0 to 1, at
-		// half time the alpha is 1 * 0.5 = 0.5.
-		var increasing = alphaSrc < alphaTarget;
-
 		var duration = GameDictionaries.GlobalSettings.TitersAnimationDuration;
 		// The alpha is set before the first yield, so the widget never shows a stale alpha for one
 		// frame.
@@ -258,7 +254,7 @@ public class TitersWindow : BaseWindowV4 {
 			yield return null;
 			float alpha = timer / duration;
 			var delta = alphaTarget - alphaSrc;
-			widget.alpha = increasing ? delta * alpha : (1 - delta) * (1 - alpha);
+			widget.alpha = alphaSrc + delta * alpha;
 		}
 		// The loop can stop short of the end, so the exact target alpha is assigned before onEnd
 		// runs.
