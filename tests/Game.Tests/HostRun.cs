@@ -10,9 +10,9 @@ namespace Game.Tests
 	{
 		public static string Run(params string[] commands) { return RunWithPrefs(null, commands); }
 
-		/// <summary>The map save (' for ") with the stages before 2001 open, the bonus one with its three stars: Continue loads stage 2001, the first plain stage (no dialogue).</summary>
+		/// <summary>The map save (' for ") with the stages before 2001 and 2001 open: Continue loads stage 2001, a plain stage without a dialogue.</summary>
 		public static readonly string PastTheTutorialsMaps = "{'stageHolders': {" + string.Join(", ", new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id =>
-			"'" + id + "': {'StageId': " + id + ", 'IsOpened': true, 'BestStars': " + (id == 1004 ? 3 : 0) + "}")) + "}}";
+			"'" + id + "': {'StageId': " + id + ", 'IsOpened': true}")) + "}}";
 		public static readonly string PastTheTutorials = "{\"GAMER_MAPS_DATA\": \"" + PastTheTutorialsMaps.Replace("'", "\\\"") + "\"}";
 
 		/// <summary>Runs with a prefs file holding the given saves (key to JSON text), as a player's earlier progress would.</summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -9,15 +10,15 @@ namespace Game.Tests
 		[Fact]
 		public void MapShowsTheChapterMarkersAndTheBriefingOfAnOpenedStage()
 		{
-			// Markers are made in the data's order: the first GUIMapMarkerObject is stage 3, the third stage 1.
+			// Markers are made in the data's order: the first GUIMapMarkerObject is stage 4, the fourth stage 1.
 			string output = HostRun.Run("wait 6", ToMap, "wait 4", "dump",
-				"press GUIMapMarkerObject#3.OnPress", "wait 1", "dump",
+				"press GUIMapMarkerObject#4.OnPress", "wait 1", "dump",
 				"press MapBriefingWindow.OnPressCloseButton", "wait 1", "press MapStagesWindow.OnPressExitButton", "wait 4", "dump");
 
 			Assert.Contains("State: MAP", output);
 			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_available\n  label: \"1\"", output);
 			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_unavailable\n  label: \"2\"", output);
-			Assert.Contains("MapMarkerBonus(Clone): sprite map_stage_icon_unavailable", output);
+			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_unavailable\n  label: \"4\"", output);
 			Assert.Contains("labelStage: \"Stage 01\"", output);
 			Assert.Contains("rightGoalSprite: sprite usable_toy_01", output);
 			Assert.Contains("attemptsLabel: \"x3\"", output);
@@ -29,19 +30,17 @@ namespace Game.Tests
 		public void LockedMarkersOpenNothingAndABonusMarkerChecksTheStars()
 		{
 			string locked = HostRun.Run("wait 6", ToMap, "wait 4", "press GUIMapMarkerObject#1.OnPress", "wait 1", "dump");
-			Assert.Contains("Can't load stage 1-1003. Stage unavailable to gamer", locked);
+			Assert.Contains("Can't load stage 1-1004. Stage unavailable to gamer", locked);
 			Assert.DoesNotContain("Window MapBriefingWindow", locked);
 
-			// Stages 1 to 3 done with one star in all: the bonus stage is open but needs three, and tutorials' stars don't count.
-			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {"
-				+ "\\\"1001\\\": {\\\"StageId\\\": 1001, \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": 1},"
-				+ "\\\"1002\\\": {\\\"StageId\\\": 1002, \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true},"
-				+ "\\\"1003\\\": {\\\"StageId\\\": 1003, \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true},"
-				+ "\\\"1004\\\": {\\\"StageId\\\": 1004, \\\"IsOpened\\\": true}}}\"}";
+			// Every stage before chapter 2's bonus done with one star: the bonus is open but needs three, and tutorials' stars don't count.
+			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {" + string.Concat(new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id =>
+				"\\\"" + id + "\\\": {\\\"StageId\\\": " + id + ", \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": 1},"))
+				+ "\\\"2002\\\": {\\\"StageId\\\": 2002, \\\"IsOpened\\\": true}}}\"}";
 			string bonus = HostRun.RunWithPrefs(saves, "wait 6", ToMap, "wait 4", "press GUIMapMarkerBonusObject.OnPress", "wait 1", "dump");
-			Assert.Contains("label: \"0/3\"", bonus);
+			Assert.Contains("label: \"2/3\"", bonus);
 			Assert.Contains("title: \"Not enough stars\"", bonus);
-			Assert.Contains("description: \"You need 3 more stars.\"", bonus);
+			Assert.Contains("description: \"You need 1 more stars.\"", bonus);
 			Assert.DoesNotContain("Window MapBriefingWindow", bonus);
 		}
 	}

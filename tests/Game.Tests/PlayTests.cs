@@ -96,12 +96,13 @@ namespace Game.Tests
 			Assert.Contains("hatIcon: sprite customize_hat_01", output);
 			string map = After(output, "dump");
 			Assert.Contains("State: MAP", map);
-			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_available\n  label: \"2\"", map);
+			// The next stage is chapter 2's bonus, open with the three stars won.
+			Assert.Contains("MapMarkerBonus(Clone): sprite map_stage_icon_bonus", map);
 
 			string restarted = HostRun.RunIn(folder, "wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4", "dump",
-				"press GUIMapMarkerObject#2.OnPress", "wait 1", "dump");
+				"press GUIMapMarkerObject#1.OnPress", "wait 1", "dump");
 			Assert.Contains("star3: sprite \n  label: \"1\"", restarted);
-			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_available\n  label: \"2\"", restarted);
+			Assert.Contains("MapMarkerBonus(Clone): sprite map_stage_icon_bonus", restarted);
 			Assert.Contains("labelBestScore: \"Best score: 615\"", restarted);
 		}
 

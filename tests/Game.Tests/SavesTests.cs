@@ -19,7 +19,7 @@ namespace Game.Tests
 
 		// From the map to stage 2001, won, then Play for the map; the next track is waited for at the results.
 		static readonly Lazy<string> WonFromTheMap = new Lazy<string>(() => HostRun.RunWithPrefs(HostRun.PastTheTutorials, Commands("wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4",
-			"press GUIMapMarkerObject#2.OnPress", "wait 1", "press MapBriefingWindow.OnPressPlayButton", "wait 18", WinStage1, "wait 10",
+			"press GUIMapMarkerObject#1.OnPress", "wait 1", "press MapBriefingWindow.OnPressPlayButton", "wait 18", WinStage1, "wait 10",
 			"press StageResultWindow.OnPressPlayButton", "wait 6", "quit")));
 
 		[Theory]
@@ -42,7 +42,7 @@ namespace Game.Tests
 			Assert.Equal(!obscured, File.ReadAllText(Path.Combine(folder, "prefs", "playerprefs.json")).Contains("GAMER_MONEY_DATA"));
 
 			string restarted = HostRun.RunIn(folder, "wait 6", "dump", "press MainMenuWindow.OnPressCustomizeButton", "wait 1", "dump",
-				"press MainCustomizeWindowV2.OnPressCloseButton", "wait 1", "press MainMenuWindow.OnPressMapButton", "wait 4", "press GUIMapMarkerObject#3.OnPress", "wait 1", "dump");
+				"press MainCustomizeWindowV2.OnPressCloseButton", "wait 1", "press MainMenuWindow.OnPressMapButton", "wait 4", "press GUIMapMarkerObject#4.OnPress", "wait 1", "dump");
 			Assert.Contains("buttonContinueLabel: \"Продолжить\"", restarted);
 			// 9 picked up, 50 for the four candies' achievement.
 			Assert.Contains("Money: 59\n", restarted);
@@ -112,7 +112,7 @@ namespace Game.Tests
 				"touch CentralPoint Yummy01(Clone)#1", "touch CentralPoint Yummy01(Clone)#2", "touch CentralPoint Yummy01(Clone)#3",
 				"touch CentralPoint Basket01(Clone)", "wait 4", "dump"));
 
-			Assert.Contains("titleWin: \"Stage 2 complete!\"", output);
+			Assert.Contains("titleWin: \"Bonus stage complete!\"", output);
 			Assert.DoesNotContain("buttonFacebookChecker", output);
 			Assert.DoesNotContain("buttonTwitterChecker", output);
 		}

@@ -21,7 +21,7 @@ namespace Game.Tests
 		public void PlayFromTheBriefingLoadsTheStageAndTapsThroughTheDialogue()
 		{
 			string output = HostRun.Run("wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4",
-				"press GUIMapMarkerObject#3.OnPress", "wait 1", "press MapBriefingWindow.OnPressPlayButton", "wait 10", "dump",
+				"press GUIMapMarkerObject#4.OnPress", "wait 1", "press MapBriefingWindow.OnPressPlayButton", "wait 10", "dump",
 				"press StageDialogueWindow.OnPressTapButton", "wait 1", "dump",
 				"press StageDialogueWindow.OnPressTapButton", "wait 1",
 				"press StageDialogueWindow.OnPressTapButton", "wait 0.5", "dump");

@@ -28,10 +28,9 @@ namespace Game.Tests
 				"press MainMenuWindow.OnPressTutorial3Button", "wait 10");
 
 			Assert.Contains("title: \"Tutorial\"\n  description: \"Do you want to play the tutorial?\"", output);
-			// The three tutorials' markers, each with its three stars; the bonus stage doesn't count them.
+			// The three tutorials' markers, each with its three stars.
 			string map = After(output, "dump");
 			Assert.Equal(3, Regex.Matches(map, "star1: sprite \n  star2: sprite \n  star3: sprite \n  label").Count);
-			Assert.Contains("lockedLabel: \"0/3\"", map);
 			Assert.Contains("Customize opened as reward: id = 4, gameDesign name = , reason = (not passed tutorial = 1003)", output);
 			Assert.Contains("\\\"IsTutorialPassed\\\":true,\\\"TutorialsPassed\\\":[1001,1002,1003]", Prefs(folder));
 			Assert.Contains("\\\"1003\\\":{\\\"StageId\\\":1003,\\\"IsCompleted\\\":true,\\\"IsOpened\\\":true", Prefs(folder));
@@ -95,12 +94,12 @@ namespace Game.Tests
 			// Stages 2 to 4 of chapter 1 done with two stars each; the reset came after the panel was hidden.
 			string map = After(output, "dump");
 			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_available\n  label: \"1\"", map);
-			Assert.Equal(2, Regex.Matches(map, "MapMarker\\(Clone\\): sprite map_stage_icon_available\n  star1: sprite \n  star2: sprite \n  label").Count);
-			Assert.Contains("label: \"2/3\"", map);
+			Assert.Equal(3, Regex.Matches(map, "MapMarker\\(Clone\\): sprite map_stage_icon_available\n  star1: sprite \n  star2: sprite \n  label").Count);
 
 			string restarted = HostRun.RunIn(folder, "wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4", "dump");
 			Assert.Contains("Money: 500\n", restarted);
-			Assert.Contains("label: \"2/3\"", restarted);
+			// Chapter 2 opens on the restart: its bonus counts stage 4's two stars, not the tutorials'.
+			Assert.Contains("lockedLabel: \"2/3\"", restarted);
 		}
 
 		[Fact]
