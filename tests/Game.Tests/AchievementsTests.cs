@@ -1,17 +1,14 @@
 using System.Linq;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
 	public class AchievementsTests
 	{
-		// Stage 1 from the menu, the dialogue skipped and the camera's preview over.
-		static readonly string[] ToStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8" };
 		const string Down = "mouse down 512 583", Up = "mouse up 512 583", Basket = "touch CentralPoint Basket01(Clone)#2";
 
-		static string[] Play(params string[] commands) { return ToStage.Concat(commands).ToArray(); }
-
-		static string Yummy(int n) { return "touch CentralPoint Yummy01(Clone)#" + n; }
+		static string[] Play(params string[] commands) { return HostRun.ToStage.Concat(commands).ToArray(); }
 
 		/// <summary>What each dump printed, in order.</summary>
 		static string[] Dumps(string output) { return output.Split("> dump").Skip(1).Select(d => d.Split("\n> ")[0]).ToArray(); }

@@ -10,6 +10,14 @@ namespace Game.Tests
 	{
 		public static string Run(params string[] commands) { return RunWithPrefs(null, commands); }
 
+		/// <summary>Stage 1 from the menu, the dialogue skipped and the camera's preview over.</summary>
+		public static readonly string[] ToStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8" };
+
+		public static string Yummy(int n) { return "touch CentralPoint Yummy01(Clone)#" + n; }
+
+		/// <summary>What the run printed from the last time it ran that command on.</summary>
+		public static string After(string output, string command) { return output.Substring(output.LastIndexOf("> " + command)); }
+
 		/// <summary>The map save (' for ") with the stages before 2001 and 2001 open: Continue loads stage 2001, a plain stage without a dialogue.</summary>
 		public static readonly string PastTheTutorialsMaps = "{'stageHolders': {" + string.Join(", ", new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id =>
 			"'" + id + "': {'StageId': " + id + ", 'IsOpened': true}")) + "}}";

@@ -2,13 +2,12 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
 	public class PlayTests
 	{
-		// Stage 1 from the menu, the dialogue skipped and the camera's preview over.
-		static readonly string[] ToStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8" };
 		const string Down = "mouse down 512 583", Up = "mouse up 512 583", Basket = "touch CentralPoint Basket01(Clone)#2";
 		static readonly string[] Jump = { Down, Up };
 		static readonly string[] Attempt = { Down, Up, Basket, "wait 3" };
@@ -16,7 +15,7 @@ namespace Game.Tests
 		// Stage 2001, the first plain stage (stage 1 is a tutorial), from HostRun.PastTheTutorials's saves; it has no dialogue.
 		static readonly string[] ToPlainStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18" };
 
-		static string[] Play(params object[] commands) { return Join(ToStage, commands); }
+		static string[] Play(params object[] commands) { return Join(HostRun.ToStage, commands); }
 
 		static string[] PlayPlain(params object[] commands) { return Join(ToPlainStage, commands); }
 
@@ -24,10 +23,6 @@ namespace Game.Tests
 		{
 			return start.Concat(commands.SelectMany(c => c as string[] ?? new[] { (string)c })).ToArray();
 		}
-
-		static string Yummy(int n) { return "touch CentralPoint Yummy01(Clone)#" + n; }
-
-		static string After(string output, string command) { return output.Substring(output.LastIndexOf("> " + command)); }
 
 		[Fact]
 		public void APressOnTheGamerAimsAndJumpsWhileAPressElsewhereScrollsAndTiltPullsSideways()

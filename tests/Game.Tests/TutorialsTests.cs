@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.HostRun;
 
 namespace Game.Tests
 {
@@ -16,8 +17,6 @@ namespace Game.Tests
 
 		/// <summary>The gui command: press the cheats panel's LABEL, or type TEXT in the field after it.</summary>
 		static string Gui(string label, string text = null) { return "gui \"" + label + "\"" + (text == null ? "" : " \"" + text + "\""); }
-
-		static string After(string output, string command) { return output.Substring(output.LastIndexOf("> " + command)); }
 
 		[Fact]
 		public void DecliningTheOfferOpensTheTutorialsWithThreeStarsSavedAndTheMenuButtonLoadsOne()
