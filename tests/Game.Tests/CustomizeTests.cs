@@ -17,19 +17,12 @@ namespace Game.Tests
 			return "{" + string.Join(", ", saves) + "}";
 		}
 
-		static string FolderWith(string saves)
-		{
-			string folder = HostRun.NewFolder();
-			System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "prefs", "playerprefs.json"), saves);
-			return folder;
-		}
-
 		static string[] Shop(params string[] commands) { return ToShop.Concat(commands).ToArray(); }
 
 		[Fact]
 		public void BuyingTakesThePriceAndOkWearsTheItemsOnTheGamerAfterARestart()
 		{
-			string folder = FolderWith(Saves("GAMER_MONEY_DATA", "{'Money': 50}"));
+			string folder = HostRun.NewFolder(Saves("GAMER_MONEY_DATA", "{'Money': 50}"));
 			// The cap by Buy; the glasses by the popup that leaving their tab unbought offers.
 			string output = HostRun.RunIn(folder, Shop(Cap, "dump", Buy, "wait 1", "dump",
 				"press MainCustomizeWindowV2.OnPressCustomizeEyeButton", "wait 1", "press GUICustomizeItem#2.OnPressButton",
@@ -69,7 +62,7 @@ namespace Game.Tests
 		public void GiftsWonOnAStageAreWornInTheResultAndWaitOpenedInTheShopWithTheirBadgeAfterARestart()
 		{
 			// Stage 3, the last opened and the last tutorial (the first two passed), holds the hat's and the bow tie's gifts beside its toy.
-			string folder = FolderWith(Saves("GAMER_MAPS_DATA", "{'stageHolders': {'1001': {'StageId': 1001, 'IsCompleted': true, 'IsOpened': true},"
+			string folder = HostRun.NewFolder(Saves("GAMER_MAPS_DATA", "{'stageHolders': {'1001': {'StageId': 1001, 'IsCompleted': true, 'IsOpened': true},"
 				+ " '1002': {'StageId': 1002, 'IsCompleted': true, 'IsOpened': true}, '1003': {'StageId': 1003, 'IsOpened': true}}}",
 				"GAMER_SETTINGS_DATA", "{'Language': 'en_US', 'TutorialsPassed': [1001, 1002]}"));
 			string output = HostRun.RunIn(folder, "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18", "mouse down 512 583", "mouse up 512 583",

@@ -13,6 +13,17 @@ namespace Game.Tests
 		/// <summary>Stage 1 from the menu, the dialogue skipped and the camera's preview over.</summary>
 		public static readonly string[] ToStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8" };
 
+		/// <summary>Continue to a stage without a dialogue (as the saves make it the last opened), its load and camera preview over.</summary>
+		public static readonly string[] ToPlainStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18" };
+
+		/// <summary>Commands and arrays of them (nested too), as one script.</summary>
+		public static string[] Commands(params object[] parts)
+		{
+			return parts.SelectMany(p => p is string ? new[] { (string)p } : Commands(((System.Collections.IEnumerable)p).Cast<object>().ToArray())).ToArray();
+		}
+
+		public static string Prefs(string folder) { return File.ReadAllText(Path.Combine(folder, "prefs", "playerprefs.json")); }
+
 		public static string Yummy(int n) { return "touch CentralPoint Yummy01(Clone)#" + n; }
 
 		/// <summary>What the run printed from the last time it ran that command on.</summary>

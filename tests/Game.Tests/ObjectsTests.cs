@@ -17,8 +17,7 @@ namespace Game.Tests
 				.Select(id => "'" + id + "': {'StageId': " + id + ", 'IsOpened': true, 'IsCompleted': " + (id < stage ? "true" : "false") + ", 'BestStars': 3}"));
 			string saves = "{\"GAMER_MAPS_DATA\": \"" + ("{'stageHolders': {" + stages + "}}").Replace("'", "\\\"") + "\""
 				+ (settings == null ? "" : ", \"GAMER_SETTINGS_DATA\": \"" + settings.Replace("'", "\\\"") + "\"") + "}";
-			return HostRun.RunWithPrefs(saves, new object[] { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18" }.Concat(commands)
-				.SelectMany(c => c as string[] ?? new[] { (string)c }).ToArray());
+			return HostRun.RunWithPrefs(saves, HostRun.Commands(HostRun.ToPlainStage, commands));
 		}
 
 		/// <summary>What each `dump NAME` printed for the objects of that name, in order.</summary>

@@ -12,17 +12,10 @@ namespace Game.Tests
 		static readonly string[] Jump = { Down, Up };
 		static readonly string[] Attempt = { Down, Up, Basket, "wait 3" };
 
-		// Stage 2001, the first plain stage (stage 1 is a tutorial), from HostRun.PastTheTutorials's saves; it has no dialogue.
-		static readonly string[] ToPlainStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18" };
+		static string[] Play(params object[] commands) { return Commands(ToStage, commands); }
 
-		static string[] Play(params object[] commands) { return Join(HostRun.ToStage, commands); }
-
-		static string[] PlayPlain(params object[] commands) { return Join(ToPlainStage, commands); }
-
-		static string[] Join(string[] start, object[] commands)
-		{
-			return start.Concat(commands.SelectMany(c => c as string[] ?? new[] { (string)c })).ToArray();
-		}
+		// Stage 2001, the first plain stage (stage 1 is a tutorial), from HostRun.PastTheTutorials's saves.
+		static string[] PlayPlain(params object[] commands) { return Commands(ToPlainStage, commands); }
 
 		[Fact]
 		public void APressOnTheGamerAimsAndJumpsWhileAPressElsewhereScrollsAndTiltPullsSideways()

@@ -15,10 +15,9 @@ namespace Game.Tests
 			.Concat(Enumerable.Range(1, 4).Select(n => "touch CentralPoint Yummy01(Clone)#" + n))
 			.Concat(new[] { "touch CentralPoint Toy01(Clone)", "touch CentralPoint Gift01(Clone)", "touch CentralPoint Basket01(Clone)#1", "wait 4" }).ToArray();
 
-		static string[] Commands(params object[] parts) { return parts.SelectMany(p => p as string[] ?? new[] { (string)p }).ToArray(); }
 
 		// From the map to stage 2001, won, then Play for the map; the next track is waited for at the results.
-		static readonly Lazy<string> WonFromTheMap = new Lazy<string>(() => HostRun.RunWithPrefs(HostRun.PastTheTutorials, Commands("wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4",
+		static readonly Lazy<string> WonFromTheMap = new Lazy<string>(() => HostRun.RunWithPrefs(HostRun.PastTheTutorials, HostRun.Commands("wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4",
 			"press GUIMapMarkerObject#1.OnPress", "wait 1", "press MapBriefingWindow.OnPressPlayButton", "wait 18", WinStage1, "wait 10",
 			"press StageResultWindow.OnPressPlayButton", "wait 6", "quit")));
 
@@ -33,13 +32,13 @@ namespace Game.Tests
 			Directory.CreateDirectory(Path.Combine(folder, "data", "Dictionaries"));
 			File.WriteAllText(Path.Combine(folder, "data", "Dictionaries", "GlobalSettingsEntity.json"),
 				settings.Replace("\"GamePrefsObscured\": false", "\"GamePrefsObscured\": " + (obscured ? "true" : "false")).Replace("[1001, 1002, 1003]", "[]"));
-			string first = HostRun.RunIn(folder, Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8", WinStage1, "dump",
+			string first = HostRun.RunIn(folder, HostRun.Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8", WinStage1, "dump",
 				"press StageResultWindow.OnPressPlayButton", "wait 6", "press MapStagesWindow.OnPressExitButton", "wait 4",
 				"press MainMenuWindow.OnPressCustomizeButton", "wait 1", "press GUICustomizeItem#2.OnPressButton", "press MainCustomizeWindowV2.OnPressOkButton", "wait 1",
 				"press MainMenuWindow.OnPressSettingsButton", "wait 1", "press MainSettingsWindow.OnLanguageScrollRight", "press MainSettingsWindow.OnPressOkButton", "wait 1", "quit"));
 			string score = Regex.Match(first, "labelScore: \"Score: (\\d+)\"").Groups[1].Value;
 			// Obscured saves keep no plain key.
-			Assert.Equal(!obscured, File.ReadAllText(Path.Combine(folder, "prefs", "playerprefs.json")).Contains("GAMER_MONEY_DATA"));
+			Assert.Equal(!obscured, HostRun.Prefs(folder).Contains("GAMER_MONEY_DATA"));
 
 			string restarted = HostRun.RunIn(folder, "wait 6", "dump", "press MainMenuWindow.OnPressCustomizeButton", "wait 1", "dump",
 				"press MainCustomizeWindowV2.OnPressCloseButton", "wait 1", "press MainMenuWindow.OnPressMapButton", "wait 4", "press GUIMapMarkerObject#4.OnPress", "wait 1", "dump");
@@ -54,7 +53,7 @@ namespace Game.Tests
 		[Fact]
 		public void AStagePlaysItsSoundsAndNoneWithSoundOff()
 		{
-			string[] lose = Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8",
+			string[] lose = HostRun.Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8",
 				Jump, "touch CentralPoint Yummy01(Clone)#1", "touch CentralPoint Basket01(Clone)#1", "wait 3",
 				Jump, "touch CentralPoint Basket01(Clone)#1", "wait 3", Jump, "touch CentralPoint Basket01(Clone)#1", "wait 4",
 				"press StageResultWindow.OnPressRetryButton", "wait 1", "quit");
@@ -108,7 +107,7 @@ namespace Game.Tests
 			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {"
 				+ string.Concat(new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id => "\\\"" + id + "\\\": {\\\"StageId\\\": " + id + ", \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": 3},"))
 				+ "\\\"2002\\\": {\\\"StageId\\\": 2002, \\\"IsOpened\\\": true}}}\"}";
-			string output = HostRun.RunWithPrefs(saves, Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 16", Jump,
+			string output = HostRun.RunWithPrefs(saves, HostRun.Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 16", Jump,
 				"touch CentralPoint Yummy01(Clone)#1", "touch CentralPoint Yummy01(Clone)#2", "touch CentralPoint Yummy01(Clone)#3",
 				"touch CentralPoint Basket01(Clone)", "wait 4", "dump"));
 

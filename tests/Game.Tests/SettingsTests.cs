@@ -7,7 +7,7 @@ namespace Game.Tests
 	public class SettingsTests
 	{
 		// Stage 2001, the first plain stage, from HostRun.PastTheTutorials's saves: a tutorial's pause turns off some buttons.
-		static readonly string[] ToStage = { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18" };
+		static readonly string[] ToStage = HostRun.ToPlainStage;
 		const string Pause = "press StageScoreWindowV2.OnPressPauseButton", Cancel = "press StagePauseWindow.OnPressCancelButton";
 		const string Settings = "press MainMenuWindow.OnPressSettingsButton", Window = "press MainSettingsWindow.";
 

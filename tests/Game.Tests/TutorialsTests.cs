@@ -13,8 +13,6 @@ namespace Game.Tests
 		// On a first launch the tutorial offer shows for a moment before the licence check's popup takes its place.
 		const string AtTheOffer = "wait 1.6";
 
-		static string Prefs(string folder) { return File.ReadAllText(Path.Combine(folder, "prefs", "playerprefs.json")); }
-
 		/// <summary>The gui command: press the cheats panel's LABEL, or type TEXT in the field after it.</summary>
 		static string Gui(string label, string text = null) { return "gui \"" + label + "\"" + (text == null ? "" : " \"" + text + "\""); }
 
