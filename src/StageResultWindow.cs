@@ -725,6 +725,7 @@ public class StageResultWindow : BaseWindowV4
 		if (TutorialController.HasNextTutorial)
 		{
 			GamerController.gamer.GamerStages.UpdateStage(result);
+			GamerController.gamer.GamerStages.OpenNextStageIfNeed();
 
 			// The next stage loads while the screen is covered. OnLoadStageComplete runs only
 			// after the fade out.

@@ -122,6 +122,7 @@ public class TutorialController : MonoBehaviour
 				var customizesIds = GameDictionaries.GetCustomizesIdsByStageId(tutorialStageId);
 				GamerController.gamer.GamerCustomize.OpenCustomizeById(customizesIds.ToArray(), true, "not passed tutorial = " + tutorialStageId);
 				GamerController.gamer.GamerStages.OpenStage(tutorialStageId, UNPROCESSED_STAGE_STARS_COUNT);
+				GamerController.gamer.GamerStages.OpenNextStageIfNeed();
 				GamerController.gamer.GamerSettings.TutorialsPassed.Add(tutorialStageId);
 				modifiedCounter++;
 				Debug.LogWarning(string.Format("Proccess not passed tutorials: stageId={0}, customizes={1}",

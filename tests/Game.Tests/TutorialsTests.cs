@@ -17,17 +17,19 @@ namespace Game.Tests
 		static string Gui(string label, string text = null) { return "gui \"" + label + "\"" + (text == null ? "" : " \"" + text + "\""); }
 
 		[Fact]
-		public void DecliningTheOfferOpensTheTutorialsWithThreeStarsSavedAndTheMenuButtonLoadsOne()
+		public void DecliningTheOfferOpensTheTutorialsWithThreeStarsSavedAndStage4AndTheMenuButtonLoadsOne()
 		{
 			string folder = HostRun.NewFolder();
 			string output = HostRun.RunIn(folder, AtTheOffer, "dump", "press CommonPopupWindow.OnPressCancelButton", "wait 1",
 				"press MainMenuWindow.OnPressMapButton", "wait 4", "dump", "press MapStagesWindow.OnPressExitButton", "wait 4",
+				"press MainMenuWindow.OnPressContinueButton", "wait 10", "press StageScoreWindowV2.OnPressPauseButton", "wait 1",
+				"press StagePauseWindow.OnPressExitButton", "wait 1", "press CommonPopupWindow.OnPressOkButton", "wait 4",
 				"press MainMenuWindow.OnPressTutorial3Button", "wait 10");
 
 			Assert.Contains("title: \"Tutorial\"\n  description: \"Do you want to play the tutorial?\"", output);
-			// The three tutorials' markers, each with its three stars.
-			string map = After(output, "dump");
-			Assert.Equal(3, Regex.Matches(map, "star1: sprite \n  star2: sprite \n  star3: sprite \n  label").Count);
+			// The three tutorials' markers, each with its three stars, and stage 4 opened after them.
+			AssertTutorialsDoneAndStage4Open(After(output, "dump"));
+			Assert.Contains("Loading stage 1-1004", After(output, "press MainMenuWindow.OnPressContinueButton"));
 			Assert.Contains("Customize opened as reward: id = 4, gameDesign name = , reason = (not passed tutorial = 1003)", output);
 			Assert.Contains("\\\"IsTutorialPassed\\\":true,\\\"TutorialsPassed\\\":[1001,1002,1003]", Prefs(folder));
 			Assert.Contains("\\\"1003\\\":{\\\"StageId\\\":1003,\\\"IsCompleted\\\":true,\\\"IsOpened\\\":true", Prefs(folder));
@@ -35,17 +37,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AcceptingLoadsTheFirstTutorialWhosePlayLoadsTheNextOnTheSpotWithOneGamerAndBackground()
+		public void AcceptingLoadsTheFirstTutorialWhosePlayLoadsTheNextOnTheSpotWithOneGamerAndBackgroundAndTheChainOpensStage4()
 		{
 			string output = HostRun.Run(AtTheOffer, "press CommonPopupWindow.OnPressOkButton", "wait 10", "press StageDialogueWindow.OnPressSkipButton", "wait 8",
 				"mouse down 512 583", "mouse up 512 583", "touch CentralPoint Yummy01(Clone)#1", "touch CentralPoint Yummy01(Clone)#2",
 				"touch CentralPoint Yummy01(Clone)#3", "touch CentralPoint Yummy01(Clone)#4", "touch CentralPoint Toy01(Clone)",
 				"touch CentralPoint Gift01(Clone)", "touch CentralPoint Basket01(Clone)#2", "wait 4",
-				"press StageResultWindow.OnPressPlayButton", "wait 2.5", "dump", "dump Gamer", "dump Background01(Clone)");
+				"press StageResultWindow.OnPressPlayButton", "wait 2.5", "dump", "dump Gamer", "dump Background01(Clone)", "wait 8",
+				"mouse down 512 583", "mouse up 512 583", Yummy(1), Yummy(2), Yummy(3), "touch CentralPoint Toy01(Clone)", "touch CentralPoint Basket01(Clone)",
+				"wait 4", "press StageResultWindow.OnPressPlayButton", "wait 10", "mouse down 512 583", "mouse up 512 583", Yummy(1), Yummy(2), Yummy(3),
+				"touch CentralPoint Toy02(Clone)", "touch CentralPoint Gift01(Clone)", "touch CentralPoint Gift02(Clone)", "touch CentralPoint Basket01(Clone)",
+				"wait 4", "press StageResultWindow.OnPressPlayButton", "wait 5", "dump", "press MapStagesWindow.OnPressExitButton", "wait 4",
+				"press MainMenuWindow.OnPressContinueButton", "wait 10");
 
 			Assert.Contains("Loading stage 1-1001", output);
 			Assert.Contains("Stage completed: Id = 1001", output);
-			string next = After(output, "press StageResultWindow.OnPressPlayButton");
+			int play = output.IndexOf("> press StageResultWindow.OnPressPlayButton");
+			string next = output.Substring(play, output.IndexOf("> mouse down", play) - play);
 			Assert.DoesNotContain("GlobalStateMap", next);
 			Assert.Contains("State: STAGE", next);
 			Assert.Contains("Stage objects: Yummy01(Clone), Yummy01(Clone), Yummy01(Clone), Toy01(Clone), Basket01(Clone)\n", next);
@@ -53,6 +61,16 @@ namespace Game.Tests
 			Assert.Contains("label: \"Tutorial 2\"", next);
 			Assert.Single(Regex.Matches(next, "Object Gamer:"));
 			Assert.Single(Regex.Matches(next, "Object Background01\\(Clone\\):"));
+			// The chain won by Play: the map shows the tutorials done and stage 4 open, which Continue loads.
+			Assert.Contains("Stage completed: Id = 1003", output);
+			AssertTutorialsDoneAndStage4Open(After(output, "dump"));
+			Assert.Contains("Loading stage 1-1004", After(output, "press MainMenuWindow.OnPressContinueButton"));
+		}
+
+		static void AssertTutorialsDoneAndStage4Open(string map)
+		{
+			Assert.Equal(3, Regex.Matches(map, "MapMarker\\(Clone\\): sprite map_stage_icon_available\n  star1: sprite \n  star2: sprite \n  star3: sprite \n  label").Count);
+			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_available\n  label: \"4\"", map);
 		}
 
 		[Fact]
