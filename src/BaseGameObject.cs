@@ -133,6 +133,7 @@ public abstract class BaseGameObject<T> : BaseGameObject where T : GameEntities.
         {
             gamerScript.PlayHitAnimation();
             gamerScript.PlayCollisionSound();
+            EventRouter.fire(RoutedEvent.StageGamerCollision, id);
         }
 
         base.OnCollisionEnterWithGamer(collision, gamerScript);

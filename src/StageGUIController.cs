@@ -56,6 +56,7 @@ public class StageGUIController: MonoBehaviour {
 		EventRouter.addListener(RoutedEvent.StageStarted, OnEventStageStarted, instance);
 		EventRouter.addListener(RoutedEvent.StageRetried, OnEventStageRetried, instance);
 		EventRouter.addListener(RoutedEvent.StageYummyCollected, OnEventStageYummiesCollected, instance);
+		EventRouter.addListener(RoutedEvent.StageGamerCollision, OnEventStageGamerCollision, instance);
 		EventRouter.addListener(RoutedEvent.StageToysLeft, OnEventStageToysLeft, instance);
 		EventRouter.addListener(RoutedEvent.StageToysCollected, OnEventStageToysCollected, instance);
 		EventRouter.addListener(RoutedEvent.StageStarsCollectedOne, OnEventStageStarsCollectedOne, instance);
@@ -79,6 +80,7 @@ public class StageGUIController: MonoBehaviour {
 		EventRouter.removeListener( OnEventStageRetried);
 		EventRouter.removeListener( OnEventStageToysLeft);
 		EventRouter.removeListener( OnEventStageYummiesCollected);
+		EventRouter.removeListener( OnEventStageGamerCollision);
 		EventRouter.removeListener( OnEventStageToysCollected);
 		EventRouter.removeListener( OnEventStageStarsCollectedOne);
 		EventRouter.removeListener( OnEventStageStarsCollectedTwo);

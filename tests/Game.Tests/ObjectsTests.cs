@@ -27,13 +27,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnObstacleHitPlaysTheHitAnimationAndSoundAndOnLowQualityAPoof()
+		public void AnObstacleHitPlaysTheHitAnimationAndSoundAndOnLowQualityAPoofAndACollisionPhraseUnlessJustAfterAYummy()
 		{
-			string output = Play(2001, "{'Quality': 'LOW'}", Jump, "touch CentralPoint Barrier01(Clone)", "dump animationGO", "dump wooden_poof(Clone)");
+			string output = Play(2001, "{'Quality': 'LOW'}", Jump, "touch CentralPoint Barrier01(Clone)", "dump animationGO", "dump wooden_poof(Clone)", "dump",
+				"wait 1", "touch CentralPoint Yummy01(Clone)", "touch CentralPoint BarrierMovable01(Clone)", "dump");
 
-			Assert.Matches(@"> touch CentralPoint Barrier01\(Clone\)\nAudio: gamer_hit\d* \(volume 1\)\n", output);
+			Assert.Matches(@"> touch CentralPoint Barrier01\(Clone\)\nAudio: gamer_hit\d* \(volume 1\)\nAudio: stage_collision \(volume 1\)\n", output);
 			Assert.Contains("playing panda_hit01", States(output, "animationGO")[0]);
 			Assert.Single(States(output, "wooden_poof(Clone)"));
+			Assert.Matches("label: \"(Bump|Ouch)!\"", output);
+			// A hit within the delay after a yummy plays the hit but no collision sound or phrase.
+			string afterYummy = HostRun.After(output, "touch CentralPoint BarrierMovable01(Clone)");
+			Assert.Matches("Audio: gamer_hit", afterYummy);
+			Assert.DoesNotMatch("stage_collision|Bump|Ouch", afterYummy);
 		}
 
 		[Fact]
