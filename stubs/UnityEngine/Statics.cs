@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's static services (UnityEngine): simulated Time, Application and
 // its scenes, Input fed by the start program, Screen, Debug printing to standard output,
 // PlayerPrefs in a JSON file, Resources read from the copied src/Resources folder, and the
-// immediate-mode GUI of the cheats panel.
+// immediate-mode GUI of the cheats panel; WWW makes its request for real.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -197,15 +197,32 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Network download; nothing is fetched here, so it ends at once with an error.</summary>
+	/// <summary>
+	/// Network download: the constructor makes a GET request (through http_proxy when that is set) and
+	/// waits for its answer, a few seconds at most, so a run stays the same from frame to frame.
+	/// error is null on a success status, else the status or the failure's message.
+	/// </summary>
 	public class WWW
 	{
-		public WWW(string url) { this.url = url; }
+		static readonly System.Net.Http.HttpClient client = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(3) };
+
+		public WWW(string url)
+		{
+			this.url = url;
+			try
+			{
+				using (var response = client.GetAsync(url).GetAwaiter().GetResult())
+				{
+					bytes = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+					if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
+				}
+			}
+			catch (Exception e) { error = e.Message; }
+		}
 		public string url { get; private set; }
 		public bool isDone { get { return true; } }
-		public string error { get { return "offline"; } }
-		public byte[] bytes { get { return new byte[0]; } }
-		public string text { get { return ""; } }
+		public string error { get; private set; }
+		public byte[] bytes { get; private set; } = new byte[0];
 	}
 
 	/// <summary>Immediate-mode GUI: a button or toggle is pressed when the start program's gui command names its label in that frame.</summary>

@@ -46,12 +46,18 @@ namespace Game.Tests
 		}
 
 		/// <summary>Runs as a desktop player rather than a mobile one.</summary>
-		public static string RunDesktop(params string[] commands) { return Start(NewFolder(), commands, "--desktop"); }
+		public static string RunDesktop(params string[] commands) { return Start(NewFolder(), commands, ClosedPort, "--desktop"); }
+
+		/// <summary>A local port nothing listens on: every run's http_proxy, so no run asks an outside address and each is offline.</summary>
+		public const string ClosedPort = "http://127.0.0.1:9";
+
+		/// <summary>Runs with its web requests sent through the given http_proxy.</summary>
+		public static string RunWithProxy(string proxy, string prefsJson, params string[] commands) { return Start(NewFolder(prefsJson), commands, proxy); }
 
 		/// <summary>Runs in a folder of NewFolder, keeping the progress of the runs before it there.</summary>
-		public static string RunIn(string folder, params string[] commands) { return Start(folder, commands); }
+		public static string RunIn(string folder, params string[] commands) { return Start(folder, commands, ClosedPort); }
 
-		static string Start(string folder, string[] commands, params string[] options)
+		static string Start(string folder, string[] commands, string proxy, params string[] options)
 		{
 			string script = Path.Combine(folder, "script.txt");
 			File.WriteAllLines(script, commands);
@@ -62,6 +68,7 @@ namespace Game.Tests
 				UseShellExecute = false,
 				WorkingDirectory = AppContext.BaseDirectory,
 			};
+			info.Environment["http_proxy"] = proxy;
 			info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
 			info.ArgumentList.Add(script);
 			info.ArgumentList.Add("--prefs");

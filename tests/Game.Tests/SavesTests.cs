@@ -1,8 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Game.Tests
@@ -101,19 +105,39 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void WithoutANetworkTheResultHidesTheShareOptions()
+		public void TheResultShowsTheShareOptionsOnlyWhenTheInternetCheckIsAnswered()
 		{
 			// Every stage but the last done: Continue loads chapter 2's stage 2, past SocialNetworksMinStage and no tutorial.
 			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {"
 				+ string.Concat(new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id => "\\\"" + id + "\\\": {\\\"StageId\\\": " + id + ", \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": 3},"))
 				+ "\\\"2002\\\": {\\\"StageId\\\": 2002, \\\"IsOpened\\\": true}}}\"}";
-			string output = HostRun.RunWithPrefs(saves, HostRun.Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 16", Jump,
+			string[] win = HostRun.Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 16", Jump,
 				"touch CentralPoint Yummy01(Clone)#1", "touch CentralPoint Yummy01(Clone)#2", "touch CentralPoint Yummy01(Clone)#3",
-				"touch CentralPoint Basket01(Clone)", "wait 4", "dump"));
+				"touch CentralPoint Basket01(Clone)", "wait 4", "dump");
+			string offline = HostRun.RunWithPrefs(saves, win);
 
-			Assert.Contains("titleWin: \"Bonus stage complete!\"", output);
-			Assert.DoesNotContain("buttonFacebookChecker", output);
-			Assert.DoesNotContain("buttonTwitterChecker", output);
+			Assert.Contains("titleWin: \"Bonus stage complete!\"", offline);
+			Assert.DoesNotContain("buttonFacebookChecker", offline);
+			Assert.DoesNotContain("buttonTwitterChecker", offline);
+
+			// A local listener that answers 200 as the proxy: the check's request is answered.
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Task.Run(() =>
+			{
+				while (true)
+					using (TcpClient client = listener.AcceptTcpClient())
+					{
+						NetworkStream stream = client.GetStream();
+						stream.Read(new byte[4096], 0, 4096);
+						stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+					}
+			});
+			string online = HostRun.RunWithProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port, saves, win);
+			listener.Stop();
+
+			Assert.Contains("buttonFacebookChecker: sprite btn_checkbox_on", online);
+			Assert.Contains("buttonTwitterChecker: sprite btn_checkbox_on", online);
 		}
 
 		static object Call(object target, string method, params object[] args)
