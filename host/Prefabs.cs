@@ -114,7 +114,7 @@ namespace Host
 		public static void Register()
 		{
 			Window<CommonPopupWindow>();
-			Window<MainCustomizeWindowV2>();
+			Window<MainCustomizeWindowV2>(w => w.StopPlayingIfShown = true);
 			Window<MainMenuWindow>();
 			Window<MapBriefingWindow>();
 			Window<MapStagesWindow>();

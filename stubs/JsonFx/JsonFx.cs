@@ -21,12 +21,10 @@ namespace JsonFx.Json
 	public class JsonReader
 	{
 		readonly string input;
-		readonly JsonReaderSettings settings;
 
 		public JsonReader(string input, JsonReaderSettings settings)
 		{
 			this.input = input;
-			this.settings = settings;
 		}
 
 		public T Deserialize<T>() { return Deserialize<T>(input); }

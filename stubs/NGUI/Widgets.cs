@@ -11,8 +11,6 @@ public class UIWidget : UIRect
 {
 	Color widgetColor = Color.white;
 	int widgetWidth = 100, widgetHeight = 100;
-	Transform anchorTarget;
-	int anchorLeft, anchorBottom, anchorRight, anchorTop;
 
 	public int depth;
 
@@ -24,15 +22,8 @@ public class UIWidget : UIRect
 	/// <summary>Width and height in the widget's own units.</summary>
 	public Vector2 localSize { get { return new Vector2(widgetWidth, widgetHeight); } }
 
-	/// <summary>Anchors the four sides to the target with these pixel offsets; kept, as nothing is laid out here.</summary>
-	public void SetAnchor(GameObject go, int left, int bottom, int right, int top)
-	{
-		anchorTarget = go == null ? null : go.transform;
-		anchorLeft = left;
-		anchorBottom = bottom;
-		anchorRight = right;
-		anchorTop = top;
-	}
+	/// <summary>Anchors the four sides to the target with these pixel offsets; nothing is laid out here.</summary>
+	public void SetAnchor(GameObject go, int left, int bottom, int right, int top) { }
 }
 
 public class UIBasicSprite : UIWidget

@@ -137,6 +137,8 @@ namespace UnityEngine
 		{
 			Collider ca = a.GetComponent<Collider>(), cb = b.GetComponent<Collider>();
 			if (ca == null || cb == null) { Debug.LogWarning("touch: " + a.name + " and " + b.name + " need colliders"); return; }
+			// A disabled collider meets nothing.
+			if (!ca.enabled || !cb.enabled) { if (enter) Debug.LogWarning("touch: " + (ca.enabled ? b.name : a.name) + "'s collider is off"); return; }
 			if (ca.isTrigger || cb.isTrigger)
 			{
 				string message = enter ? "OnTriggerEnter" : "OnTriggerExit";
@@ -169,13 +171,11 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		public Color color = Color.white;
-		public Texture mainTexture;
 		public Material() { }
 		public Material(Material source)
 		{
 			name = source.name;
 			color = source.color;
-			mainTexture = source.mainTexture;
 			foreach (var pair in source.floats) floats[pair.Key] = pair.Value;
 		}
 		public void SetFloat(string property, float value) { floats[property] = value; }
@@ -366,12 +366,9 @@ namespace UnityEngine
 		public void Play(bool withChildren = true) { playing = true; }
 		public void Stop(bool withChildren = true) { playing = false; }
 		public void Clear(bool withChildren = true) { }
-		public void Emit(int count) { }
 	}
 	public class ParticleEmitter : Component
 	{
-		public bool emit = true;
 		public void ClearParticles() { }
-		public void Emit() { }
 	}
 }

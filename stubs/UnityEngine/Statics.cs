@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1f;
@@ -23,7 +22,6 @@ namespace UnityEngine
 		internal static void Advance(float step)
 		{
 			frameCount++;
-			unscaledDeltaTime = step;
 			realtimeSinceStartup += step;
 			deltaTime = step * timeScale;
 			time += deltaTime;
@@ -46,11 +44,6 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
 		public static void Quit() { Engine.RequestQuit(); }
-		public static void LoadLevel(string name)
-		{
-			var op = new AsyncOperation { onComplete = () => Engine.LoadScene(name) };
-			Engine.AddOperation(op);
-		}
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			var op = new AsyncOperation { onComplete = () => Engine.LoadScene(name) };
@@ -86,7 +79,6 @@ namespace UnityEngine
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public static class Screen

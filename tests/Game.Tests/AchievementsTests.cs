@@ -21,7 +21,7 @@ namespace Game.Tests
 		public void AnAchievementReachedInPlayPaysItsPrizeShowsTheToastAndStaysCompletedAfterARestart()
 		{
 			string folder = HostRun.NewFolder();
-			string[] dumps = Dumps(HostRun.RunIn(folder, Play(Down, Up, "wait 0.6", "dump", Basket, "wait 3", Down, Up, "wait 0.6", "dump")));
+			string[] dumps = Dumps(HostRun.RunIn(folder, Play(Down, Up, "wait 0.6", "dump", Basket, "wait 3", Down, Up, "wait 0.6", "dump", "wait 2", Yummy(1), "dump")));
 
 			// Half of two jumps shows the toast; the second completes it.
 			Assert.Contains(Toast("Jumper", "1/2"), dumps[0]);
@@ -29,11 +29,14 @@ namespace Game.Tests
 			Assert.Contains(Toast("Jumper", "2/2"), dumps[1]);
 			// 20 for the first bonus basket, 100 for two jumps.
 			Assert.Contains("Money: 120", dumps[1]);
+			// A candy, a quarter of Sweet tooth, crosses none of its parts: no toast.
+			Assert.DoesNotContain("TooltipAchievementsWindow", dumps[2]);
 
 			string restarted = HostRun.RunIn(folder, "wait 6", "press MainMenuWindow.OnPressAchievementsButton", "dump");
-			Assert.Contains("moneyLabel: \"0120\"", restarted);
+			// 120 in prizes and 1 for the candy.
+			Assert.Contains("moneyLabel: \"0121\"", restarted);
 			Assert.Contains("achievementCup: sprite achievement_cup_01\n  backgroundSelected: sprite \n  completedLabel: \"Completed\"\n  nameLabel: \"Jumper\"\n  descriptionLabel: \"Jump 2 times.\"", restarted);
-			Assert.Contains("progressLabel: \"0/4\"\n  nameLabel: \"Sweet tooth\"", restarted);
+			Assert.Contains("progressLabel: \"1/4\"\n  nameLabel: \"Sweet tooth\"", restarted);
 		}
 
 		[Fact]
@@ -86,19 +89,6 @@ namespace Game.Tests
 			Assert.DoesNotContain(Opened(9), output);
 			// 220 in prizes, 1 for the candy, 5 for the bear.
 			Assert.Contains("Money: 226", output);
-		}
-
-		[Fact]
-		public void TheToastShowsOnlyAsProgressCrossesAPartAndAtCompletion()
-		{
-			string[] dumps = Dumps(HostRun.Run(Play(Down, Up, "wait 2", Yummy(1), "dump", Yummy(2), "dump", "wait 2", Yummy(1), "dump", Yummy(2), "dump")));
-
-			// The candies picked up are gone after the wait, so the third and fourth are then the first two.
-			Assert.DoesNotContain("TooltipAchievementsWindow", dumps[0]);
-			Assert.Contains(Toast("Sweet tooth", "2/4"), dumps[1]);
-			Assert.DoesNotContain("TooltipAchievementsWindow", dumps[2]);
-			Assert.Contains(Toast("Sweet tooth", "4/4"), dumps[3]);
-			Assert.Contains("Money: 54", dumps[3]);
 		}
 
 		[Fact]

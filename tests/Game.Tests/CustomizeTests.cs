@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -91,8 +92,8 @@ namespace Game.Tests
 		{
 			// On stage 2001: a tutorial's pause turns the Customize button off.
 			string output = HostRun.RunWithPrefs(Saves("GAMER_CUSTOMIZE_DATA", "{'customizes': {'3': {'Id': 3, 'IsOpened': true, 'IsNeedToShowNotify': true}}}",
-				"GAMER_MAPS_DATA", HostRun.PastTheTutorialsMaps), "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18",
-				"press StageScoreWindowV2.OnPressPauseButton", "wait 1", "dump", "press StagePauseWindow.OnPressCustomizeButton", "wait 1", "dump",
+				"GAMER_MAPS_DATA", HostRun.PastTheTutorialsMaps), "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18", "mouse down 512 583", "mouse up 512 583",
+				"press StageScoreWindowV2.OnPressPauseButton", "wait 1", "dump", "press StagePauseWindow.OnPressCustomizeButton", "wait 1", "dump", "wait 3", "dump",
 				"press MainCustomizeWindowV2.OnPressCloseButton", "wait 1", "dump");
 
 			string[] dumps = output.Split("> dump");
@@ -101,7 +102,9 @@ namespace Game.Tests
 			Assert.Contains("label: \"[3ec59a]Glasses[-]\"", dumps[2]);
 			Assert.Contains("handIcon: sprite customize_glasses_01", dumps[2]);
 			Assert.Contains("priceLabel: \"20\"", dumps[2]);
-			Assert.DoesNotContain("NotifyIcon", dumps[2] + dumps[3]);
+			Assert.DoesNotContain("NotifyIcon", dumps[2] + dumps[4]);
+			// Play stays stopped while the shop is open over the pause: the jumping gamer holds still.
+			Assert.Equal(Regex.Match(dumps[2], "Gamer: .*").Value, Regex.Match(dumps[3], "Gamer: .*").Value);
 		}
 
 		[Fact]

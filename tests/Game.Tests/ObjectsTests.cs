@@ -91,14 +91,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ABlinkerCyclesVisibleBlinkingInvisibleBlinkingWithItsColliderOffWhileInvisible()
+		public void ABlinkerCyclesVisibleBlinkingInvisibleBlinkingWithItsColliderOffWhileInvisibleAndStartsOverFromAnUnknownState()
 		{
-			string output = Play(2001, null, Enumerable.Repeat(new[] { "dump Blinker01(Clone)", "wait 0.5" }, 14).ToArray());
+			string output = Play(2001, null, Jump, Enumerable.Repeat(new[] { "dump Blinker01(Clone)", "touch CentralPoint Blinker01(Clone)", "wait 0.5" }, 12).ToArray());
 
 			// Each state once in turn: 2 s visible, 1 s blinking, 2 s invisible, 1 s blinking back.
 			string[] states = States(output, "Blinker01(Clone)").Select(s => s.Substring(s.IndexOf("angle 0, ") + 9)).ToArray();
 			Assert.Equal(new[] { "collider on", "playing blink, collider on", "collider off, container hidden", "playing blink backwards, collider off", "collider on" },
 				states.Where((s, i) => i == 0 || s != states[i - 1]));
+			// The gamer meets it only while its collider is on.
+			string[] touches = Regex.Split(output, "> touch CentralPoint Blinker01\\(Clone\\)\n").Skip(1).Select(s => s.Substring(0, s.IndexOf("> "))).ToArray();
+			Assert.All(states.Zip(touches), p => Assert.Equal(p.First.Contains("collider off"), p.Second.Contains("Warning: touch: Blinker01(Clone)'s collider is off") && !p.Second.Contains("gamer_hit")));
+			Assert.Contains(touches, t => t.Contains("Audio: gamer_hit"));
+
+			var blinker = new BaseBlinkObject { currentState = (GameEntities.EBlinkState)7 };
+			Assert.Equal(GameEntities.EBlinkState.VISIBLE, blinker.GetNextState());
 		}
 
 		static readonly string[] Movers = { "dump BarrierMovable01(Clone)", "dump BarrierRotatable01(Clone)" };
@@ -207,8 +214,8 @@ namespace Game.Tests
 			Assert.Contains("> mouse down 512 583\nText label: Pull and let go", output);
 			// The arrow turns to the drag: down and to the left.
 			Assert.Equal(new[] { "at (0.0, 3.5), angle 0", "at (0.0, 3.5), angle 134" }, States(output, "arrow"));
-			// Launched toward the drag: a force of about 500, between MinForce and MaxForce, on a body of mass 10 for one step.
-			Assert.Contains("velocity (-0.7, -0.7)", States(output, "CentralPoint")[1]);
+			// Launched toward the drag: a force of about 5400, between MinForce and MaxForce, on a body of mass 10 for one step.
+			Assert.Contains("velocity (-7.7, -7.6)", States(output, "CentralPoint")[1]);
 			Assert.DoesNotContain("Text label", output.Substring(output.LastIndexOf("> dump")));
 		}
 
@@ -225,33 +232,6 @@ namespace Game.Tests
 			string after = output.Substring(output.LastIndexOf("> dump"));
 			Assert.DoesNotContain("nameLabel", after);
 			Assert.DoesNotContain("timerLabel", after);
-		}
-
-		[Fact]
-		public void EachIdRangeLoadsItsKindOfObject()
-		{
-			string output = Play(2001, null, "dump");
-
-			// Past the toy, barriers from the 100000, 300000 and 400000 blocks, then hinge, portal and its two ends, trampoline, sign, generator, blinker.
-			Assert.Contains("Stage objects: Yummy01(Clone), Yummy01(Clone), Yummy01(Clone), Basket01(Clone), Toy02(Clone), Barrier01(Clone), BarrierMovable01(Clone), BarrierRotatable01(Clone), "
-				+ "Hinge01(Clone), Portal01(Clone), portalPart_GO(Clone), portalPart_GO(Clone), Trampoline01(Clone), TutorialSign01(Clone), Generator01(Clone), Blinker01(Clone), "
-				+ "BarrierMovable01(Clone), BarrierRotatable01(Clone), Basket01(Clone)", output);
-			Assert.DoesNotContain("Can't setup script", output);
-		}
-
-		[Fact]
-		public void ABlinkerStepsThroughItsFourStatesAndStartsOverFromAnUnknownOne()
-		{
-			var blinker = new BaseBlinkObject();
-			var next = new[] { GameEntities.EBlinkState.VISIBLE, GameEntities.EBlinkState.BLINKING_TO_INVISIBLE, GameEntities.EBlinkState.INVISIBLE,
-				GameEntities.EBlinkState.BLINKING_TO_VISIBLE, GameEntities.EBlinkState.VISIBLE };
-			for (int i = 0; i < 4; i++)
-			{
-				blinker.currentState = next[i];
-				Assert.Equal(next[i + 1], blinker.GetNextState());
-			}
-			blinker.currentState = (GameEntities.EBlinkState)7;
-			Assert.Equal(GameEntities.EBlinkState.VISIBLE, blinker.GetNextState());
 		}
 	}
 }

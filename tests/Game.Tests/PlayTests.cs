@@ -109,6 +109,7 @@ namespace Game.Tests
 			Assert.Contains("Stage objects: Yummy01(Clone), Yummy01(Clone), Yummy01(Clone), Basket01(Clone), Toy02(Clone), Barrier01(Clone), BarrierMovable01(Clone), BarrierRotatable01(Clone), "
 				+ "Hinge01(Clone), Portal01(Clone), portalPart_GO(Clone), portalPart_GO(Clone), Trampoline01(Clone), TutorialSign01(Clone), Generator01(Clone), Blinker01(Clone), "
 				+ "BarrierMovable01(Clone), BarrierRotatable01(Clone), Basket01(Clone), Yummy01(Clone), Toy01(Clone), Gift01(Clone)", retried);
+			Assert.DoesNotContain("Can't setup script", output);
 			Assert.Contains("Gamer: PREPARE", retried);
 			Assert.Contains("bottomLabelScore: \"Score: 0\"\n  leftAttemptsLabel: \"Lives: 2\"", retried);
 			Assert.Contains("label: \"Stage 1: try again\"", retried);

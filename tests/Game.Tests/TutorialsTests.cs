@@ -102,14 +102,16 @@ namespace Game.Tests
 		{
 			string folder = HostRun.NewFolder();
 			string output = HostRun.RunIn(folder, "wait 6", "key I", Gui("money", "500"), Gui("Set Resources"),
-				Gui("from", "2"), Gui("to", "4"), Gui("stars", "2"), Gui("Open Half Progress"), "key I", Gui("Reset Progress"),
+				Gui("from", "2"), Gui("to", "4"), Gui("stars", "2"), Gui("Open Half Progress"),
+				Gui("switch to Reset"), Gui("from", "3"), Gui("to", "3"), Gui("Reset Half Progress"), "key I", Gui("Reset Progress"),
 				"dump", "press MainMenuWindow.OnPressMapButton", "wait 4", "dump");
 
 			Assert.Contains("moneyLabel: \"0500\"", output);
-			// Stages 2 to 4 of chapter 1 done with two stars each; the reset came after the panel was hidden.
+			// Stages 2 to 4 of chapter 1 done with two stars each, then stage 3 alone reset; the progress reset came after the panel was hidden.
 			string map = After(output, "dump");
 			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_available\n  label: \"1\"", map);
-			Assert.Equal(3, Regex.Matches(map, "MapMarker\\(Clone\\): sprite map_stage_icon_available\n  star1: sprite \n  star2: sprite \n  label").Count);
+			Assert.Contains("MapMarker(Clone): sprite map_stage_icon_unavailable\n  label: \"3\"", map);
+			Assert.Equal(2, Regex.Matches(map, "MapMarker\\(Clone\\): sprite map_stage_icon_available\n  star1: sprite \n  star2: sprite \n  label").Count);
 
 			string restarted = HostRun.RunIn(folder, "wait 6", "press MainMenuWindow.OnPressMapButton", "wait 4", "dump");
 			Assert.Contains("Money: 500\n", restarted);
@@ -162,20 +164,6 @@ namespace Game.Tests
 			TutorialController.AddTutorialPassed(1001);
 			Assert.False(TutorialController.HasNextTutorial);
 			Assert.True(controller.CheckNotPassedTutorials());
-		}
-
-		[Fact]
-		public void ChangeMapsOpensOrResetsOnlyTheNumberedRangeOfTheChapter()
-		{
-			GameDictionaries.LoadDictionaries();
-			Set(typeof(GlobalSettingsController), "instance", new GlobalSettingsController());
-			var stages = new GamerStages((Gamer)null);
-			stages.ChangeMaps(1, 2, 4, true, 2);
-			stages.ChangeMaps(1, 3, 3, false, 3);
-
-			var state = new[] { 1001, 1002, 1003, 1004, 2001, 2002 }.Select(id => stages.GetStageById(id))
-				.Select(s => (s.IsOpened ? "open" : "shut") + (s.IsCompleted ? " done " : " ") + s.BestStars).ToArray();
-			Assert.Equal(new[] { "open 0", "open done 2", "shut 0", "open done 2", "shut 0", "shut 0" }, state);
 		}
 	}
 }
