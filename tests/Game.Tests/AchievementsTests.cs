@@ -95,10 +95,7 @@ namespace Game.Tests
 		public void AWonStageCompletesTheChaptersWhoseStagesAreAllDoneButNotAllStarsWithOneStageShort()
 		{
 			// The bonus stage has two stars, the others three; the last stage is open.
-			string holders = string.Join(",", new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id =>
-				"\\\"" + id + "\\\": {\\\"StageId\\\": " + id + ", \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": " + (id == 1004 ? 2 : 3) + "}"));
-			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {" + holders + ", \\\"2002\\\": {\\\"StageId\\\": 2002, \\\"IsOpened\\\": true}}}\"}";
-			string output = HostRun.RunWithPrefs(saves, "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18",
+			string output = HostRun.RunWithPrefs(HostRun.LastStageOpen(id => id == 1004 ? 2 : 3), "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 18",
 				Down, Up, Yummy(1), Yummy(2), Yummy(3), "touch CentralPoint Basket01(Clone)", "wait 4", "press StageResultWindow.OnPressPlayButton", "wait 6");
 
 			Assert.Contains("Stage completed: Id = 2002", output);

@@ -34,6 +34,13 @@ namespace Game.Tests
 			"'" + id + "': {'StageId': " + id + ", 'IsOpened': true}")) + "}}";
 		public static readonly string PastTheTutorials = "{\"GAMER_MAPS_DATA\": \"" + PastTheTutorialsMaps.Replace("'", "\\\"") + "\"}";
 
+		/// <summary>Saves with each stage before the last done with the stars given for it, and the last, 2002, open: Continue loads it.</summary>
+		public static string LastStageOpen(Func<long, int> stars)
+		{
+			return "{\"GAMER_MAPS_DATA\": \"" + ("{'stageHolders': {" + string.Concat(new long[] { 1001, 1002, 1003, 1004, 2001 }.Select(id =>
+				"'" + id + "': {'StageId': " + id + ", 'IsCompleted': true, 'IsOpened': true, 'BestStars': " + stars(id) + "}, ")) + "'2002': {'StageId': 2002, 'IsOpened': true}}}").Replace("'", "\\\"") + "\"}";
+		}
+
 		/// <summary>Runs with a prefs file holding the given saves (key to JSON text), as a player's earlier progress would.</summary>
 		public static string RunWithPrefs(string prefsJson, params string[] commands) { return RunIn(NewFolder(prefsJson), commands); }
 

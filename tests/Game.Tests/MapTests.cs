@@ -34,10 +34,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("Window MapBriefingWindow", locked);
 
 			// Every stage before chapter 2's bonus done with one star: the bonus is open but needs three, and tutorials' stars don't count.
-			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {" + string.Concat(new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id =>
-				"\\\"" + id + "\\\": {\\\"StageId\\\": " + id + ", \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": 1},"))
-				+ "\\\"2002\\\": {\\\"StageId\\\": 2002, \\\"IsOpened\\\": true}}}\"}";
-			string bonus = HostRun.RunWithPrefs(saves, "wait 6", ToMap, "wait 4", "press GUIMapMarkerBonusObject.OnPress", "wait 1", "dump");
+			string bonus = HostRun.RunWithPrefs(HostRun.LastStageOpen(id => 1), "wait 6", ToMap, "wait 4", "press GUIMapMarkerBonusObject.OnPress", "wait 1", "dump");
 			Assert.Contains("label: \"2/3\"", bonus);
 			Assert.Contains("title: \"Not enough stars\"", bonus);
 			Assert.Contains("description: \"You need 1 more stars.\"", bonus);

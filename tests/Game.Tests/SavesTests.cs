@@ -108,9 +108,7 @@ namespace Game.Tests
 		public void TheResultShowsTheShareOptionsOnlyWhenTheInternetCheckIsAnswered()
 		{
 			// Every stage but the last done: Continue loads chapter 2's stage 2, past SocialNetworksMinStage and no tutorial.
-			string saves = "{\"GAMER_MAPS_DATA\": \"{\\\"stageHolders\\\": {"
-				+ string.Concat(new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id => "\\\"" + id + "\\\": {\\\"StageId\\\": " + id + ", \\\"IsCompleted\\\": true, \\\"IsOpened\\\": true, \\\"BestStars\\\": 3},"))
-				+ "\\\"2002\\\": {\\\"StageId\\\": 2002, \\\"IsOpened\\\": true}}}\"}";
+			string saves = HostRun.LastStageOpen(id => 3);
 			string[] win = HostRun.Commands("wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 16", Jump,
 				"touch CentralPoint Yummy01(Clone)#1", "touch CentralPoint Yummy01(Clone)#2", "touch CentralPoint Yummy01(Clone)#3",
 				"touch CentralPoint Basket01(Clone)", "wait 4", "dump");

@@ -76,9 +76,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheLastStageWonWithEveryStageDoneRollsTheCreditsByPriorityThenTheLogoThenTheMenu()
 		{
-			string saves = "{\"GAMER_MAPS_DATA\": \"" + ("{'stageHolders': {" + string.Concat(new[] { 1001, 1002, 1003, 1004, 2001 }.Select(id =>
-				"'" + id + "': {'StageId': " + id + ", 'IsOpened': true, 'IsCompleted': true, 'BestStars': 3}, ")) + "'2002': {'StageId': 2002, 'IsOpened': true}}}").Replace("'", "\\\"") + "\"}";
-			string output = HostRun.RunWithPrefs(saves, new[] { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 16", "mouse down 512 583", "mouse up 512 583",
+			string output = HostRun.RunWithPrefs(LastStageOpen(id => 3), new[] { "wait 6", "press MainMenuWindow.OnPressContinueButton", "wait 16", "mouse down 512 583", "mouse up 512 583",
 				"touch CentralPoint Yummy01(Clone)#1", "touch CentralPoint Yummy01(Clone)#2", "touch CentralPoint Yummy01(Clone)#3", "touch CentralPoint Basket01(Clone)",
 				"wait 4", "press StageResultWindow.OnPressPlayButton" }.Concat(Enumerable.Repeat(new[] { "wait 0.5", "dump" }, 44).SelectMany(c => c)).ToArray());
 
