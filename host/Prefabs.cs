@@ -219,7 +219,7 @@ namespace Host
 			foreach (string handler in new[] { "OnPressMusicOnButton musicOnToggle", "OnPressMusicOffButton musicOffToggle",
 				"OnPressSoundOnButton soundOnToggle", "OnPressSoundOffButton soundOffToggle", "OnPressQualityHighButton qualityHighToggle",
 				"OnPressQualityLowButton qualityLowToggle", "OnSlideMusicVolume musicVolumeSlider", "OnSlideSoundVolume soundVolumeSlider",
-				"OnPressFullscreenButton fullscreenToggle" })
+				"OnPressFullscreenButton fullscreenToggle", "OnSliderChanged rightSlider" })
 				Controls[handler.Split(' ')[0]] = handler.Split(' ')[1];
 
 			// Customizing: a second gift, and each item's model, put on the gamer's customize point when worn.

@@ -128,6 +128,8 @@ public class AntigravitySkillScript : CachedBehaviour, ISkillScript
 	public void SetupScript(SkillEntity skillEntity)
 	{
 		this.skillEntity = skillEntity;
+		// Set here as well as in Start, since a failure below ends the effect on the gamer before Start runs.
+		gamerScript = GetComponent<GamerScript>();
 		
 		try
 		{
@@ -197,6 +199,8 @@ public class AntigravitySkillScript : CachedBehaviour, ISkillScript
 		}
 		
 		// Removes only this component. The balloon plays its exit clip before it is destroyed.
+		// Disabled at once, so a script removed before its Start never enables the effect.
+		enabled = false;
 		Destroy(this);
 	}
 

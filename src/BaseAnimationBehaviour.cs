@@ -136,6 +136,8 @@ public abstract class BaseAnimationBehaviour :  CachedBehaviour
 		if (clip != null)
 		{
 			float clipDuration;
+			// The clip is added again on each play, so the range it plays is this play's.
+			animation.RemoveClip(clip.name);
 			
 			// play from first to last frame
 			if (startFrame == 0 && Mathf.Abs(endFrame - startFrame) >= AnimationUtils.GetAnimationClipFrameCount(clip))
@@ -151,8 +153,6 @@ public abstract class BaseAnimationBehaviour :  CachedBehaviour
 				// play custom frames
 				clipDuration = AnimationUtils.GetAnimationClipLenght(clip, startFrame, endFrame);
 				
-				// A clip is added once per name, so later different frames change only
-				// clipDuration, not the stored range.
 				if (animation.GetClip(clip.name) == null)
 				{
 					animation.AddClip(clip, clip.name, startFrame, endFrame);

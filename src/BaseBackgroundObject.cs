@@ -59,9 +59,11 @@ public class BaseBackgroundObject : BaseGameObject<GameEntities.BackgroundObject
     {
         UpdateParalaxPositionX(paralax00, paralax00coefX);
         UpdateParalaxPositionX(paralax01, paralax01coefX);
+        UpdateParalaxPositionX(paralax02, paralax02coefX);
 
         UpdateParalaxPositionY(paralax00, paralax00coefY);
         UpdateParalaxPositionY(paralax01, paralax01coefY);
+        UpdateParalaxPositionY(paralax02, paralax02coefY);
     }
 
     private void UpdateParalaxPositionX(GameObject[] layer, float coeffX)
@@ -75,14 +77,15 @@ public class BaseBackgroundObject : BaseGameObject<GameEntities.BackgroundObject
 
         Vector3 newPos = transform.localPosition;
         // The object itself moves by the full -dist and each layer moves by -dist/coeffX, so a
-        // larger coefficient moves a layer less. A coefficient of 0 gives an infinite position.
+        // larger coefficient moves a layer less.
         newPos.x = -dist;
         transform.localPosition = newPos;
 
-        // Null entries are skipped, so a removed layer object does not stop the update.
+        // Null entries are skipped, so a removed layer object does not stop the update; a layer
+        // whose coefficient is 0 keeps its place.
         for (int i = 0; i < layer.Length; i++)
         {
-            if (layer[i] != null)
+            if (layer[i] != null && coeffX != 0)
             {
                 Vector3 pos = layer[i].transform.localPosition;
                 pos.x = -dist / coeffX;
@@ -97,7 +100,7 @@ public class BaseBackgroundObject : BaseGameObject<GameEntities.BackgroundObject
 
         for (int i = 0; i < layer.Length; i++)
         {
-            if (layer[i] != null)
+            if (layer[i] != null && coeffY != 0)
             {
                 Vector3 pos = layer[i].transform.localPosition;
                 // Same division as on x: offset 4 with coefficient 2 moves the layer by 2.

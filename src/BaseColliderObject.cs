@@ -63,7 +63,7 @@ public class BaseColliderObject : CachedBehaviour
 
     protected virtual void CollisionEnter(Collision col)
     {
-        if (CheckCollisionWithGamer(col) && CheckGamer() && CheckCollisionTime())
+        if (CheckGamer() && CheckCollisionWithGamer(col) && CheckCollisionTime())
         {
             OnCollisionEnterWithGamer(col, GamerController.gamer.GamerScript);
         }
@@ -86,7 +86,7 @@ public class BaseColliderObject : CachedBehaviour
 
     protected virtual void CollisionStay(Collision col)
     {
-        if (CheckCollisionWithGamer(col) && CheckCollisionTime() && CheckGamer())
+        if (CheckGamer() && CheckCollisionWithGamer(col) && CheckCollisionTime())
         {
             OnCollisionStayWithGamer(col, GamerController.gamer.GamerScript);
         }

@@ -18,7 +18,8 @@ public class BaseGameObjectPart<T> : BaseColliderObject where T : GameEntities.G
         this.parent = parent;
     }
 
-    public virtual void ReInit() {
+    public override void ReInit() {
+        base.ReInit();
         try {
             if (parent != null) {
                 transform.parent = parent.transform;

@@ -35,6 +35,10 @@ public class BaseModificatorObject<T> : CachedBehaviour where T : GameEntities.M
         SubscribeToEvents();
     }
 
+    void OnDestroy() {
+        UnsubscribeToEvents();
+    }
+
     protected virtual void OnGlobalEnabledChanged(bool newValue) {
         isEnabled = newValue;
     }

@@ -115,7 +115,7 @@ public class BaseMovableModificator : BaseModificatorObject<GameEntities.Movable
 
 	    if(entity != null && ValidWaypoints) {
             if (Application.isEditor) {
-                 Debug.DrawLine(Stage2DController.ConvertPhotoshopToScene(targetPrev.position), Stage2DController.ConvertPhotoshopToScene(targetCur.position), Color.yellow);
+                 Debug.DrawLine(targetPrev.position, targetCur.position, Color.yellow);
             }
             if (ValidDelay) {
 				switch (entity.MovableType) {

@@ -134,9 +134,8 @@ public class BaseRotatableModificator : BaseModificatorObject<RotatableModificat
 			float currentWaypointAngle = PrepareAngle(currentWaypoint.eulerAngles.z);
 			float currentRotationAngle = PrepareAngle(transform.localEulerAngles.z);
 			
-			// Compares magnitudes only, so mirrored angles such as 30 and -30 also count as a
-			// match.
-			float diff = Mathf.Abs(currentRotationAngle) - Math.Abs(currentWaypointAngle);
+			// The difference is folded into -180..180 too, so 179 and -179 are 2 degrees apart.
+			float diff = PrepareAngle(currentRotationAngle - currentWaypointAngle);
 			
 			// Treated as reached when within half a degree.
 			if (diff < 0.5f && diff > -0.5f)

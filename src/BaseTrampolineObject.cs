@@ -88,8 +88,7 @@ public class BaseTrampolineObject : BaseGameObject<TrampolineObjectEntity> {
 
 		foreach (ContactPoint contact in col.contacts)
 		{
-			// Only contacts on the capsule that involve the gamer count; Stay does not check the
-			// gamer.
+			// Only contacts on the capsule that involve the gamer count, on Enter as on Stay.
 			if (contact.thisCollider == trampolineCollider 
 			    && GamerController.gamer.GamerScript.IsPartOf(contact.otherCollider.transform))
 			{
@@ -109,7 +108,8 @@ public class BaseTrampolineObject : BaseGameObject<TrampolineObjectEntity> {
 
 		foreach (ContactPoint contact in col.contacts)
 		{
-			if (contact.thisCollider == trampolineCollider)
+			if (contact.thisCollider == trampolineCollider
+			    && GamerController.gamer.GamerScript.IsPartOf(contact.otherCollider.transform))
 			{
 				ActionWithGamer(col, GamerController.gamer.GamerScript);
 			}

@@ -12,7 +12,8 @@ public class BaseTutorialObject : BaseGameObject<TutorialObjectEntity> {
     {
         base.SetupScript(entity, position, angle);
 
-        // Subscribed on every setup; OnDestroy removes only one subscription.
+        // Unsubscribing first keeps a repeated setup from adding the handler twice.
+        LocaleResources.OnLanguageChanged -= SetLocales;
         LocaleResources.OnLanguageChanged += SetLocales;
     }
 

@@ -236,10 +236,8 @@ public class CameraController : MonoBehaviour
 			// leaves the level span.
 			nextPosition.y = Math.Min(maxPosition.y, Math.Max(gamerPosY, minPosition.y));
 
-			// Slider value is 1 - y/minY. It assumes minPosition.y is non-zero and has the
-			// opposite sign of the top, otherwise the value divides by zero or leaves the 0..1
-			// range.
-			StageScoreWindowV2.SetSliderValue(1f - nextPosition.y / minPosition.y);
+			// Slider value is y's place between minPosition.y (0) and maxPosition.y (1).
+			StageScoreWindowV2.SetSliderValue(Mathf.InverseLerp(minPosition.y, maxPosition.y, nextPosition.y));
 		}
 	}
 	
@@ -250,9 +248,8 @@ public class CameraController : MonoBehaviour
 	
 	private void SetPositionByHandInternal(float value)
 	{
-        // Inverse of the slider mapping: value 0 goes to minPosition.y and value 1 goes to y = 0,
-        // which matches maxPosition only when its y is 0 (the 4:3 case).
-        nextPosition.y = minPosition.y * (1f - value);
+        // Inverse of the slider mapping: value 0 goes to minPosition.y and value 1 to maxPosition.y.
+        nextPosition.y = Mathf.Lerp(minPosition.y, maxPosition.y, value);
 	}
 	
 	public static void SetDeltaByHand(float screenDelta)

@@ -39,10 +39,9 @@ public class GamerParameters
 	public ObscuredInt ToysLeft { get { return Toys != null ? Toys.Count(x => !x.Value) : 0; } }
 	public ObscuredBool ToysAchievement { get { return ToysLeft == 0; } }
 	/// <summary>
-	/// Unlike the counters above this does not guard against a null or empty Toys map; with no toys
-	/// it divides 0 by 0 and yields NaN.
+	/// Zero when the stage has no toys.
 	/// </summary>
-	public float ToyProgress { get { return ((float)ToysCurrent) / ((float)Toys.Count); } }
+	public float ToyProgress { get { return Toys != null && Toys.Count > 0 ? ((float)ToysCurrent) / ((float)Toys.Count) : 0f; } }
 	public Dictionary<ObscuredLong, ObscuredBool> Gifts { get; private set; }
 	/// <summary>
 	/// True when every gift box is collected, and also when the stage has no gift boxes at all.

@@ -1109,9 +1109,13 @@ public class GamerScript : CachedBehaviour
 				this.savedConstraints.Clear();
 				foreach (JellySprite.ReferencePoint current2 in this.jelly.ReferencePoints)
 				{
-					this.savedConstraints.Add(current2, current2.Body3D.constraints);
-					this.savedVelocity.Add(current2, current2.Body3D.velocity);
-					this.savedAngularVelocity.Add(current2, current2.Body3D.angularVelocity);
+					// A dummy point without a body keeps only its position.
+					if (current2.Body3D)
+					{
+						this.savedConstraints.Add(current2, current2.Body3D.constraints);
+						this.savedVelocity.Add(current2, current2.Body3D.velocity);
+						this.savedAngularVelocity.Add(current2, current2.Body3D.angularVelocity);
+					}
 					this.savedLocalPosition.Add(current2, current2.GameObject.transform.localPosition);
 				}
 				this.SetFreeze(true);
@@ -1160,7 +1164,7 @@ public class GamerScript : CachedBehaviour
 		// either way. For example, x = 0.5 gives 45°, which becomes 30° if the maximum is 30.
 		// Normalizing first keeps x within [-1, 1], so the raw angle never exceeds ±90°.
 		this.tiltAngle = Mathf.Clamp(acceleration.x * 90f, -1f * this.maxAccelerometerAngleBySettings, this.maxAccelerometerAngleBySettings);
-		this.tiltAnglePercent = 0.5f;
+		this.tiltAnglePercent = Mathf.InverseLerp(this.minAccelerometerAngleBySettings, this.maxAccelerometerAngleBySettings, this.tiltAngle);
 	}
 
 	private void UpdateAnimation()
@@ -1224,8 +1228,8 @@ public class GamerScript : CachedBehaviour
 		{
 			return true;
 		}
-		// Parts are matched by the transform of each point's 3D body.
-		return this.jelly.ReferencePoints != null && this.jelly.ReferencePoints.Exists((JellySprite.ReferencePoint x) => x.Body3D.transform.Equals(part));
+		// Parts are matched by the transform of each point's 3D body; a dummy point has none.
+		return this.jelly.ReferencePoints != null && this.jelly.ReferencePoints.Exists((JellySprite.ReferencePoint x) => x.Body3D && x.Body3D.transform.Equals(part));
 	}
 
 	public bool CanShowOuterspace()

@@ -101,6 +101,8 @@ public class RocketSkillScript : CachedBehaviour, ISkillScript
 	public void SetupScript(SkillEntity skillEntity)
 	{
 		this.skillEntity = skillEntity;
+		// Set here as well as in Start, since a failure below ends the effect on the gamer before Start runs.
+		gamerScript = GetComponent<GamerScript>();
 		
 		try
 		{		
@@ -116,7 +118,7 @@ public class RocketSkillScript : CachedBehaviour, ISkillScript
 				
 				if (rocketSkillObject != null)
 				{
-                    // Falls back to the global gamer when Start has not yet set gamerScript.
+                    // Falls back to the global gamer when this object has no gamer script.
                     // arrowEnabled is still false, so the arrow starts hidden.
                     rocketSkillObject.SetupScript(arrowEnabled, (gamerScript != null) ? gamerScript.Position : GamerController.gamer.GamerScript.Position);
 				}
@@ -137,9 +139,9 @@ public class RocketSkillScript : CachedBehaviour, ISkillScript
 	}
 
 	/// <summary>
-	/// Raises the fixed update event.
+	/// Raises the update event: every rendered frame, so no press or release of the mouse is missed.
 	/// </summary>
-	void FixedUpdate()
+	void Update()
 	{
 		mousePositionOnScene = CameraController.MainCamera.ScreenToWorldPoint(Input.mousePosition);
 		// z is replaced with the gamer's, so distance and direction are measured in the gamer's
@@ -210,6 +212,8 @@ public class RocketSkillScript : CachedBehaviour, ISkillScript
 			Destroy(rocketSkillObject.gameObject);
 		}
 		
+		// Disabled at once, so a script removed before its Start never enables the effect.
+		enabled = false;
 		Destroy(this);
 	}
 

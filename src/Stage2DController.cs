@@ -168,9 +168,8 @@ public class Stage2DController : CachedBehaviour
 	Vector3 ConvertSceneToPhotoshopInternal(Vector3 scenePosition)
 	{
 		Vector3 returnPosition = scenePosition;
-		// Uses integer halving with no rounding up, so for an odd activeHeight this is not the
-		// exact inverse of ConvertPhotoshopToScene: the result is off by one.
-		returnPosition.y = activeHeight/2 - returnPosition.y;
+		// Rounds the half up, as ConvertPhotoshopToScene does, so each is the other's inverse.
+		returnPosition.y = Mathf.Ceil(activeHeight/2f) - returnPosition.y;
 		return returnPosition;
 	}
 

@@ -55,6 +55,9 @@ namespace Game.Tests
 		/// <summary>Runs as a desktop player rather than a mobile one.</summary>
 		public static string RunDesktop(params string[] commands) { return Start(NewFolder(), commands, ClosedPort, "--desktop"); }
 
+		/// <summary>Runs on a device whose screen is the given size, such as "1280x720".</summary>
+		public static string RunOnScreen(string size, params string[] commands) { return Start(NewFolder(), commands, ClosedPort, "--screen", size); }
+
 		/// <summary>A local port nothing listens on: every run's http_proxy, so no run asks an outside address and each is offline.</summary>
 		public const string ClosedPort = "http://127.0.0.1:9";
 

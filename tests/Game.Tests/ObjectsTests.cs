@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -11,13 +12,25 @@ namespace Game.Tests
 		static readonly string[] Pause = { "press StageScoreWindowV2.OnPressPauseButton", "wait 1" };
 
 		/// <summary>Plays a chapter 2 stage: the saves have every stage before it done, so Continue loads it, and the camera's preview is waited out.</summary>
-		static string Play(long stage, string settings, params object[] commands)
+		static string Play(long stage, string settings, params object[] commands) { return PlayIn(HostRun.NewFolder(Saves(stage, settings)), commands); }
+
+		static string Saves(long stage, string settings)
 		{
 			string stages = string.Join(", ", new long[] { 1001, 1002, 1003, 1004, 2001, 2002 }.Where(id => id <= stage)
 				.Select(id => "'" + id + "': {'StageId': " + id + ", 'IsOpened': true, 'IsCompleted': " + (id < stage ? "true" : "false") + ", 'BestStars': 3}"));
-			string saves = "{\"GAMER_MAPS_DATA\": \"" + ("{'stageHolders': {" + stages + "}}").Replace("'", "\\\"") + "\""
+			return "{\"GAMER_MAPS_DATA\": \"" + ("{'stageHolders': {" + stages + "}}").Replace("'", "\\\"") + "\""
 				+ (settings == null ? "" : ", \"GAMER_SETTINGS_DATA\": \"" + settings.Replace("'", "\\\"") + "\"") + "}";
-			return HostRun.RunWithPrefs(saves, HostRun.Commands(HostRun.ToPlainStage, commands));
+		}
+
+		static string PlayIn(string folder, object[] commands) { return HostRun.RunIn(folder, HostRun.Commands(HostRun.ToPlainStage, commands)); }
+
+		/// <summary>Plays as Play does, with a data table of this build's read before the game's own.</summary>
+		static string PlayWithData(long stage, string table, string json, params object[] commands)
+		{
+			string folder = HostRun.NewFolder(Saves(stage, null));
+			Directory.CreateDirectory(Path.Combine(folder, "data", "Dictionaries"));
+			File.WriteAllText(Path.Combine(folder, "data", "Dictionaries", table + ".json"), json);
+			return PlayIn(folder, commands);
 		}
 
 		/// <summary>What each `dump NAME` printed for the objects of that name, in order.</summary>
@@ -108,6 +121,21 @@ namespace Game.Tests
 			Assert.Equal(GameEntities.EBlinkState.VISIBLE, blinker.GetNextState());
 		}
 
+		[Fact]
+		public void ASlowSteppingRotatorTurnsAtItsSpeedPastTheMirrorOfItsNextStop()
+		{
+			// At 20 degrees a second, one step of a cycle turns from 325 through 340 to 20: -20 and 20 are different angles.
+			string output = PlayWithData(2001, "RotatableModificatorEntity", """
+				[{"Id": 1, "Speed": 90, "RotatingType": "CLOCKWISE"}, {"Id": 2, "Speed": 20, "AngleOffset": 100, "Delay": 1, "RotatingType": "COUNTERCLOCKWISE"}]
+				""",
+				"wait 40", Enumerable.Repeat(new[] { "dump BarrierRotatable01(Clone)", "wait 0.5" }, 40).ToArray());
+
+			// Each dump shows the steady rotator, then the stepping one.
+			int[] angles = States(output, "BarrierRotatable01(Clone)").Where((s, n) => n % 2 == 1).Select(s => int.Parse(Regex.Match(s, @"angle (\d+)").Groups[1].Value)).ToArray();
+			Assert.Contains(340, angles.Select(a => a / 10 * 10));
+			Assert.All(angles.Zip(angles.Skip(1)), p => Assert.InRange((p.Second - p.First + 360) % 360, 0, 11));
+		}
+
 		static readonly string[] Movers = { "dump BarrierMovable01(Clone)", "dump BarrierRotatable01(Clone)" };
 
 		/// <summary>The positions and angles of each mover at each dump of Movers: the speed mover, the timed one, the steady rotator, the stepping one.</summary>
@@ -191,12 +219,14 @@ namespace Game.Tests
 		[Fact]
 		public void TheBackgroundFollowsTheCameraItsAmbienceTheDistanceAndTheOuterspaceArrowAGamerAboveTheScreen()
 		{
-			string output = Play(2001, null, "dump paralax00", "dump paralax01", "dump ambient", "mouse down 200 300", "mouse move 200 500", "wait 0.5", "mouse up 200 500",
-				"dump paralax00", "dump paralax01", "wait 3", Jump, "touch CentralPoint Trampoline01(Clone)", "wait 0.5", "dump ambient", "dump arrowSprite", "dump");
+			string output = Play(2001, null, "dump paralax00", "dump paralax01", "dump paralax02", "dump ambient", "mouse down 200 300", "mouse move 200 500", "wait 0.5", "mouse up 200 500",
+				"dump paralax00", "dump paralax01", "dump paralax02", "wait 3", Jump, "touch CentralPoint Trampoline01(Clone)", "wait 0.5", "dump ambient", "dump arrowSprite", "dump");
 
 			// Scrolling the camera down moves the near layer twice as far as the far one.
 			Assert.Equal(new[] { "at (0.0, -7.5), angle 0", "at (0.0, -8.0), angle 0" }, States(output, "paralax00"));
 			Assert.Equal(new[] { "at (0.0, -7.5), angle 0", "at (0.0, -7.7), angle 0" }, States(output, "paralax01"));
+			// The third layer's coefficients are left at 0: it keeps its place.
+			Assert.Equal(new[] { "at (0.0, -7.5), angle 0", "at (0.0, -7.5), angle 0" }, States(output, "paralax02"));
 			// Louder near the background at the bottom, fainter once the trampoline throws the gamer above the screen.
 			Assert.Equal(new[] { "at (0.0, -7.5), angle 0, volume 0.43", "at (0.0, -7.5), angle 0, volume 0.15" }, States(output, "ambient"));
 			Assert.EndsWith("alpha 1.00", States(output, "arrowSprite")[0]);
@@ -217,6 +247,23 @@ namespace Game.Tests
 			// Launched toward the drag: a force of about 5400, between MinForce and MaxForce, on a body of mass 10 for one step.
 			Assert.Contains("velocity (-7.7, -7.6)", States(output, "CentralPoint")[1]);
 			Assert.DoesNotContain("Text label", output.Substring(output.LastIndexOf("> dump")));
+		}
+
+		[Fact]
+		public void ASkillWhoseObjectFailsToLoadIsStillCollectedAndLeavesTheGamerFree()
+		{
+			// This build's data names no rocket object and no antigravity balloon that can be loaded.
+			string output = PlayWithData(2002, "SkillEntity", """
+				[{"Id": 1, "SkillType": "ROCKET", "UniqueData": "{\"PrefabName\": \"Prefabs/Skills/None\"}"},
+				{"Id": 2, "SkillType": "ANTI_GRAVITY", "UniqueData": "{\"PrefabName\": \"Prefabs/Skills/AntigravitySkillObject\", \"BaloonPrefabName\": \"Prefabs/Skills/None\", \"Gravity\": -3, \"Duration\": 3}"}]
+				""",
+				Jump, "touch CentralPoint Antigravity01(Clone)", "wait 0.5", "dump CentralPoint", "touch CentralPoint Rocket01(Clone)", "wait 0.5", "dump CentralPoint", "dump");
+
+			Assert.DoesNotContain("NullReferenceException", output);
+			// The gamer falls on under the usual gravity, neither lifted nor frozen.
+			Assert.All(States(output, "CentralPoint"), s => Assert.Matches(@"velocity \(0.0, -([5-9]|\d\d)", s));
+			// Each pickup still scores its 20.
+			Assert.Contains("bottomLabelScore: \"Score: 40\"", output);
 		}
 
 		[Fact]

@@ -35,6 +35,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheSliderScrollsTheCameraFromTheLowestBasketBackToTheTopOnA16x9Screen()
+		{
+			string output = RunOnScreen("1280x720", Play("dump", "press StageScoreWindowV2.OnSliderPressDown", "press StageScoreWindowV2.OnSliderChanged 0", "wait 2", "dump",
+				"press StageScoreWindowV2.OnSliderChanged 1", "wait 2", "dump"));
+
+			float[] y = Regex.Matches(output, @"Gamer: \w+ at screen \([\d.]+, ([\d.]+)\)").Select(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+			// At 0 the camera shows the lowest basket, so the gamer shows far higher; at 1 it is back at its top, above y = 0 on this screen.
+			Assert.True(y[1] > y[0] + 200, "scrolled down: " + y[1]);
+			Assert.Equal(y[0], y[2]);
+		}
+
+		[Fact]
 		public void PickupsScoreLightStarsAtTheirThresholdsAndPayACombo()
 		{
 			string output = HostRun.Run(Play(Jump, Yummy(1), Yummy(2), Yummy(3), "wait 1", "dump",
