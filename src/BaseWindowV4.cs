@@ -355,13 +355,13 @@ public abstract class BaseWindowV4 : CachedBehaviour
 
     public static void HideAll()
     {
-        // Skips the hide animations and leaves the stop list and the isHiding flag as they are.
-        instances.Values.ToList().ForEach(x => x.SetVisibility(false));
+        // Skips the hide animations; each window leaves the stop list as HideNow does.
+        instances.Values.ToList().ForEach(x => x.HideNow());
     }
 
     public static void HideAllExcept(BaseWindowV4 initiator)
     {
-        instances.Values.ToList().ForEach(x => { if (x != initiator) x.SetVisibility(false); });
+        instances.Values.ToList().ForEach(x => { if (x != initiator) x.HideNow(); });
     }
 
     private void AddToStopListIfNeed()

@@ -128,6 +128,10 @@ namespace Game.Tests
 				Assert.Equal(track[1], track[3]);
 				Assert.NotEqual(track[3], track[4]);
 			}
+
+			// Windows hidden by a change of state stop play no longer: the settings left open in the menu as F1 loads stage 2001.
+			string loaded = HostRun.RunWithPrefs(HostRun.PastTheTutorials, HostRun.Commands("wait 6", "press MainMenuWindow.OnPressSettingsButton", "wait 1", "key F1", "wait 18", Jump, "dump"));
+			Assert.Contains("Gamer: JUMP", loaded);
 		}
 
 		[Fact]
