@@ -207,6 +207,9 @@ public abstract class BaseWindowV4 : CachedBehaviour
 
         SetVisibility(true);
         isShowing = true;
+        // A hide still playing out is called off, so it does not hide the window shown again.
+        StopCoroutine("HideWithDelay");
+        isHiding = false;
 
         // The clip is removed and then added again so this show's frame range replaces the range
         // the previous play used.
@@ -268,7 +271,7 @@ public abstract class BaseWindowV4 : CachedBehaviour
                 StartCoroutine(DoAction(action, animationLength));
                 // The window stays visible until the clip has played out, and only then are its
                 // children deactivated.
-                StartCoroutine(HideWithDelay(animationLength));
+                StartCoroutine("HideWithDelay", animationLength);
             }
             else
             {

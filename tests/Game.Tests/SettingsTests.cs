@@ -18,7 +18,8 @@ namespace Game.Tests
 		public void PauseHoldsTheJumpUntilCancelAndKeepsTheBodyFrozenBeforeIt()
 		{
 			string[] dumps = Dumps(HostRun.RunWithPrefs(HostRun.PastTheTutorials, ToStage.Concat(new[] { Pause, "wait 2", Cancel, "wait 2", "mouse down 512 583", "mouse up 512 583",
-				"wait 0.3", Pause, "dump", "wait 2", "dump", Cancel, "wait 0.3", "dump", Pause, "press StagePauseWindow.OnPressMapButton", "wait 5", "dump" }).ToArray()));
+				"wait 0.3", Pause, "dump", "wait 2", "dump", Cancel, "wait 0.3", "dump", Pause, "wait 1", Cancel, Pause, "wait 1", "dump",
+				"press StagePauseWindow.OnPressMapButton", "wait 5", "dump" }).ToArray()));
 
 			var gamer = dumps.Take(3).Select(d => Regex.Match(d, "Gamer: .*").Value).ToList();
 			Assert.Contains("title: \"Pause\"", dumps[0]);
@@ -28,7 +29,9 @@ namespace Game.Tests
 			Assert.Equal(gamer[0], gamer[1]);
 			Assert.DoesNotContain("Window StagePauseWindow", dumps[2]);
 			Assert.Contains("Gamer: JUMP at screen (512.0, 492.5)", gamer[2]);
-			Assert.Contains("State: MAP", dumps[3]);
+			// Paused again as the cancel's hide plays, the pause stays shown.
+			Assert.Contains("Window StagePauseWindow", dumps[3]);
+			Assert.Contains("State: MAP", dumps[4]);
 		}
 
 		[Fact]
