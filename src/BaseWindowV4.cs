@@ -236,6 +236,7 @@ public abstract class BaseWindowV4 : CachedBehaviour
         else
         {
             isShowing = false;
+            StartCoroutine(DoAction(action, 0));
         }
     }
 
@@ -276,6 +277,7 @@ public abstract class BaseWindowV4 : CachedBehaviour
             else
             {
                 HideNow();
+                StartCoroutine(DoAction(action, 0));
             }
         }
     }
