@@ -499,7 +499,7 @@ public class StageResultWindow : BaseWindowV4
 			star.animation.AddClip(this.imageStarAnimation, imageStarAnimationName);
 		}
 
-		star.animation.Play();
+		star.animation.Play(imageStarAnimationName);
 		
 		SoundController.PlaySound(soundName);
 	}

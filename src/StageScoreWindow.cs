@@ -568,11 +568,11 @@ public class StageScoreWindow : BaseWindowV4
         {
             star.gameObject.AddComponent<Animation>();
             star.animation.AddClip(imageStarAnimation, imageStarAnimationName);
-            star.animation.Play();
+            star.animation.Play(imageStarAnimationName);
         }
         else
         {
-            star.animation.Play();
+            star.animation.Play(imageStarAnimationName);
         }
     }
 

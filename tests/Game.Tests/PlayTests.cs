@@ -71,11 +71,13 @@ namespace Game.Tests
 		{
 			string folder = HostRun.NewFolder(HostRun.PastTheTutorials);
 			string output = HostRun.RunIn(folder, PlayPlain(Jump, Yummy(1), Yummy(2), Yummy(3), Yummy(4),
-				"touch CentralPoint Toy01(Clone)", "touch CentralPoint Gift01(Clone)", Basket, "wait 4", "dump",
+				"touch CentralPoint Toy01(Clone)", "touch CentralPoint Gift01(Clone)", Basket, "wait 3.2", "dump star3", "wait 0.8", "dump",
 				"press StageResultWindow.OnPressPlayButton", "wait 6", "dump"));
 
 			Assert.Contains("StageResult: type = WIN, Attempts Left = 2", output);
 			Assert.Contains("Audio: stage_result_window_star_one (volume 1)\nAudio: stage_result_window_star_two (volume 1)\nAudio: stage_result_window_star_three (volume 1)", output);
+			// The stars play their clip as they show.
+			Assert.Contains("Object star3: at (0.0, 0.0), angle 0, playing StarAnimation\n", output);
 			Assert.Contains("titleWin: \"Stage 1 complete!\"", output);
 			// 340 played (a x5 combo among it), 150 for three stars, 125 for two unused attempts.
 			Assert.Contains("labelScore: \"Score: 615\"", output);
