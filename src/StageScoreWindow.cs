@@ -478,9 +478,10 @@ public class StageScoreWindow : BaseWindowV4
         } else if (stars == 2) {
             targetValue = STARS_2_PROGRESS + (yummiesCurrent - targetByStar2) / (targetByStar3 - targetByStar2) * (STARS_3_PROGRESS - STARS_2_PROGRESS);
         } else {
-            // With three stars the bar shows the share of all yummies collected rather than a
-            // band, so 1.0 is reached only when every yummy has been collected.
-            targetValue = (float)yummiesCurrent / StageController.StageParameters.TotalYummiesCount;
+            // With three stars the bar reaches the third star's mark at least, and beyond it shows
+            // the share of all yummies collected, so 1.0 is reached only when every yummy has been
+            // collected.
+            targetValue = Mathf.Max(STARS_3_PROGRESS, (float)yummiesCurrent / StageController.StageParameters.TotalYummiesCount);
         }
 
         StopCoroutine("UpdateProgressInTime");
@@ -513,9 +514,8 @@ public class StageScoreWindow : BaseWindowV4
 
             if (!shownStar3 && stars > 2)
             {
-                // Star 3 appears only when the bar value is exactly 1, which the three-star target
-                // of all yummies collected produces.
-                if (progressBar.value.Equals(1f))
+                // Star 3 appears at its mark, as the first two do.
+                if (progressBar.value >= STARS_3_PROGRESS)
                 {
                     AnimateStars(3);
                 }
