@@ -81,6 +81,7 @@ public class GUIAchievement : CachedBehaviour
             AchievementHandler handler = AchievementController.GetHandlerByType(ach.AchType);
             if (handler == null)
             {
+                gameObject.SetActive(false);
                 return;
             }
 

@@ -155,7 +155,7 @@ public class MainCustomizeWindowV2 : BaseWindowV4
 
     private static void SetMoneyControls()
     {
-        if (instance != null && instance.moneyValueLabel != null)
+        if (_instance != null && instance.moneyValueLabel != null)
         {
             instance.moneyValueLabel.text = Utils.ConvertMoneyToString(GamerController.gamer.GamerMoney.Money);
         }

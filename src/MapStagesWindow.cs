@@ -83,6 +83,7 @@ public class MapStagesWindow : BaseWindowV4 {
 		// Reset so bounds from a previous chapter don't widen this one.
 		markerMinY = float.MaxValue;
 		markerMaxY = float.MinValue;
+		lastStageMarker = null;
 
 		// Old marker objects are destroyed before the list for the new chapter replaces them.
 		markersGO.ForEach(x => x.DestroyMarker());
@@ -108,8 +109,6 @@ public class MapStagesWindow : BaseWindowV4 {
 				markersGO.Add(script);
 
 				if(currentStage) {
-					// Not cleared at the start, so if no marker matches, the marker remembered
-					// from an earlier call is kept.
 					lastStageMarker = script;
 				}
 
@@ -138,7 +137,7 @@ public class MapStagesWindow : BaseWindowV4 {
 	}
 
 	private static void SetNotifyControls() {
-		if(instance != null && instance.customizeNotifyIcon != null) {
+		if(_instance != null && instance.customizeNotifyIcon != null) {
 			instance.customizeNotifyIcon.gameObject.SetActive(GamerController.gamer.GamerCustomize.IsNeedToShowNotify());
 		}
 	}

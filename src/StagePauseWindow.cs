@@ -113,9 +113,9 @@ public class StagePauseWindow : BaseWindowV4
         instance.SetLocale();
         instance.SetControls();
         SetNotifyControls();
-        // Closes the menu at once if the stage ends while it is open. This event is only removed,
-        // not removed first like the one below, so a second ShowWindow without a hide adds the
-        // handler twice.
+        // Closes the menu at once if the stage ends while it is open. Removed before adding, as the
+        // one below, since HideNow leaves it attached.
+        StageController.OnStageEnded -= HideWindowAfterStageEnded;
         StageController.OnStageEnded += HideWindowAfterStageEnded;
         // Removed before adding so that repeated shows never attach the notify handler twice.
         GamerController.gamer.GamerCustomize.OnNotifyChanged -= SetNotifyControls;
@@ -189,9 +189,8 @@ public class StagePauseWindow : BaseWindowV4
 
     private static void SetNotifyControls()
     {
-        // Reading instance here loads the prefab if it is missing, so the null check only guards
-        // the icon.
-        if (instance != null && instance.buttonCustomizeNotifyIcon != null)
+        // Checks the field first, so a missing window is not loaded again here.
+        if (_instance != null && instance.buttonCustomizeNotifyIcon != null)
         {
             instance.buttonCustomizeNotifyIcon.gameObject.SetActive(GamerController.gamer.GamerCustomize.IsNeedToShowNotify());
         }

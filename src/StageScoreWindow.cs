@@ -163,7 +163,7 @@ public class StageScoreWindow : BaseWindowV4
 
     static void SetNotifyControls()
     {
-        if (instance != null && instance.customizeNotifyIcon != null)
+        if (_instance != null && instance.customizeNotifyIcon != null)
         {
             instance.customizeNotifyIcon.gameObject.SetActive(GamerController.gamer.GamerCustomize.IsNeedToShowNotify());
         }
@@ -415,9 +415,8 @@ public class StageScoreWindow : BaseWindowV4
             int TargetScore = (int)gamerParameters.Score;
             if (currentScore < TargetScore)
             {
-                // The score counts up 50 per frame toward the real score; an overshoot past the
-                // target is corrected on the next frame by the else branch.
-                currentScore += 50;
+                // The score counts up 50 per frame toward the real score, stopping at it.
+                currentScore = Mathf.Min(currentScore + 50, TargetScore);
                 bottomLabelScore.text = string.Format(LocaleResources.GetStringByName("stage_score_window_score_string"), currentScore);
             }
             else

@@ -357,7 +357,7 @@ public class StageScoreWindowV2 : BaseWindowV4 {
 	private static void SetNotifyControls() {
 		// Both checks are needed because this handler can fire from the customize model while the
 		// window or its icon is not present.
-		if((instance != null) && (instance.customizeNotifyIcon != null)) {
+		if((_instance != null) && (instance.customizeNotifyIcon != null)) {
 			instance.customizeNotifyIcon.gameObject.SetActive(GamerController.gamer.GamerCustomize.IsNeedToShowNotify());
 		}
 	}
@@ -705,13 +705,12 @@ public class StageScoreWindowV2 : BaseWindowV4 {
 	public void UpdateScoreInternal() {
 		// This runs every frame from Update. The displayed score counts up by 50 per frame until
 		// it reaches the real score. For example, with a real score of 120 the label shows 50,
-		// then 100, then 150 for one frame, then snaps to 120. The display can overshoot by up to
-		// 49 for one frame.
+		// then 100, then 120.
 		if (instance.visible) {
 			var gameParams = GamerController.gamer.GamerParameters;
 			var val = (int)gameParams.Score;
 			if (currentScore < val) {
-				currentScore += 50;
+				currentScore = Mathf.Min(currentScore + 50, val);
 				bottomLabelScore.text = string.Format(LocaleResources.GetStringByName("stage_score_window_score_string"), currentScore);
 			} else {
 				// A score that drops, for example after a retry, is shown immediately, with no

@@ -175,9 +175,7 @@ public class TitersWindow : BaseWindowV4 {
 	/// </summary>
 	private void HideTiterAfterPause() {
 		// The pause before hiding the titer uses TitersShowingDuration from the global settings.
-		TimeCheckController.RunCallbackWithDelay(()=>{
-			HideTiterAndShowNext();
-		}, GameDictionaries.GlobalSettings.TitersShowingDuration);
+		TimeCheckController.RunCallbackWithDelay(HideTiterAndShowNext, GameDictionaries.GlobalSettings.TitersShowingDuration);
 	}
 	/// <summary>
 	/// Скрытие текущего титра анимировано.
@@ -197,9 +195,7 @@ public class TitersWindow : BaseWindowV4 {
 	/// </summary>
 	private void HideLogoAfterPause() {
 		// The logo is held for the same duration as each titer.
-		TimeCheckController.RunCallbackWithDelay(()=>{
-			HideLogoAndLoadMainMenu();
-		}, GameDictionaries.GlobalSettings.TitersShowingDuration);
+		TimeCheckController.RunCallbackWithDelay(HideLogoAndLoadMainMenu, GameDictionaries.GlobalSettings.TitersShowingDuration);
 	}
 	/// <summary>
 	/// Анимированное скрытие логотипа, после чего загрузка главного меню.
