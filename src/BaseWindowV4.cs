@@ -207,6 +207,9 @@ public abstract class BaseWindowV4 : CachedBehaviour
 
         SetVisibility(true);
         isShowing = true;
+        // A hide still playing out is called off, so it does not hide the window shown again.
+        StopCoroutine("HideWithDelay");
+        isHiding = false;
 
         // The clip is removed and then added again so this show's frame range replaces the range
         // the previous play used.
@@ -233,6 +236,7 @@ public abstract class BaseWindowV4 : CachedBehaviour
         else
         {
             isShowing = false;
+            StartCoroutine(DoAction(action, 0));
         }
     }
 
@@ -268,11 +272,12 @@ public abstract class BaseWindowV4 : CachedBehaviour
                 StartCoroutine(DoAction(action, animationLength));
                 // The window stays visible until the clip has played out, and only then are its
                 // children deactivated.
-                StartCoroutine(HideWithDelay(animationLength));
+                StartCoroutine("HideWithDelay", animationLength);
             }
             else
             {
                 HideNow();
+                StartCoroutine(DoAction(action, 0));
             }
         }
     }
@@ -355,13 +360,13 @@ public abstract class BaseWindowV4 : CachedBehaviour
 
     public static void HideAll()
     {
-        // Skips the hide animations and leaves the stop list and the isHiding flag as they are.
-        instances.Values.ToList().ForEach(x => x.SetVisibility(false));
+        // Skips the hide animations; each window leaves the stop list as HideNow does.
+        instances.Values.ToList().ForEach(x => x.HideNow());
     }
 
     public static void HideAllExcept(BaseWindowV4 initiator)
     {
-        instances.Values.ToList().ForEach(x => { if (x != initiator) x.SetVisibility(false); });
+        instances.Values.ToList().ForEach(x => { if (x != initiator) x.HideNow(); });
     }
 
     private void AddToStopListIfNeed()

@@ -163,7 +163,7 @@ public class StageScoreWindow : BaseWindowV4
 
     static void SetNotifyControls()
     {
-        if (instance != null && instance.customizeNotifyIcon != null)
+        if (_instance != null && instance.customizeNotifyIcon != null)
         {
             instance.customizeNotifyIcon.gameObject.SetActive(GamerController.gamer.GamerCustomize.IsNeedToShowNotify());
         }
@@ -415,9 +415,8 @@ public class StageScoreWindow : BaseWindowV4
             int TargetScore = (int)gamerParameters.Score;
             if (currentScore < TargetScore)
             {
-                // The score counts up 50 per frame toward the real score; an overshoot past the
-                // target is corrected on the next frame by the else branch.
-                currentScore += 50;
+                // The score counts up 50 per frame toward the real score, stopping at it.
+                currentScore = Mathf.Min(currentScore + 50, TargetScore);
                 bottomLabelScore.text = string.Format(LocaleResources.GetStringByName("stage_score_window_score_string"), currentScore);
             }
             else
@@ -478,9 +477,10 @@ public class StageScoreWindow : BaseWindowV4
         } else if (stars == 2) {
             targetValue = STARS_2_PROGRESS + (yummiesCurrent - targetByStar2) / (targetByStar3 - targetByStar2) * (STARS_3_PROGRESS - STARS_2_PROGRESS);
         } else {
-            // With three stars the bar shows the share of all yummies collected rather than a
-            // band, so 1.0 is reached only when every yummy has been collected.
-            targetValue = (float)yummiesCurrent / StageController.StageParameters.TotalYummiesCount;
+            // With three stars the bar reaches the third star's mark at least, and beyond it shows
+            // the share of all yummies collected, so 1.0 is reached only when every yummy has been
+            // collected.
+            targetValue = Mathf.Max(STARS_3_PROGRESS, (float)yummiesCurrent / StageController.StageParameters.TotalYummiesCount);
         }
 
         StopCoroutine("UpdateProgressInTime");
@@ -513,9 +513,8 @@ public class StageScoreWindow : BaseWindowV4
 
             if (!shownStar3 && stars > 2)
             {
-                // Star 3 appears only when the bar value is exactly 1, which the three-star target
-                // of all yummies collected produces.
-                if (progressBar.value.Equals(1f))
+                // Star 3 appears at its mark, as the first two do.
+                if (progressBar.value >= STARS_3_PROGRESS)
                 {
                     AnimateStars(3);
                 }
@@ -568,11 +567,11 @@ public class StageScoreWindow : BaseWindowV4
         {
             star.gameObject.AddComponent<Animation>();
             star.animation.AddClip(imageStarAnimation, imageStarAnimationName);
-            star.animation.Play();
+            star.animation.Play(imageStarAnimationName);
         }
         else
         {
-            star.animation.Play();
+            star.animation.Play(imageStarAnimationName);
         }
     }
 
