@@ -20,7 +20,7 @@ public class AssetHolder
 		this.prefab = prefab;
 		if (prefab == null) Debug.LogError("ASSETS: loaded prefab is null for path = " + path);
 		// The prefab is kept across scene loads before listeners are told it is ready.
-		Object.DontDestroyOnLoad(prefab);
+		if (prefab != null) Object.DontDestroyOnLoad(prefab);
 		onAssetLoaded.RaiseEvent(this);
 	}
 }
