@@ -231,7 +231,7 @@ public class EventRouter : MonoBehaviour
         if (delList == null)
             return;
 
-        foreach (DelegateAndOwner eo in delList)
+        foreach (DelegateAndOwner eo in delList.ToArray())
         {
             try
             {
