@@ -281,8 +281,9 @@ public class EventRouter : MonoBehaviour
     {
         for (int i = 0; i < delegates.Length; i++)
         {
-            // Any listener whose owner reference reads as null is dropped without notice.
-            delegates[i].RemoveAll(x => x.owner == null);
+            // Any listener whose owner reads as null, or is a destroyed Unity object, is dropped
+            // without notice.
+            delegates[i].RemoveAll(x => x.owner == null || (x.owner is UnityEngine.Object && (UnityEngine.Object)x.owner == null));
         }
     }
 }
