@@ -111,9 +111,8 @@ public class StageResult  {
         foreach (var giftId in Gifts) {
             UsableObjectEntity ue = GameDictionaries.GetUsableObjectById(giftId);
             if (ue == null) {
-                // The first gift id with no usable entity ends the scan, so gifts after it are
-                // never checked for customizes.
-                return;
+                // A gift id with no usable entity is skipped; the gifts after it are still checked.
+                continue;
             }
 
             if (ue.HasCustomizes()) {
