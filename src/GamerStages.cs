@@ -527,10 +527,9 @@ public class GamerStages
 				}
 
 
-				// A fresh value starts with BestTime 0, and no positive time is below 0, so a
-				// first win keeps 0 as the best time; only a negative stored value is treated as
-				// unset here.
-				if (gmh.BestTime > result.Time || gmh.BestTime < 0) {
+				// A fresh value starts with BestTime 0, so a stored value of 0 or less is treated
+				// as unset and the first win records its time.
+				if (gmh.BestTime > result.Time || gmh.BestTime <= 0) {
 					gmh.BestTime = result.Time;
 				}
 
