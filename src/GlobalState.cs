@@ -93,12 +93,12 @@ public class GlobalState
 	}
 
 	public GlobalState() {
-		// The constructor that takes an id does not subscribe this handler, so deferred
-		// deactivation works only for states built with the parameterless constructor.
+		// The constructor that takes an id runs this one first, so deferred deactivation works
+		// for states built with either constructor.
 		onCanBeDeactivated += OnCanBeDeactivatedFunc;
 	}
 	
-	public GlobalState(GlobalSequence.GlobalStateIds id)
+	public GlobalState(GlobalSequence.GlobalStateIds id) : this()
 	{
 		_id = id;
 	}
