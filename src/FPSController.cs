@@ -34,13 +34,9 @@ public class FPSController : MonoBehaviour {
         {
             float num = accum / (float)frames;
             lowFPSCounter = ((double) num >= (double) LOW_FPS_METER) ? 0 : lowFPSCounter + 1;
-            // Windows averaging 25 to 30 FPS keep accumulating instead of restarting.
-            if ((double) num >= 30.0)
-            {
-                timeleft = updateInterval;
-                accum = 0.0f;
-                frames = 0;
-            }
+            timeleft = updateInterval;
+            accum = 0.0f;
+            frames = 0;
             if (lowFPSCounter > 5)
             {
                 AnalyticController.logLowFPS(num);
