@@ -26,6 +26,8 @@ public class FPSController : MonoBehaviour {
 
     private void Update()
     {
+        // A paused frame (time scale 0) has no delta and gives no frame rate.
+        if (Time.deltaTime <= 0f) return;
         timeleft -= Time.deltaTime;
         // timeScale / deltaTime is the instant FPS, scaled so slowed time counts as lower.
         accum += Time.timeScale / Time.deltaTime;
