@@ -387,8 +387,8 @@ public class Utils
     }
 
     /// <summary>
-    /// throwOnError only suppresses the log here and never throws; a missing file still throws from
-    /// the StreamReader constructor, outside the try.
+    /// With throwOnError the error surfaces as a generic Exception; otherwise it is only logged. A
+    /// missing file throws from the StreamReader constructor, outside the try.
     /// </summary>
     public static T GetDataFromXMLFile<T>(string fileName, string callerName, bool throwOnError = false)
     {     
@@ -417,10 +417,11 @@ public class Utils
 
         if (!string.IsNullOrEmpty(error))
         {
-            if (!throwOnError)
+            if (throwOnError)
             {
-                Debug.LogError(error);
+                throw new Exception(error);
             }
+            Debug.LogError(error);
         }
 
         return retObj;
