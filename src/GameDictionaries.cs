@@ -511,10 +511,12 @@ public static class GameDictionaries {
 	}
 
     /// <summary>
-    /// The per-type map is cleared here. Disabled achievements are left out of both collections.
+    /// The list and the per-type map are cleared here. Disabled achievements are left out of both
+    /// collections.
     /// </summary>
     private static void BuildAchivements() {
 		achievementDictionary.Clear();
+		achievements.Clear();
 		List<AchievementEntity> ach = GetAllDictionaryObjects<int, AchievementEntity>().FindAll(x => x.IsEnabled);
 		foreach (AchievementEntity a in ach) {
 			achievements.Add(a);
@@ -539,6 +541,7 @@ public static class GameDictionaries {
     private static void BuildCustomizes() {
 		customizesByUsable.Clear();
         customizesByStage.Clear();
+        usablesWithCustomizesByStage.Clear();
 
         foreach (StageEntity stage in GetAllDictionaryObjects<long, StageEntity>()) {
             foreach (StageObjectEntity spo in stage.StageObjects) {
@@ -634,6 +637,8 @@ public static class GameDictionaries {
     private static void BuildDemoStages() {
 		demoStages.Clear();
 		stages.Clear();
+		toys.Clear();
+		toysInCollections.Clear();
 
 		foreach (DemoStageEntity demoStage in GetAllDictionaryObjects<int, DemoStageEntity>()) {
 			demoStages.Add(demoStage);
