@@ -13,7 +13,7 @@ public class AnalyticController : MonoBehaviour
 		GlobalSequenceController.OnAppQuit += EndSession;
 	}
 	
-	private void Destroy()
+	private void OnDestroy()
 	{
 		GlobalSequenceController.OnAppQuit -= EndSession;
 	}
