@@ -102,10 +102,10 @@ public class XMLDataLoader<T> where T : IXMLDataHolder, new()
 			path = Application.dataPath + "/" + pathToSave;
 
 		var xmlSerializer = new XmlSerializer(typeof(T));
-		// If Serialize throws, Close is skipped and the file handle stays open.
+		// The file is closed even when Serialize throws.
 		TextWriter textWriter = new StreamWriter(path);
-		xmlSerializer.Serialize(textWriter, dataToSave);
-		textWriter.Close();
+		try { xmlSerializer.Serialize(textWriter, dataToSave); }
+		finally { textWriter.Close(); }
 		Debug.Log(path + " saved!");
 	}
 }
