@@ -12,8 +12,8 @@ public class XMLDataLoader<T> where T : IXMLDataHolder, new()
 	public delegate void XMLDataLoadedCallback(object data, string error);
 	
 	/// <summary>
-	/// The callback runs synchronously. On a missing asset it receives null data and an error text;
-	/// on success the error text is empty.
+	/// The callback runs synchronously. On a missing or unreadable asset it receives null data and an
+	/// error text; on success the error text is empty.
 	/// </summary>
 	public void LoadFromResourcesXML(string _fileResourcesName, XMLDataLoadedCallback _callback)
 	{
@@ -31,7 +31,10 @@ public class XMLDataLoader<T> where T : IXMLDataHolder, new()
 
 		var dataFromXML = Utils.GetDataFromTextXML<T>(xmlNames.text, "XMLDataLoader.LoadFromResourcesXML");
 		if (callback != null) {
-			callback(dataFromXML.ToGameData(), string.Empty);
+			if (dataFromXML != null)
+				callback(dataFromXML.ToGameData(), string.Empty);
+			else
+				callback(null, "Failed to parse XML from " + _fileResourcesName);
 		}
 	}
 	
