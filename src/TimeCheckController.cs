@@ -38,11 +38,12 @@ public class TimeCheckController : MonoBehaviour {
 				if (Time.realtimeSinceStartup >= cbData.timeToAwake){
 					if (cbData.simpleCallback != null) {								
 						try {
-							// Exceptions are swallowed so that one failing callback cannot stop
+							// Exceptions are logged so that one failing callback cannot stop
 							// the others; the entry is still removed.
 							cbData.simpleCallback();
 						}
-						catch (Exception){
+						catch (Exception e){
+							Debug.LogError(e.ToString());
 						}
 					}
 					// Removes every entry equal to this one by reference, not just the one at i.
