@@ -93,16 +93,17 @@ public class GlobalSequenceController : MonoBehaviour {
             return;
         }
 		
-		newStateToSet = GetGlobalStateById (newGlobalStateId);
+		GlobalState newState = GetGlobalStateById (newGlobalStateId);
 		
-		if (newStateToSet == null) {
+		if (newState == null) {
 			Debug.LogError("newStateToSet = null " + Environment.StackTrace);
 			return;
 		}
 		// Asking for the current state again is an error and changes nothing.
-		if (newStateToSet == currentState) {
+		if (newState == currentState) {
             Debug.LogError("newStateToSet == currentState == " + currentState.ToString() + " " + Environment.StackTrace); return;
 		}
+		newStateToSet = newState;
 		
 		// The preloader, loading, and the switch from loading to menu happen without a fade; every
 		// other change fades in first and hides all windows.
