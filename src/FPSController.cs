@@ -26,6 +26,8 @@ public class FPSController : MonoBehaviour {
 
     private void Update()
     {
+        // A paused frame (time scale 0) has no delta and gives no frame rate.
+        if (Time.deltaTime <= 0f) return;
         timeleft -= Time.deltaTime;
         // timeScale / deltaTime is the instant FPS, scaled so slowed time counts as lower.
         accum += Time.timeScale / Time.deltaTime;
@@ -34,13 +36,9 @@ public class FPSController : MonoBehaviour {
         {
             float num = accum / (float)frames;
             lowFPSCounter = ((double) num >= (double) LOW_FPS_METER) ? 0 : lowFPSCounter + 1;
-            // Windows averaging 25 to 30 FPS keep accumulating instead of restarting.
-            if ((double) num >= 30.0)
-            {
-                timeleft = updateInterval;
-                accum = 0.0f;
-                frames = 0;
-            }
+            timeleft = updateInterval;
+            accum = 0.0f;
+            frames = 0;
             if (lowFPSCounter > 5)
             {
                 AnalyticController.logLowFPS(num);
