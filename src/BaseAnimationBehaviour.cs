@@ -143,20 +143,13 @@ public abstract class BaseAnimationBehaviour :  CachedBehaviour
 			if (startFrame == 0 && Mathf.Abs(endFrame - startFrame) >= AnimationUtils.GetAnimationClipFrameCount(clip))
 			{
 				clipDuration = AnimationUtils.GetAnimationClipLenght(clip);
-				if (animation.GetClip(clip.name) == null) 
-				{
-					animation.AddClip(clip, clip.name);
-				}
+				animation.AddClip(clip, clip.name);
 			}
 			else
 			{
 				// play custom frames
 				clipDuration = AnimationUtils.GetAnimationClipLenght(clip, startFrame, endFrame);
-				
-				if (animation.GetClip(clip.name) == null)
-				{
-					animation.AddClip(clip, clip.name, startFrame, endFrame);
-				}
+				animation.AddClip(clip, clip.name, startFrame, endFrame);
 			}		   
 			
 			// Start above end means backwards, as RandomAnimationBehaviour sets when Reverse is
