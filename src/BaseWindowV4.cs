@@ -140,15 +140,15 @@ public abstract class BaseWindowV4 : CachedBehaviour
         Transform root = parent.GetChild(0).transform;
         GameObject loadedObject = AssetController.Load(path);
 
-        Vector3 tmpPos = loadedObject.transform.position;
-        Quaternion tmpRot = loadedObject.transform.rotation;
+        Vector3 prefabPosition = loadedObject.transform.position;
+        Quaternion prefabRotation = loadedObject.transform.rotation;
 
-        GameObject instance = (GameObject)UnityEngine.Object.Instantiate(loadedObject);
+        GameObject instance = UnityEngine.Object.Instantiate(loadedObject);
 
         instance.transform.parent = root;
         instance.transform.localScale = Vector3.one;
-        instance.transform.localPosition = tmpPos;
-        instance.transform.localRotation = tmpRot;
+        instance.transform.localPosition = prefabPosition;
+        instance.transform.localRotation = prefabRotation;
 
         // Strips the "(Clone)" suffix so the object keeps the prefab's name.
         instance.name = instance.name.Replace("(Clone)", string.Empty);
@@ -350,9 +350,9 @@ public abstract class BaseWindowV4 : CachedBehaviour
 
     public void SetVisibility(bool value)
     {
-        foreach (Transform obj in transform)
+        foreach (Transform child in transform)
         {
-            obj.gameObject.SetActive(value);
+            child.gameObject.SetActive(value);
         }
 
         visible = value;
