@@ -67,10 +67,10 @@ public class StageResultWindow : BaseWindowV4
 		{ 
 			if (_instance == null)
 			{
-				_instance = (StageResultWindow)LoadAndGetPrefab<StageResultWindow>();
+				_instance = LoadAndGetPrefab<StageResultWindow>();
 			}
 
-			return _instance as StageResultWindow; 
+			return _instance; 
 		}
 	}
 
@@ -508,9 +508,9 @@ public class StageResultWindow : BaseWindowV4
 	{
 		// Maps the zero-based star index to a sound for stars 1 to 3. Any other index gets an
 		// empty name.
-		var num = idx + 1;
+		var starNumber = idx + 1;
 
-		switch (num)
+		switch (starNumber)
 		{
 			case 1: return "stage_result_window_star_one";
 			case 2: return "stage_result_window_star_two";
@@ -729,13 +729,13 @@ public class StageResultWindow : BaseWindowV4
 
 			// The next stage loads while the screen is covered. OnLoadStageComplete runs only
 			// after the fade out.
-			TransientController.TransientIn(0.5f, false, () =>
+			TransientController.TransientIn(TransientController.TRANSIENT_TIME, false, () =>
 			{
 				var stageEntity = GameDictionaries.GetStageById(TutorialController.GetNextTutorial());
 
 				StageController.LoadLevelFast(stageEntity);
 				
-				TransientController.TransientOut(0.5f, () =>
+				TransientController.TransientOut(TransientController.TRANSIENT_TIME, () =>
 				{
 					StageController.OnLoadStageComplete();
 					OuterspaceController.Show();
