@@ -173,8 +173,7 @@ public class StageScoreWindow : BaseWindowV4
     {
         var screenPosition = CameraController.MainCamera.WorldToScreenPoint(positionOnStage);
         var guiPosition = CameraController.UICamera.ScreenToWorldPoint(screenPosition);
-        var localPosition = CameraController.UICamera.transform.InverseTransformPoint(guiPosition);
-        return localPosition;
+        return CameraController.UICamera.transform.InverseTransformPoint(guiPosition);
     }
 
     private void TryShowTooltipFromStack()
@@ -210,86 +209,86 @@ public class StageScoreWindow : BaseWindowV4
 
     private void PreloadTooltips()
     {
-        foreach (TooltipEntity main in GameDictionaries.tooltips.Values)
+        foreach (TooltipEntity entity in GameDictionaries.tooltips.Values)
         {
-            PoolController.GetInstanceAndReleaseNow(AssetController.Load(main.PrefabName));
+            PoolController.GetInstanceAndReleaseNow(AssetController.Load(entity.PrefabName));
         }
     }
 
     private void ShowTooltipInternal(StageTooltip tooltip, Action callback)
     {
-        GameObject i = PoolController.GetInstance(AssetController.Load(tooltip.prefabName));
-        if (i != null)
+        GameObject tooltipObj = PoolController.GetInstance(AssetController.Load(tooltip.prefabName));
+        if (tooltipObj != null)
         {
             switch (tooltip.type)
             {
                 case StageTooltip.StageTooltipType.COMMON:
                 {
-                    GUITooltipObject j = i.GetComponent<GUITooltipObject>();
-                    if (j != null)
+                    GUITooltipObject tooltipScript = tooltipObj.GetComponent<GUITooltipObject>();
+                    if (tooltipScript != null)
                     {
-                        tooltipCurrent = j;
+                        tooltipCurrent = tooltipScript;
                         // Flattens the tooltip onto the UI plane; this also writes into the passed
                         // StageTooltip's position.
                         tooltip.position.z = 0f;
-                        j.SetupScript(instance.transform, tooltip.message, tooltip.position);
-                        j.Activate();
+                        tooltipScript.SetupScript(instance.transform, tooltip.message, tooltip.position);
+                        tooltipScript.Activate();
                         
                         if (callback != null)
                         {
                             // tooltipShown is set only when a callback is attached, so tooltips
                             // shown without queueing never block the queue.
                             tooltipShown = true;
-                            j.OnDestroyTooltip += callback;
+                            tooltipScript.OnDestroyTooltip += callback;
                         }
                     }
                     else
                     {
-                        PoolController.Release(i);
+                        PoolController.Release(tooltipObj);
                     }
                     break;
                 }
                 case StageTooltip.StageTooltipType.IMAGE:
                 {
-                    GUITooltipImageObject k = i.GetComponent<GUITooltipImageObject>();
-                    if (k != null)
+                    GUITooltipImageObject tooltipScript = tooltipObj.GetComponent<GUITooltipImageObject>();
+                    if (tooltipScript != null)
                     {
-                        tooltipCurrent = k;
+                        tooltipCurrent = tooltipScript;
                         tooltip.position.z = 0f;
-                        k.SetupScript(instance.transform, tooltip.message, tooltip.position, tooltip.imageName);
-                        k.Activate();
+                        tooltipScript.SetupScript(instance.transform, tooltip.message, tooltip.position, tooltip.imageName);
+                        tooltipScript.Activate();
                         
                         if (callback != null)
                         {
                             tooltipShown = true;
-                            k.OnDestroyTooltip += callback;
+                            tooltipScript.OnDestroyTooltip += callback;
                         }
                     }
                     else
                     {
-                        PoolController.Release(i);
+                        PoolController.Release(tooltipObj);
                     }
                     break;
                 }
                 case StageTooltip.StageTooltipType.TWO_LINES:
                 {
-                    GUITooltipTwoLinesObject l = i.GetComponent<GUITooltipTwoLinesObject>();
-                    if (l != null)
+                    GUITooltipTwoLinesObject tooltipScript = tooltipObj.GetComponent<GUITooltipTwoLinesObject>();
+                    if (tooltipScript != null)
                     {
-                        tooltipCurrent = l;
+                        tooltipCurrent = tooltipScript;
                         tooltip.position.z = 0f;
-                        l.SetupScript(instance.transform, tooltip.message, tooltip.message2, tooltip.position);
-                        l.Activate();
+                        tooltipScript.SetupScript(instance.transform, tooltip.message, tooltip.message2, tooltip.position);
+                        tooltipScript.Activate();
                         
                         if (callback != null)
                         {
                             tooltipShown = true;
-                            l.OnDestroyTooltip += callback;
+                            tooltipScript.OnDestroyTooltip += callback;
                         }
                     }
                     else
                     {
-                        PoolController.Release(i);
+                        PoolController.Release(tooltipObj);
                     }
                     break;
                 }
@@ -412,17 +411,17 @@ public class StageScoreWindow : BaseWindowV4
         if (instance.visible)
         {
             GamerParameters gamerParameters = GamerController.gamer.GamerParameters;
-            int TargetScore = (int)gamerParameters.Score;
-            if (currentScore < TargetScore)
+            int targetScore = (int)gamerParameters.Score;
+            if (currentScore < targetScore)
             {
                 // The score counts up 50 per frame toward the real score, stopping at it.
-                currentScore = Mathf.Min(currentScore + 50, TargetScore);
+                currentScore = Mathf.Min(currentScore + 50, targetScore);
                 bottomLabelScore.text = string.Format(LocaleResources.GetStringByName("stage_score_window_score_string"), currentScore);
             }
             else
             {
-                currentScore = TargetScore;
-                bottomLabelScore.text = String.Format(LocaleResources.GetStringByName("stage_score_window_score_string"), TargetScore);
+                currentScore = targetScore;
+                bottomLabelScore.text = String.Format(LocaleResources.GetStringByName("stage_score_window_score_string"), targetScore);
             }
 
             // Negative attempt counts are shown as 0.
@@ -586,14 +585,14 @@ public class StageScoreWindow : BaseWindowV4
         float duration = GameDictionaries.GlobalSettings.StageToyProgressDuration;
         // Interpolates from the current fill, so restarting mid-animation continues smoothly
         // rather than jumping from 0.
-        float curTarget = this.leftProgress.fillAmount;
+        float startFill = this.leftProgress.fillAmount;
         float timer = 0.0f;
         float startTime = Time.time;
         while ((timer = Time.time - startTime) < duration) {
             yield return null;
             float alpha = timer / duration;
-            float delta = target - curTarget;
-            this.leftProgress.fillAmount = curTarget + delta * alpha;
+            float delta = target - startFill;
+            this.leftProgress.fillAmount = startFill + delta * alpha;
         }
         // Snaps to the exact target because the loop ends before alpha reaches 1.
         this.leftProgress.fillAmount = target;
@@ -618,8 +617,7 @@ public class StageScoreWindow : BaseWindowV4
             return;
         // The slider accepts only values from 0 to 1, so out-of-range camera positions are
         // clamped.
-        float sliderValue = Mathf.Clamp01(value);
-        instance.rightSlider.value = sliderValue;
+        instance.rightSlider.value = Mathf.Clamp01(value);
     }
     public void OnSliderPressUp() {
         CameraController.SetControlByHand(false);
