@@ -271,8 +271,8 @@ public class StageScoreWindowV2 : BaseWindowV4 {
 				// so StopCoroutine with the same string can cancel it; a coroutine started from an
 				// IEnumerator would not be stopped that way.
 				StopCoroutine("AnimateTopPanelsCoroutine");
-				test = !test;
-				StartCoroutine("AnimateTopPanelsCoroutine", test);
+				topPanelsShownByKey = !topPanelsShownByKey;
+				StartCoroutine("AnimateTopPanelsCoroutine", topPanelsShownByKey);
 			}
 		}
 	}
@@ -301,7 +301,7 @@ public class StageScoreWindowV2 : BaseWindowV4 {
 		StageController.OnStageRetry -= OnStageRetry;
 	}
 
-	private bool test = false;
+	private bool topPanelsShownByKey = false;
 
 	private bool isNeedToShowToysPanel = false; // Нужно ли показывать панель игрушек
 	
@@ -378,9 +378,7 @@ public class StageScoreWindowV2 : BaseWindowV4 {
 		// Преобразуем точку в точку в 3D-пространстве окружающее UI-камеру 
 		var posWorld = CameraController.UICamera.ScreenToWorldPoint(posScreen);
 		// Преобразуем точку в координаты камеры. Таким образом получается точка для камеры UI так, чтобы она оказалась спроецированной на эту же точку в наблюдаемом пространстве
-		var result = CameraController.UICamera.transform.InverseTransformPoint(posWorld);
-
-		return result;
+		return CameraController.UICamera.transform.InverseTransformPoint(posWorld);
 	}
 	
 	/// <summary>
@@ -708,15 +706,15 @@ public class StageScoreWindowV2 : BaseWindowV4 {
 		// then 100, then 120.
 		if (instance.visible) {
 			var gameParams = GamerController.gamer.GamerParameters;
-			var val = (int)gameParams.Score;
-			if (currentScore < val) {
-				currentScore = Mathf.Min(currentScore + 50, val);
+			var targetScore = (int)gameParams.Score;
+			if (currentScore < targetScore) {
+				currentScore = Mathf.Min(currentScore + 50, targetScore);
 				bottomLabelScore.text = string.Format(LocaleResources.GetStringByName("stage_score_window_score_string"), currentScore);
 			} else {
 				// A score that drops, for example after a retry, is shown immediately, with no
 				// count-down.
-				currentScore = val;
-				bottomLabelScore.text = string.Format(LocaleResources.GetStringByName("stage_score_window_score_string"), val);
+				currentScore = targetScore;
+				bottomLabelScore.text = string.Format(LocaleResources.GetStringByName("stage_score_window_score_string"), targetScore);
 			}
 			// Negative attempt counts are shown as 0.
 			leftAttemptsLabel.text = string.Format(LocaleResources.GetStringByName("stage_score_window_left_label_lives_string"), Mathf.Max(0, (int)gameParams.AttemptsLeft));
@@ -772,7 +770,7 @@ public class StageScoreWindowV2 : BaseWindowV4 {
 		var duration = GameDictionaries.GlobalSettings.StageToyProgressDuration;
 		// The start value is read at launch. A restart in the middle of an animation therefore
 		// continues from the current fill instead of jumping back to zero.
-		var curTarget = toyProgressBar.fillAmount;
+		var startFill = toyProgressBar.fillAmount;
 		var timer = 0f;
 		var startTime = Time.time;
 		while ((timer = Time.time - startTime) < duration) {
@@ -780,10 +778,10 @@ public class StageScoreWindowV2 : BaseWindowV4 {
 			// later.
 			yield return null;
 			float alpha = timer / duration;
-			var delta = target - curTarget;
+			var delta = target - startFill;
 			// Linear interpolation. From 0.2 to 0.6 with a duration of 0.5 s, at 0.25 s the fill
 			// is 0.2 + 0.4 * 0.5 = 0.4.
-			toyProgressBar.fillAmount = curTarget + (delta * alpha);
+			toyProgressBar.fillAmount = startFill + (delta * alpha);
 		}
 		// The last frame can end short of the target, so the exact target is assigned after the
 		// loop.
@@ -827,15 +825,15 @@ public class StageScoreWindowV2 : BaseWindowV4 {
 		var duration = GameDictionaries.GlobalSettings.StageYummiesProgressDuration;
 		// The same interpolation as the toy bar is used here. The fill starts from the bar's
 		// current value, so rapid updates chain smoothly.
-		var curTarget = starsProgressBar.fillAmount;
+		var startFill = starsProgressBar.fillAmount;
 		var timer = 0f;
 		var startTime = Time.time;
 		while ((timer = Time.time - startTime) < duration) {
 			yield return null;
 			float alpha = timer / duration;
-			var delta = target - curTarget;
+			var delta = target - startFill;
 			
-			starsProgressBar.fillAmount = curTarget + (delta * alpha);
+			starsProgressBar.fillAmount = startFill + (delta * alpha);
 		}
 		starsProgressBar.fillAmount = target;
 	}
@@ -863,8 +861,7 @@ public class StageScoreWindowV2 : BaseWindowV4 {
 			return;
 		}
 		// The slider value is clamped to 0..1, the range of an NGUI slider.
-		var val = Mathf.Clamp01(value);
-		instance.rightSlider.value = val;
+		instance.rightSlider.value = Mathf.Clamp01(value);
 	}
 	
 	/// <summary>
@@ -1047,12 +1044,12 @@ public class StageScoreWindowV2 : BaseWindowV4 {
 	/// </summary>
 	private void UpdateGyroInternal() {
 		// Without a gamer script, the arrow returns to angle 0.
-		var val = GamerController.gamer.GamerScript != null ? GamerController.gamer.GamerScript.TiltAngle : 0;
+		var tiltAngle = GamerController.gamer.GamerScript != null ? GamerController.gamer.GamerScript.TiltAngle : 0;
 		var angles = gyroArrowSprite.transform.eulerAngles;
 		// The rotation is written only when the angle differs, to avoid setting the transform
 		// every frame.
-		if (!angles.z.Equals(val)) {
-			gyroArrowSprite.transform.eulerAngles = new Vector3(gyroArrowSprite.transform.eulerAngles.x, gyroArrowSprite.transform.eulerAngles.y, val);
+		if (!angles.z.Equals(tiltAngle)) {
+			gyroArrowSprite.transform.eulerAngles = new Vector3(gyroArrowSprite.transform.eulerAngles.x, gyroArrowSprite.transform.eulerAngles.y, tiltAngle);
 		}
 	}
 	#endregion
