@@ -125,7 +125,7 @@ public class StageCustomizeWindow : BaseWindowV4 {
 	private void SetDummy(ref GUIDummyObject dummy, Transform mark, CustomizeEntity item) {
 		// Dummies are created once and reused; later showings only change the item they wear.
 		if(dummy == null) {
-			var dummyObj = (GameObject) Instantiate(AssetController.Load("Prefabs/Windows/MainCustomizeWindow/GUIDummy"));
+			var dummyObj = Instantiate(AssetController.Load("Prefabs/Windows/MainCustomizeWindow/GUIDummy"));
 			if(dummyObj != null) {
 				dummy = dummyObj.GetComponent<GUIDummyObject>();
 				if(dummy != null) {
