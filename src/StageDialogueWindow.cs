@@ -154,9 +154,9 @@ public class StageDialogueWindow : BaseWindowV4
 
             // Same side and same sprite means the same speaker keeps talking: the text changes
             // without replaying the slide.
-            bool isSpeakerSide = currentPhrase != null && currentPhrase.SpeakerSide == nextPhrase.SpeakerSide;
-            bool isSpeakerSprite = currentPhrase != null && currentPhrase.SpeakerSpriteName == nextPhrase.SpeakerSpriteName;
-            if (isSpeakerSide && isSpeakerSprite)
+            bool isSameSide = currentPhrase != null && currentPhrase.SpeakerSide == nextPhrase.SpeakerSide;
+            bool isSameSprite = currentPhrase != null && currentPhrase.SpeakerSpriteName == nextPhrase.SpeakerSpriteName;
+            if (isSameSide && isSameSprite)
             {
                 ShowNextPhrase(nextPhrase);
             }
