@@ -93,15 +93,14 @@ public class TutorialController : MonoBehaviour
 	/// </summary>
 	public bool CheckNotPassedTutorials()
 	{
-		// Despite its name, this counter counts passed stages.
-		int unpassedCount = 0;
+		int passedCount = 0;
 		foreach (var tutorialStageId in tutorials)
 		{
 			if (GamerController.gamer.GamerSettings.TutorialsPassed.Contains (tutorialStageId))
-				unpassedCount++;
+				passedCount++;
 		}
 
-		return unpassedCount == tutorials.Count; /// не осталось непройденных туториалов
+		return passedCount == tutorials.Count; /// не осталось непройденных туториалов
 	}
 	
 	/// <summary>
