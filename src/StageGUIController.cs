@@ -481,14 +481,14 @@ public class StageGUIController: MonoBehaviour {
 			return LocaleResources.GetStringByName("stage_score_window_tooltip_jump_last_time_string");
 		}
 		int attempNumber = currentAttempt + 1;
-		Dictionary<int, string> dict = new Dictionary<int, string>();
-		dict.Add(1, LocaleResources.GetStringByName("stage_score_window_tooltip_jump_1_time_string"));
-		dict.Add(2, LocaleResources.GetStringByName("stage_score_window_tooltip_jump_2_time_string"));
-		dict.Add(3, LocaleResources.GetStringByName("stage_score_window_tooltip_jump_3_time_string"));
-		dict.Add(4, LocaleResources.GetStringByName("stage_score_window_tooltip_jump_4_time_string"));
-		dict.Add(5, LocaleResources.GetStringByName("stage_score_window_tooltip_jump_5_time_string"));
-		if(dict.ContainsKey(attempNumber)) {
-			return dict[attempNumber];
+		Dictionary<int, string> jumpTexts = new Dictionary<int, string>();
+		jumpTexts.Add(1, LocaleResources.GetStringByName("stage_score_window_tooltip_jump_1_time_string"));
+		jumpTexts.Add(2, LocaleResources.GetStringByName("stage_score_window_tooltip_jump_2_time_string"));
+		jumpTexts.Add(3, LocaleResources.GetStringByName("stage_score_window_tooltip_jump_3_time_string"));
+		jumpTexts.Add(4, LocaleResources.GetStringByName("stage_score_window_tooltip_jump_4_time_string"));
+		jumpTexts.Add(5, LocaleResources.GetStringByName("stage_score_window_tooltip_jump_5_time_string"));
+		if(jumpTexts.ContainsKey(attempNumber)) {
+			return jumpTexts[attempNumber];
 		}
 		return string.Empty;
 	}
