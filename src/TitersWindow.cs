@@ -248,9 +248,9 @@ public class TitersWindow : BaseWindowV4 {
 		var startTime = Time.time;
 		while ((timer = Time.time - startTime) < duration) {
 			yield return null;
-			float alpha = timer / duration;
+			float progress = timer / duration;
 			var delta = alphaTarget - alphaSrc;
-			widget.alpha = alphaSrc + delta * alpha;
+			widget.alpha = alphaSrc + delta * progress;
 		}
 		// The loop can stop short of the end, so the exact target alpha is assigned before onEnd
 		// runs.
