@@ -47,17 +47,17 @@ public abstract class BaseWindowV4 : CachedBehaviour
 	public static void UpdateLocalization()
 	{
         List<BaseWindowV4> baseWindows = instances.Values.ToList();
-        foreach (BaseWindowV4 item in baseWindows)
+        foreach (BaseWindowV4 window in baseWindows)
         {
-            if(item != null)
+            if(window != null)
             {
                 try
                 {
-                    item.SetLocale();
+                    window.SetLocale();
                 }
                 catch (Exception ex)
                 {
-                    AnalyticController.logError("UpdateLocalization", ex.ToString(), item.GetType());
+                    AnalyticController.logError("UpdateLocalization", ex.ToString(), window.GetType());
                 }
             }
         }
