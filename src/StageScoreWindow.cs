@@ -188,8 +188,8 @@ public class StageScoreWindow : BaseWindowV4
         // Take the head before RemoveAt(0), because showing it can synchronously re-enter this
         // method through the destroy callback; removing afterwards keeps the queue order first-in,
         // first-out.
-        StageTooltip item = tooltipsInStack.First();
-        ShowTooltipInternal(item, TryShowTooltipFromStack);
+        StageTooltip tooltip = tooltipsInStack.First();
+        ShowTooltipInternal(tooltip, TryShowTooltipFromStack);
         tooltipsInStack.RemoveAt(0);
     }
 
