@@ -97,20 +97,20 @@ public class BaseColliderObject : CachedBehaviour
         // Uses the contact nearest the player's position; 999 is simply a distance larger than any
         // expected one.
         float minDistance = 999f;
-        Vector3 collisionResult = Vector3.zero;
+        Vector3 closestPoint = Vector3.zero;
 
         foreach (ContactPoint point in collision.contacts)
         {
-            float tempDistance = Vector3.Distance(point.point, gamerScript.Position);
+            float distance = Vector3.Distance(point.point, gamerScript.Position);
 
-            if (tempDistance < minDistance)
+            if (distance < minDistance)
             {
-                collisionResult = point.point;
-                minDistance = tempDistance;
+                closestPoint = point.point;
+                minDistance = distance;
             }
         }
 
-        var force = GetForceVector(gamerScript, collisionResult);
+        var force = GetForceVector(gamerScript, closestPoint);
 
         GamerController.gamer.GamerScript.AddForce(force);
         GamerController.gamer.GamerScript.SetCollision();
@@ -125,13 +125,13 @@ public class BaseColliderObject : CachedBehaviour
     /// Push of half the player's speed along velocity minus the vector from contact to player;
     /// speed 10 gives a magnitude of 5. A zero difference gives a zero vector.
     /// </summary>
-    protected Vector3 GetForceVector(GamerScript gamerScript, Vector3 collisionResult)
+    protected Vector3 GetForceVector(GamerScript gamerScript, Vector3 contactPoint)
     {
         float expectColliderForce = gamerScript.Speed / 2f;
 
-        Vector3 centerGamer = gamerScript.Position - collisionResult;
+        Vector3 contactToGamer = gamerScript.Position - contactPoint;
 
-        Vector3 localSpeed = gamerScript.Velocity3D - centerGamer;
+        Vector3 localSpeed = gamerScript.Velocity3D - contactToGamer;
         Vector3 localSpeedForce = localSpeed.normalized;
 
         return localSpeedForce * Mathf.Max(0f, expectColliderForce);
