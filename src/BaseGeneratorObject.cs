@@ -78,17 +78,17 @@ public class BaseGeneratorObject : BaseGameObject<GameEntities.GeneratorObjectEn
 
         List<BaseGeneratorPart> parts = instantiatedItems.Keys.ToList();
         for(int index = 0; index < parts.Count; ++index) {
-            BaseGeneratorPart particle = parts[index];
+            BaseGeneratorPart part = parts[index];
 
-            if(particle != null) {
+            if(part != null) {
                 if(newValue) {
-                    particle.rigidbody.isKinematic = false;
-                    particle.rigidbody.angularVelocity = particle.prevAngularVelocity;
+                    part.rigidbody.isKinematic = false;
+                    part.rigidbody.angularVelocity = part.prevAngularVelocity;
                 } else {
                     // The angular velocity is stored before the body goes kinematic, so it can be
                     // given back when play resumes.
-                    particle.prevAngularVelocity = particle.rigidbody.angularVelocity;
-                    particle.rigidbody.isKinematic = true;
+                    part.prevAngularVelocity = part.rigidbody.angularVelocity;
+                    part.rigidbody.isKinematic = true;
                 }
             }
         }
@@ -142,27 +142,27 @@ public class BaseGeneratorObject : BaseGameObject<GameEntities.GeneratorObjectEn
             return;
         }
 
-        GameObject newItem = AssetController.Load(prefabName);
-        if(newItem == null) {
+        GameObject prefab = AssetController.Load(prefabName);
+        if(prefab == null) {
             Debug.LogError(string.Format("BaseGeneratorObject.CreateNewItem newItem is null in prefabName = {0} for GameEntities.GeneratorObjectEntity id = {1}", prefabName, entity.Id));
             return;
         }
 
-        GameObject gameObject = PoolController.GetInstance(newItem);
-        gameObject.transform.parent = transform.parent;
-        gameObject.transform.localPosition = Stage2DController.ConvertPhotoshopToScene(position);
+        GameObject itemGO = PoolController.GetInstance(prefab);
+        itemGO.transform.parent = transform.parent;
+        itemGO.transform.localPosition = Stage2DController.ConvertPhotoshopToScene(position);
         // Each item is launched at a random tilt within plus or minus scatterAngle degrees.
-        gameObject.transform.eulerAngles = new Vector3(0, 0, Random.Range(-scatterAngle, scatterAngle));
-        gameObject.transform.localScale = Stage2DController.LocalScale;
+        itemGO.transform.eulerAngles = new Vector3(0, 0, Random.Range(-scatterAngle, scatterAngle));
+        itemGO.transform.localScale = Stage2DController.LocalScale;
 
-        BaseGeneratorPart part = gameObject.GetComponent<BaseGeneratorPart>();
+        BaseGeneratorPart part = itemGO.GetComponent<BaseGeneratorPart>();
         // Prefabs without the part script get one added, so any sprite prefab can be used.
         if(part == null) {
-            part = gameObject.AddComponent<BaseGeneratorPart>();
+            part = itemGO.AddComponent<BaseGeneratorPart>();
         }
 
         if(part == null) {
-            PoolController.Release(gameObject);
+            PoolController.Release(itemGO);
 
             Debug.LogError("BaseGeneratorObject.CreateNewItem item instantiated by prefabName = " + prefabName + ", but prefab don't contains SpriteRenderer or other needed scripts");
             return;
