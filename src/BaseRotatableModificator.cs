@@ -40,8 +40,7 @@ public class BaseRotatableModificator : BaseModificatorObject<RotatableModificat
 
 		if (rotatable_GO == null)
 		{
-			string name = "Rotatable_GO";
-			Transform rotatableTransform = transform.FindChild(name);
+			Transform rotatableTransform = transform.FindChild("Rotatable_GO");
 			rotatable_GO = rotatableTransform!= null ? rotatableTransform.gameObject : null;
 			Debug.LogWarning(string.Format("BaseHingeObject id = {0} don't assign rotatable_GO object in prefab = {1}, trying to find {2} child", 
 				entity.Id, transform.name, rotatableTransform));
@@ -190,7 +189,7 @@ public class BaseRotatableModificator : BaseModificatorObject<RotatableModificat
 			rotationWaypoints.Clear();
 		}
 
-		float currentWaypointAngle = PrepareAngle(transform.localEulerAngles.z);
+		float currentRotationAngle = PrepareAngle(transform.localEulerAngles.z);
 		// Example: an offset of 100 gives 2 whole parts of 45 and a rest of 10.
 		int numberMinimalRotationParts = (int)angleOffset / ROTATION_ANGLE_MINIMAL_PART;
 		float restOfAngle = angleOffset - numberMinimalRotationParts * ROTATION_ANGLE_MINIMAL_PART;
@@ -203,11 +202,11 @@ public class BaseRotatableModificator : BaseModificatorObject<RotatableModificat
 			{
 			default:
 				// Clockwise and any other type both subtract the angle.
-				angle = PrepareAngle(currentWaypointAngle - ROTATION_ANGLE_MINIMAL_PART * i);
+				angle = PrepareAngle(currentRotationAngle - ROTATION_ANGLE_MINIMAL_PART * i);
 				break;
 
 			case ERotatingType.COUNTERCLOCKWISE:
-				angle = PrepareAngle(currentWaypointAngle + ROTATION_ANGLE_MINIMAL_PART * i);
+				angle = PrepareAngle(currentRotationAngle + ROTATION_ANGLE_MINIMAL_PART * i);
 				break;
 			}
 
@@ -221,11 +220,11 @@ public class BaseRotatableModificator : BaseModificatorObject<RotatableModificat
 		{
 		default:
 			// Example: start 0, offset 100 clockwise gives waypoints -45 and then -100.
-			restAngle = PrepareAngle(currentWaypointAngle - ROTATION_ANGLE_MINIMAL_PART * numberMinimalRotationParts - restOfAngle);
+			restAngle = PrepareAngle(currentRotationAngle - ROTATION_ANGLE_MINIMAL_PART * numberMinimalRotationParts - restOfAngle);
 			break;
 		
 		case ERotatingType.COUNTERCLOCKWISE:
-			restAngle = PrepareAngle(currentWaypointAngle + ROTATION_ANGLE_MINIMAL_PART * numberMinimalRotationParts + restOfAngle);
+			restAngle = PrepareAngle(currentRotationAngle + ROTATION_ANGLE_MINIMAL_PART * numberMinimalRotationParts + restOfAngle);
 			break;
 		}
 
