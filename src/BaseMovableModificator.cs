@@ -182,10 +182,8 @@ public class BaseMovableModificator : BaseModificatorObject<GameEntities.Movable
 		// matched; only list entries move along.
 		int currentWayPointIndex = waypointsOnStage.IndexOf(targetCur);
 		targetPrev = targetCur;
-		WaypointObject nextWayPoint = null;
 		if(currentWayPointIndex+1 < waypointsOnStage.Count) {
-			nextWayPoint = waypointsOnStage[currentWayPointIndex+1];
-			targetCur = nextWayPoint;
+			targetCur = waypointsOnStage[currentWayPointIndex+1];
 		} else {
 			// After the last waypoint the loop starts again from the first.
 			targetCur = waypointsOnStage[0];
