@@ -27,7 +27,7 @@ public class BaseUsableObject : BaseGameObject<UsableObjectEntity> {
     public long Id
     {
         // Returns -1 when there is no entity.
-        get { return entity != null ? entity.Id : -1;; }
+        get { return entity != null ? entity.Id : -1; }
     }
 
     public string Name
@@ -71,10 +71,10 @@ public class BaseUsableObject : BaseGameObject<UsableObjectEntity> {
         }
     }
 
-    void OnTriggerEnter(Collider collider)
+    void OnTriggerEnter(Collider col)
     {
         // try use with gamer
-        if (CheckCollisionWithGamer(collider))
+        if (CheckCollisionWithGamer(col))
         {
             // Rewards are given only once, but a repeat trigger still reaches the destroy logic.
             if (!isUsed)
