@@ -154,12 +154,12 @@ public abstract class BaseAnimationBehaviour :  CachedBehaviour
 			
 			// Start above end means backwards, as RandomAnimationBehaviour sets when Reverse is
 			// on.
-			bool direction = startFrame > endFrame; // direction true to play in reverse
+			bool reverse = startFrame > endFrame;
 			
 			if (playReverse)
-				direction = !direction;
+				reverse = !reverse;
 			
-			if (direction)
+			if (reverse)
 			{
 				/* play animation in reverse */
 				animation[clip.name].speed = -1;
