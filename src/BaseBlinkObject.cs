@@ -176,8 +176,7 @@ public class BaseBlinkObject : BaseGameObject<GameEntities.BlinkObjectEntity>
                 // serves both ways. After 0.1 s of 0.2 s blinking to visible, part is 0.5.
                 var part = toInvisible ? (passedTime / blinkingTime) : 1f - (passedTime / blinkingTime);
 
-                var curTime = part * animation[animClipName].length;
-                animation[animClipName].time = curTime;
+                animation[animClipName].time = part * animation[animClipName].length;
                 animation[animClipName].speed = toInvisible ? 1f : -1f;
 
                 yield return null;
