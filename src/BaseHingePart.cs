@@ -4,8 +4,8 @@ using UnityEngine;
 [RequireComponent(typeof(Rigidbody))]
 public class BaseHingePart : BaseGameObjectPart<GameEntities.HingeObjectEntity> {
 
-    public override void SetupScript(BaseGameObject<GameEntities.HingeObjectEntity> parenTransform, GameEntities.HingeObjectEntity entity, Vector3 position, float angle) {
-        base.SetupScript(parenTransform, entity, position, angle);
+    public override void SetupScript(BaseGameObject<GameEntities.HingeObjectEntity> parent, GameEntities.HingeObjectEntity entity, Vector3 position, float angle) {
+        base.SetupScript(parent, entity, position, angle);
         
         // A mass of zero or less falls back to 1.
         rigidbody.mass = entity.Mass > 0 ? entity.Mass : 1;
