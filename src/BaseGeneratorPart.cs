@@ -43,14 +43,14 @@ public class BaseGeneratorPart : CachedBehaviour {
     }
 
     IEnumerator DestroyCoroutine() {
-        float moveStartTime = Time.time;
+        float startTime = Time.time;
 
         Vector3 startScale = transform.localScale;
         Vector3 targetScale = Vector3.zero;
 
         float passedTime = 0.0f;
         float sinePart = 0.0f;
-        while((passedTime = Time.time - moveStartTime) < destroyTime) {
+        while((passedTime = Time.time - startTime) < destroyTime) {
             yield return null;
             // Ease-out curve: with destroyTime 1 and 0.5 s gone, sin(pi/4) is about 0.71, so most
             // of the shrink happens early.
