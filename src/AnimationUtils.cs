@@ -44,7 +44,7 @@ public class AnimationUtils
 	public static int GetAnimationClipFrameCount(AnimationClip clip)
 	{
 		// Floor drops a partial trailing frame; a null clip gives 0.
-		return clip != null ? (int)Math.Floor((clip.frameRate * clip.length)) : 0;
+		return clip != null ? (int)Math.Floor(clip.frameRate * clip.length) : 0;
 	}
 
 	/// <summary>
