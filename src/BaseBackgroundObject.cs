@@ -46,13 +46,13 @@ public class BaseBackgroundObject : BaseGameObject<GameEntities.BackgroundObject
         // duplicate or null entry in a layer array throws in Add.
         paralaxLayersPositions00.Clear();
 
-        foreach (var o in paralax00)
-            paralaxLayersPositions00.Add(o, o.transform.position);
+        foreach (var layerGO in paralax00)
+            paralaxLayersPositions00.Add(layerGO, layerGO.transform.position);
 
         paralaxLayersPositions01.Clear();
 
-        foreach (var o in paralax01)
-            paralaxLayersPositions01.Add(o, o.transform.position);
+        foreach (var layerGO in paralax01)
+            paralaxLayersPositions01.Add(layerGO, layerGO.transform.position);
     }
 
     private void FixedUpdate()
