@@ -126,7 +126,7 @@ public class GamerScript : CachedBehaviour
 		{
 			// Maps the tilt angle to a fraction of a full quarter turn. For example, 45° gives 0.5
 			// and -30° gives about -0.33.
-			return this.tiltAngle / 90f;
+			return this.tiltAngle / ANGLE_PER_VECTOR;
 		}
 	}
 
@@ -516,7 +516,7 @@ public class GamerScript : CachedBehaviour
 	public bool CanCollision()
 	{
 		// Collision handling is throttled to at most once per 0.1 s after SetCollision.
-		return Time.time - this.collisionTime > 0.1f;
+		return Time.time - this.collisionTime > collisionDelay;
 	}
 
 	public void SetCollision()
@@ -1051,11 +1051,11 @@ public class GamerScript : CachedBehaviour
 			// plus the fat coefficient, so between 2.15 and 3.15.
 			if (this.lastVelocity[0].magnitude < 1f)
 			{
-				this.jelly.m_Mass = 10f;
+				this.jelly.m_Mass = CRITICAL_MASS;
 			}
 			else
 			{
-				this.jelly.m_Mass = 2.15f + this.GetFatCoeff();
+				this.jelly.m_Mass = NORMAL_MASS + this.GetFatCoeff();
 			}
 		}
 	}
@@ -1163,7 +1163,7 @@ public class GamerScript : CachedBehaviour
 		// Tilt angle is the sideways acceleration times 90, clamped to the configured maximum
 		// either way. For example, x = 0.5 gives 45°, which becomes 30° if the maximum is 30.
 		// Normalizing first keeps x within [-1, 1], so the raw angle never exceeds ±90°.
-		this.tiltAngle = Mathf.Clamp(acceleration.x * 90f, -1f * this.maxAccelerometerAngleBySettings, this.maxAccelerometerAngleBySettings);
+		this.tiltAngle = Mathf.Clamp(acceleration.x * ANGLE_PER_VECTOR, -1f * this.maxAccelerometerAngleBySettings, this.maxAccelerometerAngleBySettings);
 		this.tiltAnglePercent = Mathf.InverseLerp(this.minAccelerometerAngleBySettings, this.maxAccelerometerAngleBySettings, this.tiltAngle);
 	}
 
@@ -1179,26 +1179,26 @@ public class GamerScript : CachedBehaviour
 
 	public void PlayHitAnimation()
 	{
-		if (this.animationGO != null && this.animationGO.GetClip("panda_hit01") != null)
+		if (this.animationGO != null && this.animationGO.GetClip(HIT_ANIM) != null)
 		{
 			// Any running clip is stopped so the hit clip always starts from the beginning.
 			if (this.animationGO.isPlaying)
 			{
 				this.animationGO.Stop();
 			}
-			this.animationGO.Play("panda_hit01");
+			this.animationGO.Play(HIT_ANIM);
 		}
 	}
 
 	private void PlayIdleAnimation()
 	{
-		if (this.animationGO != null && this.animationGO.GetClip("panda_idle01") != null)
+		if (this.animationGO != null && this.animationGO.GetClip(IDLE_ANIM) != null)
 		{
 			if (this.animationGO.isPlaying)
 			{
 				this.animationGO.Stop();
 			}
-			this.animationGO.Play("panda_idle01");
+			this.animationGO.Play(IDLE_ANIM);
 		}
 	}
 
@@ -1206,13 +1206,13 @@ public class GamerScript : CachedBehaviour
 	{
 		if (this.animationGO != null)
 		{
-			if (this.animationGO.GetClip("panda_idle01") != null)
+			if (this.animationGO.GetClip(IDLE_ANIM) != null)
 			{
-				this.animationGO["panda_idle01"].time = 0f;
+				this.animationGO[IDLE_ANIM].time = 0f;
 			}
-			if (this.animationGO.GetClip("panda_hit01") != null)
+			if (this.animationGO.GetClip(HIT_ANIM) != null)
 			{
-				this.animationGO["panda_hit01"].time = 0f;
+				this.animationGO[HIT_ANIM].time = 0f;
 			}
 			this.animationGO.Stop();
 		}
