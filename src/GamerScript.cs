@@ -201,18 +201,18 @@ public class GamerScript : CachedBehaviour
 		{
 			if (this.jelly != null && this.jelly.CentralPoint != null && this.jelly.CentralPoint.GameObject != null && !this.jelly.m_CentralBodyKinematic)
 			{
-				Vector2 zero = Vector2.zero;
+				Vector2 velocity = Vector2.zero;
 				foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
 				{
 					if (!current.IsDummy)
 					{
 						if (current.Body2D)
 						{
-							zero += current.Body2D.velocity;
+							velocity += current.Body2D.velocity;
 						}
 					}
 				}
-				return zero;
+				return velocity;
 			}
 			return Vector2.zero;
 		}
@@ -224,18 +224,18 @@ public class GamerScript : CachedBehaviour
 		{
 			if (this.jelly != null && this.jelly.CentralPoint != null && this.jelly.CentralPoint.GameObject != null && !this.jelly.m_CentralBodyKinematic)
 			{
-				Vector3 vector = Vector3.zero;
+				Vector3 velocity = Vector3.zero;
 				foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
 				{
 					if (!current.IsDummy)
 					{
 						if (current.Body3D)
 						{
-							vector += current.Body3D.velocity;
+							velocity += current.Body3D.velocity;
 						}
 					}
 				}
-				return vector;
+				return velocity;
 			}
 			return Vector3.zero;
 		}
@@ -269,7 +269,7 @@ public class GamerScript : CachedBehaviour
 	{
 		// Only the x component follows the tilt, while y and z keep the current gravity. For
 		// example, a 45° tilt with a coefficient of 10 gives x = 5.
-		return new Vector3(this.tiltGravity * (float)GameDictionaries.GlobalSettings.StageAccelerometerCoeff, this.gravity.y, this.gravity.z);
+		return new Vector3(this.tiltGravity * GameDictionaries.GlobalSettings.StageAccelerometerCoeff, this.gravity.y, this.gravity.z);
 	}
 
 	private void Awake()
@@ -429,11 +429,11 @@ public class GamerScript : CachedBehaviour
 
 	public T AddSkill<T>() where T : MonoBehaviour, ISkillScript
 	{
-		T t = base.gameObject.AddComponent<T>();
-		if (t != null)
+		T skill = base.gameObject.AddComponent<T>();
+		if (skill != null)
 		{
-			this.skills.Add(t);
-			return t;
+			this.skills.Add(skill);
+			return skill;
 		}
 		return null;
 	}
@@ -472,10 +472,10 @@ public class GamerScript : CachedBehaviour
 			return;
 		}
 		ESkillType skillType = except.skillEntity.SkillType;
-		List<ISkillScript> skills = this.GetSkills(skillType);
-		for (int i = 0; i < skills.Count; i++)
+		List<ISkillScript> sameTypeSkills = this.GetSkills(skillType);
+		for (int i = 0; i < sameTypeSkills.Count; i++)
 		{
-			ISkillScript skillScript = skills[i];
+			ISkillScript skillScript = sameTypeSkills[i];
 			if (skillScript != except)
 			{
 				this.RemoveSkill(skillScript);
@@ -539,11 +539,11 @@ public class GamerScript : CachedBehaviour
 
 	public void WaitAttempt()
 	{
-		GamerScript.JumpState jumpState = this.jumpState;
+		GamerScript.JumpState previousState = this.jumpState;
 		this.jumpState = GamerScript.JumpState.WAIT_ATTEMPT;
 		this.RemoveSkills();
 		this.SetEnabled(false);
-		Debug.Log(string.Format("Changing jump state from {0} to {1}", jumpState, this.jumpState));
+		Debug.Log(string.Format("Changing jump state from {0} to {1}", previousState, this.jumpState));
 	}
 
 	public void GameOver()
@@ -551,7 +551,7 @@ public class GamerScript : CachedBehaviour
 		// This only runs on the first call; repeated game-over calls are ignored.
 		if (this.jumpState != GamerScript.JumpState.GAMEOVER)
 		{
-			GamerScript.JumpState jumpState = this.jumpState;
+			GamerScript.JumpState previousState = this.jumpState;
 			this.jumpState = GamerScript.JumpState.GAMEOVER;
 			this.SetFreeze(true);
 			this.SetPosition(Stage2DController.StartMark);
@@ -567,7 +567,7 @@ public class GamerScript : CachedBehaviour
 			this.ResetRotation();
 			this.ResetGravity();
 			this.RemoveSkills();
-			Debug.Log(string.Format("Changing jump state from {0} to {1}", jumpState, this.jumpState));
+			Debug.Log(string.Format("Changing jump state from {0} to {1}", previousState, this.jumpState));
 		}
 	}
 
@@ -576,7 +576,7 @@ public class GamerScript : CachedBehaviour
 		// Once in GAMEOVER this does nothing. RetryStage sets PREPARE beforehand so it can pass.
 		if (this.jumpState != GamerScript.JumpState.GAMEOVER)
 		{
-			GamerScript.JumpState jumpState = this.jumpState;
+			GamerScript.JumpState previousState = this.jumpState;
 			this.jumpState = GamerScript.JumpState.PREPARE;
 			this.LoadRopePosition();
 			this.LoadOriginPosition();
@@ -598,7 +598,7 @@ public class GamerScript : CachedBehaviour
 			this.RemoveSkills();
 			this.PlayIdleAnimation();
 			StageScoreWindowV2.SetTopPanelVisible(false);
-			Debug.Log(string.Format("Changing jump state from {0} to {1}", jumpState, this.jumpState));
+			Debug.Log(string.Format("Changing jump state from {0} to {1}", previousState, this.jumpState));
 		}
 	}
 
@@ -679,8 +679,8 @@ public class GamerScript : CachedBehaviour
 			{
 				// The camera moves opposite to the vertical finger movement. The last position is
 				// updated each frame, so only the per-frame delta is applied.
-				float d = Input.mousePosition.y - StageGUIController.LastScrollPos.y;
-				CameraController.SetDeltaByHand(-d);
+				float scrollDelta = Input.mousePosition.y - StageGUIController.LastScrollPos.y;
+				CameraController.SetDeltaByHand(-scrollDelta);
 				StageGUIController.UpdateLastScrollPos(Input.mousePosition);
 			}
 			break;
@@ -700,7 +700,7 @@ public class GamerScript : CachedBehaviour
 	{
 		// Interaction requires the pointer inside the screen and the stage state. The score window
 		// is allowed only when it is the sole window shown.
-		return Input.mousePosition.y <= (float)Screen.height && Input.mousePosition.y >= 0f && Input.mousePosition.x <= (float)Screen.width && Input.mousePosition.x >= 0f && GlobalSequenceController.currentState.id == GlobalSequence.GlobalStateIds.STAGE && (!BaseWindowV4.ShowedWindowsType.Contains(typeof(StageScoreWindowV2)) || BaseWindowV4.ShowedWindowsType.Count <= 1);
+		return Input.mousePosition.y <= Screen.height && Input.mousePosition.y >= 0f && Input.mousePosition.x <= Screen.width && Input.mousePosition.x >= 0f && GlobalSequenceController.currentState.id == GlobalSequence.GlobalStateIds.STAGE && (!BaseWindowV4.ShowedWindowsType.Contains(typeof(StageScoreWindowV2)) || BaseWindowV4.ShowedWindowsType.Count <= 1);
 	}
 
 	private void Jump()
@@ -708,7 +708,7 @@ public class GamerScript : CachedBehaviour
 		// Launching is only allowed from PREPARE, so a release during flight does nothing.
 		if (this.jumpState == GamerScript.JumpState.PREPARE)
 		{
-			GamerScript.JumpState jumpState = this.jumpState;
+			GamerScript.JumpState previousState = this.jumpState;
 			this.jumpState = GamerScript.JumpState.JUMP;
 			this.BreakRope();
 			this.SetFreeze(false);
@@ -724,7 +724,7 @@ public class GamerScript : CachedBehaviour
 			GamerController.gamer.GamerStatistic.IncrementJumpCount();
 			AchievementController.Check(EAchievementType.STAGE_JUMPS);
 			StageScoreWindowV2.SetTopPanelVisible(true);
-			Debug.Log(string.Format("Changing jump state from {0} to {1}", jumpState, this.jumpState));
+			Debug.Log(string.Format("Changing jump state from {0} to {1}", previousState, this.jumpState));
 		}
 	}
 
@@ -817,11 +817,11 @@ public class GamerScript : CachedBehaviour
 
 	private float GetFatCoeff()
 	{
-		float num = (float)((int)GamerController.gamer.GamerParameters.YummiesInLastAttempt);
-		float num2 = (float)StageController.StageParameters.Goals.GetYummiesForStar(3);
+		float yummies = (int)GamerController.gamer.GamerParameters.YummiesInLastAttempt;
+		float yummiesForThreeStars = StageController.StageParameters.Goals.GetYummiesForStar(3);
 		// Yummies are capped at the three-star goal, so the result stays within [0, 1]. For
 		// example, 4 yummies against a goal of 8 gives 0.5, and 12 against 8 gives 1.
-		return Mathf.Min(num, num2) / num2;
+		return Mathf.Min(yummies, yummiesForThreeStars) / yummiesForThreeStars;
 	}
 
 	public void SetScale(Vector3 scale)
@@ -1138,7 +1138,7 @@ public class GamerScript : CachedBehaviour
 
 	private string GetGamerHitSound()
 	{
-		List<string> list = new List<string>
+		List<string> hitSounds = new List<string>
 		{
 			"gamer_hit",
 			"gamer_hit02",
@@ -1148,9 +1148,9 @@ public class GamerScript : CachedBehaviour
 			"gamer_hit06",
 			"gamer_hit07"
 		};
-		int index = UnityEngine.Random.Range(0, list.Count);
+		int index = UnityEngine.Random.Range(0, hitSounds.Count);
 		// The range excludes the upper bound, so the index is always valid for the non-empty list.
-		return (list.Count <= index) ? string.Empty : list[index];
+		return (hitSounds.Count <= index) ? string.Empty : hitSounds[index];
 	}
 
 	private void UpdateAccelerometer()
