@@ -202,13 +202,13 @@ public class GamerScript : CachedBehaviour
 			if (this.jelly != null && this.jelly.CentralPoint != null && this.jelly.CentralPoint.GameObject != null && !this.jelly.m_CentralBodyKinematic)
 			{
 				Vector2 velocity = Vector2.zero;
-				foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+				foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 				{
-					if (!current.IsDummy)
+					if (!point.IsDummy)
 					{
-						if (current.Body2D)
+						if (point.Body2D)
 						{
-							velocity += current.Body2D.velocity;
+							velocity += point.Body2D.velocity;
 						}
 					}
 				}
@@ -225,13 +225,13 @@ public class GamerScript : CachedBehaviour
 			if (this.jelly != null && this.jelly.CentralPoint != null && this.jelly.CentralPoint.GameObject != null && !this.jelly.m_CentralBodyKinematic)
 			{
 				Vector3 velocity = Vector3.zero;
-				foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+				foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 				{
-					if (!current.IsDummy)
+					if (!point.IsDummy)
 					{
-						if (current.Body3D)
+						if (point.Body3D)
 						{
-							velocity += current.Body3D.velocity;
+							velocity += point.Body3D.velocity;
 						}
 					}
 				}
@@ -493,9 +493,9 @@ public class GamerScript : CachedBehaviour
 
 	public bool ContainsSkill(ESkillType skillType)
 	{
-		foreach (ISkillScript current in this.skills)
+		foreach (ISkillScript skill in this.skills)
 		{
-			Debug.LogError("scriptType = " + current.skillEntity.SkillType);
+			Debug.LogError("scriptType = " + skill.skillEntity.SkillType);
 		}
 		return this.skills.Find((ISkillScript x) => x.skillEntity.SkillType == skillType) != null;
 	}
@@ -759,11 +759,11 @@ public class GamerScript : CachedBehaviour
 			// Frozen means every axis is locked. Unfrozen still locks z, keeping the body in the
 			// 2D plane.
 			RigidbodyConstraints constraints = (!value) ? RigidbodyConstraints.FreezePositionZ : RigidbodyConstraints.FreezeAll;
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy && current.Body3D)
+				if (!point.IsDummy && point.Body3D)
 				{
-					current.Body3D.constraints = constraints;
+					point.Body3D.constraints = constraints;
 				}
 			}
 		}
@@ -792,22 +792,22 @@ public class GamerScript : CachedBehaviour
 			// Every point moves by the same offset, so the soft body keeps its shape and only
 			// translates.
 			Vector3 offset = position - jellySprite.CentralPoint.GameObject.transform.position;
-			foreach (JellySprite.ReferencePoint current in jellySprite.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in jellySprite.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					current.GameObject.transform.position = current.GameObject.transform.position + offset;
+					point.GameObject.transform.position = point.GameObject.transform.position + offset;
 					if (resetVelocity)
 					{
-						if (current.Body2D)
+						if (point.Body2D)
 						{
-							current.Body2D.angularVelocity = 0f;
-							current.Body2D.velocity = Vector2.zero;
+							point.Body2D.angularVelocity = 0f;
+							point.Body2D.velocity = Vector2.zero;
 						}
-						else if (current.Body3D)
+						else if (point.Body3D)
 						{
-							current.Body3D.angularVelocity = Vector3.zero;
-							current.Body3D.velocity = Vector3.zero;
+							point.Body3D.angularVelocity = Vector3.zero;
+							point.Body3D.velocity = Vector3.zero;
 						}
 					}
 				}
@@ -829,11 +829,11 @@ public class GamerScript : CachedBehaviour
 		base.transform.localScale = scale;
 	}
 
-	public void AddForce(Vector3 vector)
+	public void AddForce(Vector3 force)
 	{
 		if (this.jelly != null)
 		{
-			this.jelly.AddForce(vector);
+			this.jelly.AddForce(force);
 		}
 	}
 
@@ -884,16 +884,16 @@ public class GamerScript : CachedBehaviour
 		this.originPosAndRotDictionary.Clear();
 		if (this.jelly != null && this.jelly.ReferencePoints != null)
 		{
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					ObscuredVector3[] value = new ObscuredVector3[]
+					ObscuredVector3[] posAndRot = new ObscuredVector3[]
 					{
-						current.GameObject.transform.position,
-						current.GameObject.transform.eulerAngles
+						point.GameObject.transform.position,
+						point.GameObject.transform.eulerAngles
 					};
-					this.originPosAndRotDictionary.Add(current, value);
+					this.originPosAndRotDictionary.Add(point, posAndRot);
 				}
 			}
 		}
@@ -901,24 +901,24 @@ public class GamerScript : CachedBehaviour
 
 	private void LoadOriginPosition()
 	{
-		foreach (JellySprite.ReferencePoint current in this.originPosAndRotDictionary.Keys)
+		foreach (JellySprite.ReferencePoint point in this.originPosAndRotDictionary.Keys)
 		{
-			if (current != null)
+			if (point != null)
 			{
-				current.GameObject.transform.position = this.originPosAndRotDictionary[current][0];
-				current.GameObject.transform.eulerAngles = this.originPosAndRotDictionary[current][1];
+				point.GameObject.transform.position = this.originPosAndRotDictionary[point][0];
+				point.GameObject.transform.eulerAngles = this.originPosAndRotDictionary[point][1];
 			}
 		}
 	}
 
 	private void LoadOriginPositionWithOffset(Vector3 offset)
 	{
-		foreach (JellySprite.ReferencePoint current in this.originPosAndRotDictionary.Keys)
+		foreach (JellySprite.ReferencePoint point in this.originPosAndRotDictionary.Keys)
 		{
-			if (current != null)
+			if (point != null)
 			{
-				current.GameObject.transform.position = this.originPosAndRotDictionary[current][0] + offset;
-				current.GameObject.transform.eulerAngles = this.originPosAndRotDictionary[current][1] + offset;
+				point.GameObject.transform.position = this.originPosAndRotDictionary[point][0] + offset;
+				point.GameObject.transform.eulerAngles = this.originPosAndRotDictionary[point][1] + offset;
 			}
 		}
 	}
@@ -930,18 +930,18 @@ public class GamerScript : CachedBehaviour
 		this.localPosAndRotDictionary.Clear();
 		if (this.jelly != null && this.jelly.ReferencePoints != null)
 		{
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					if (current != this.jelly.CentralPoint)
+					if (point != this.jelly.CentralPoint)
 					{
-						ObscuredVector3[] value = new ObscuredVector3[]
+						ObscuredVector3[] posAndRot = new ObscuredVector3[]
 						{
-							current.GameObject.transform.position - this.jelly.CentralPoint.GameObject.transform.position,
-							current.GameObject.transform.eulerAngles
+							point.GameObject.transform.position - this.jelly.CentralPoint.GameObject.transform.position,
+							point.GameObject.transform.eulerAngles
 						};
-						this.localPosAndRotDictionary.Add(current, value);
+						this.localPosAndRotDictionary.Add(point, posAndRot);
 					}
 				}
 			}
@@ -953,13 +953,13 @@ public class GamerScript : CachedBehaviour
 		// The central point's angle is captured before the points are repositioned, then reapplied
 		// around the centre by RotateAround.
 		float z = this.jelly.CentralPoint.GameObject.transform.eulerAngles.z;
-		foreach (KeyValuePair<JellySprite.ReferencePoint, ObscuredVector3[]> current in this.localPosAndRotDictionary)
+		foreach (KeyValuePair<JellySprite.ReferencePoint, ObscuredVector3[]> entry in this.localPosAndRotDictionary)
 		{
-			JellySprite.ReferencePoint key = current.Key;
-			ObscuredVector3[] value = current.Value;
-			if (key != null && key != this.jelly.CentralPoint)
+			JellySprite.ReferencePoint point = entry.Key;
+			ObscuredVector3[] posAndRot = entry.Value;
+			if (point != null && point != this.jelly.CentralPoint)
 			{
-				key.GameObject.transform.position = this.jelly.CentralPoint.GameObject.transform.position + value[0];
+				point.GameObject.transform.position = this.jelly.CentralPoint.GameObject.transform.position + posAndRot[0];
 			}
 		}
 		this.RotateAround(z);
@@ -972,11 +972,11 @@ public class GamerScript : CachedBehaviour
 			// The centre's rotation is zeroed first so that the final assignment leaves it at
 			// exactly the given angle, matching the rotated points.
 			this.jelly.CentralPoint.GameObject.transform.eulerAngles = Vector3.zero;
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					current.GameObject.transform.RotateAround(this.jelly.CentralPoint.GameObject.transform.position, Vector3.forward, angle);
+					point.GameObject.transform.RotateAround(this.jelly.CentralPoint.GameObject.transform.position, Vector3.forward, angle);
 				}
 			}
 			this.jelly.CentralPoint.GameObject.transform.eulerAngles = new Vector3(0f, 0f, angle);
@@ -987,19 +987,19 @@ public class GamerScript : CachedBehaviour
 	{
 		if (this.jelly.CentralPoint != null && this.jelly.CentralPoint.GameObject != null && !this.jelly.m_CentralBodyKinematic)
 		{
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					if (current.Body2D)
+					if (point.Body2D)
 					{
-						current.Body2D.angularVelocity = 0f;
-						current.Body2D.velocity = Vector2.zero;
+						point.Body2D.angularVelocity = 0f;
+						point.Body2D.velocity = Vector2.zero;
 					}
-					else if (current.Body3D)
+					else if (point.Body3D)
 					{
-						current.Body3D.angularVelocity = Vector3.zero;
-						current.Body3D.velocity = Vector3.zero;
+						point.Body3D.angularVelocity = Vector3.zero;
+						point.Body3D.velocity = Vector3.zero;
 					}
 				}
 			}
@@ -1010,17 +1010,17 @@ public class GamerScript : CachedBehaviour
 	{
 		if (this.jelly.CentralPoint != null && this.jelly.CentralPoint.GameObject != null)
 		{
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					if (current.Body2D)
+					if (point.Body2D)
 					{
 						continue;
 					}
-					if (current.Body3D)
+					if (point.Body3D)
 					{
-						current.Body3D.constraints = RigidbodyConstraints.FreezePositionZ;
+						point.Body3D.constraints = RigidbodyConstraints.FreezePositionZ;
 					}
 				}
 			}
@@ -1076,26 +1076,26 @@ public class GamerScript : CachedBehaviour
 		{
 			if (newValue)
 			{
-				foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+				foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 				{
 					// The freeze from before the pause comes back: a body frozen then stays so.
-					if (this.savedConstraints.ContainsKey(current))
+					if (this.savedConstraints.ContainsKey(point))
 					{
-						current.Body3D.constraints = this.savedConstraints[current];
+						point.Body3D.constraints = this.savedConstraints[point];
 					}
 					// Velocities are restored only on non-kinematic bodies; positions are restored
 					// regardless.
-					if (this.savedVelocity.ContainsKey(current) && !current.Body3D.isKinematic)
+					if (this.savedVelocity.ContainsKey(point) && !point.Body3D.isKinematic)
 					{
-						current.Body3D.velocity = this.savedVelocity[current];
+						point.Body3D.velocity = this.savedVelocity[point];
 					}
-					if (this.savedAngularVelocity.ContainsKey(current) && !current.Body3D.isKinematic)
+					if (this.savedAngularVelocity.ContainsKey(point) && !point.Body3D.isKinematic)
 					{
-						current.Body3D.angularVelocity = this.savedAngularVelocity[current];
+						point.Body3D.angularVelocity = this.savedAngularVelocity[point];
 					}
-					if (this.savedLocalPosition.ContainsKey(current))
+					if (this.savedLocalPosition.ContainsKey(point))
 					{
-						current.GameObject.transform.localPosition = this.savedLocalPosition[current];
+						point.GameObject.transform.localPosition = this.savedLocalPosition[point];
 					}
 				}
 			}
@@ -1107,16 +1107,16 @@ public class GamerScript : CachedBehaviour
 				this.savedAngularVelocity.Clear();
 				this.savedLocalPosition.Clear();
 				this.savedConstraints.Clear();
-				foreach (JellySprite.ReferencePoint current2 in this.jelly.ReferencePoints)
+				foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 				{
 					// A dummy point without a body keeps only its position.
-					if (current2.Body3D)
+					if (point.Body3D)
 					{
-						this.savedConstraints.Add(current2, current2.Body3D.constraints);
-						this.savedVelocity.Add(current2, current2.Body3D.velocity);
-						this.savedAngularVelocity.Add(current2, current2.Body3D.angularVelocity);
+						this.savedConstraints.Add(point, point.Body3D.constraints);
+						this.savedVelocity.Add(point, point.Body3D.velocity);
+						this.savedAngularVelocity.Add(point, point.Body3D.angularVelocity);
 					}
-					this.savedLocalPosition.Add(current2, current2.GameObject.transform.localPosition);
+					this.savedLocalPosition.Add(point, point.GameObject.transform.localPosition);
 				}
 				this.SetFreeze(true);
 			}
