@@ -108,9 +108,9 @@ public class AntigravitySkillBaloon : CachedBehaviour
 			Vector3 v2 = v1 + Physics.gravity;
 			// v2 - v1 is just Physics.gravity, so position cancels out. Example: gravity (0,
 			// -9.81) gives -90°, so z = -180 and the sprite's local up axis points along gravity.
-			float radAngle = Mathf.Atan2(v2.y - v1.y, v2.x - v1.x)*Mathf.Rad2Deg - 90;
+			float angle = Mathf.Atan2(v2.y - v1.y, v2.x - v1.x)*Mathf.Rad2Deg - 90;
 			
-			spriteRenderer.transform.eulerAngles = new Vector3(0.0f, 0.0f, radAngle);
+			spriteRenderer.transform.eulerAngles = new Vector3(0.0f, 0.0f, angle);
 		}
 	}
 

@@ -137,9 +137,9 @@ public class AntigravitySkillScript : CachedBehaviour, ISkillScript
 			// effect.
 			uniqueData = JsonReader.Deserialize<AntigravitySkillUniqueData>(skillEntity.UniqueData);
 			
-			GameObject gameObject = AssetController.Load(uniqueData.BaloonPrefabName);
+			GameObject baloonPrefab = AssetController.Load(uniqueData.BaloonPrefabName);
 			
-			GameObject antigravityBaloonGO = (GameObject)Instantiate(gameObject);
+			GameObject antigravityBaloonGO = (GameObject)Instantiate(baloonPrefab);
 			
 			if (antigravityBaloonGO != null) 
 			{

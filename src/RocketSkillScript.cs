@@ -108,13 +108,13 @@ public class RocketSkillScript : CachedBehaviour, ISkillScript
 		{		
 			uniqueData = JsonReader.Deserialize<RocketSkillUniqueData>(skillEntity.UniqueData);
 			
-			GameObject gameObject = AssetController.Load(uniqueData.PrefabName);
+			GameObject rocketPrefab = AssetController.Load(uniqueData.PrefabName);
 			
-			GameObject rsoGO = (GameObject)Instantiate(gameObject);
+			GameObject rocketSkillObjectGO = (GameObject)Instantiate(rocketPrefab);
 			
-			if (rsoGO != null) 
+			if (rocketSkillObjectGO != null) 
 			{
-				rocketSkillObject = rsoGO.GetComponent<RocketSkillObject>();
+				rocketSkillObject = rocketSkillObjectGO.GetComponent<RocketSkillObject>();
 				
 				if (rocketSkillObject != null)
 				{
