@@ -328,13 +328,12 @@ public class StageController : MonoBehaviour
             gamerParams.SetEndTime();
             
             long stageId = StageParameters.StageId;
-            // Despite its name, this is the elapsed time from start to end, truncated to whole
-            // seconds.
-            int timeLeftInSeconds = (int)gamerParams.TimeEnded.Subtract(gamerParams.TimeStarted).TotalSeconds;
+            // The elapsed time from start to end, truncated to whole seconds.
+            int elapsedSeconds = (int)gamerParams.TimeEnded.Subtract(gamerParams.TimeStarted).TotalSeconds;
             List<long> collectedGiftsIds = gamerParams.GetCollectedGiftsIds();
             List<long> collectedToysIds = gamerParams.GetCollectedToysIds();
             
-            return new StageResult(type, failReason, stageId, (int)gamerParams.Score, (int)gamerParams.AttemptsLeft, (int)gamerParams.YummiesCurrent, collectedToysIds, timeLeftInSeconds, collectedGiftsIds);
+            return new StageResult(type, failReason, stageId, (int)gamerParams.Score, (int)gamerParams.AttemptsLeft, (int)gamerParams.YummiesCurrent, collectedToysIds, elapsedSeconds, collectedGiftsIds);
         }
         
         return null;
