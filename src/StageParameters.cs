@@ -153,7 +153,7 @@ public class StageParameters{
     /// LoadGamer().LoadGamerParameters().LoadStageObjects().
     /// </summary>
     public StageParameters LoadGamer(){
-        GameObject gamerObject = (GameObject) Object.Instantiate(AssetController.Load("Prefabs/Gamer/Gamer"));
+        GameObject gamerObject = (GameObject) Object.Instantiate(AssetController.Load(StageController.GAMER_PREFAB_NAME));
         if (gamerObject != null) {
             // Strips the Unity "(Clone)" suffix so the gamer object keeps the plain prefab name.
             gamerObject.name = gamerObject.name.Replace("(Clone)", string.Empty);
