@@ -109,14 +109,14 @@ public class StageResult  {
     private void CalculateCustomizes() {
         Customizes = new List<long>();
         foreach (var giftId in Gifts) {
-            UsableObjectEntity ue = GameDictionaries.GetUsableObjectById(giftId);
-            if (ue == null) {
+            UsableObjectEntity usableEntity = GameDictionaries.GetUsableObjectById(giftId);
+            if (usableEntity == null) {
                 // A gift id with no usable entity is skipped; the gifts after it are still checked.
                 continue;
             }
 
-            if (ue.HasCustomizes()) {
-                Customizes.Add(ue.CustomizeId);
+            if (usableEntity.HasCustomizes()) {
+                Customizes.Add(usableEntity.CustomizeId);
             }
         }
     }
