@@ -115,7 +115,7 @@ public class Stage2DController : CachedBehaviour
 	{
 		get
 		{
-			int wasHeight = Screen.height;
+			int screenHeight = Screen.height;
 			// Clamped to at least 2 so that scaleSize and the half-height used in the Photoshop
 			// conversions stay finite and non-zero.
 			int height = Mathf.Max(2, sourceHeight);
@@ -123,9 +123,9 @@ public class Stage2DController : CachedBehaviour
 
 			// In portrait, the virtual height grows by the screen's aspect ratio. For example,
 			// 1536 on a 1080x1920 screen becomes round(1536 * 1.778) = 2731.
-			if(shrinkPortraitUI && wasHeight > width)
+			if(shrinkPortraitUI && screenHeight > width)
 			{
-				height = Mathf.RoundToInt(height * ((float)(wasHeight) / width));
+				height = Mathf.RoundToInt(height * ((float)(screenHeight) / width));
 			}
 
 			return (adjustByDPI) ? NGUIMath.AdjustByDPI(height) : height;
