@@ -77,8 +77,7 @@ public class PoolObject
 
 	private GameObject DefaultCreateInstance(UnityEngine.Object prefab)
 	{
-		GameObject go = UnityEngine.Object.Instantiate (prefab) as GameObject;
-		return go;
+		return UnityEngine.Object.Instantiate (prefab) as GameObject;
 	}
 
 	private List <GameObject> GetListForPrefab(UnityEngine.Object prefab)
@@ -127,7 +126,7 @@ public class PoolObject
 		
 		// Searching free object in the pool
 		bool removedNull = false;
-		GameObject getFreeObject = null;
+		GameObject freeObject = null;
 		foreach (GameObject currentObj in list)
 		{
 			// Only the first destroyed entry is logged so a pool full of them does not flood the
@@ -143,7 +142,7 @@ public class PoolObject
 			{
 				// The first inactive instance is reused, so an object that deactivates itself also
 				// goes back into circulation.
-				getFreeObject = currentObj;
+				freeObject = currentObj;
 				break;
 			}
 		}
@@ -154,9 +153,9 @@ public class PoolObject
 		}
 		
 		// return object
-		if (getFreeObject != null)
+		if (freeObject != null)
 		{
-			return getFreeObject;
+			return freeObject;
 		}
 		// create new
 		return CreateNewObjectInPool(prefab);
