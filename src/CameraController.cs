@@ -176,7 +176,7 @@ public class CameraController : MonoBehaviour
 	/// </summary>
 	private EScreenPropotion GetScreenPropotion(Camera camera)
 	{
-		double raw = (double)camera.pixelWidth / (double)camera.pixelHeight;
+		double raw = (double)camera.pixelWidth / camera.pixelHeight;
 		double prop = Math.Round(raw, 2);
 		EScreenPropotion result = EScreenPropotion._16x9;
 		if (IsProportionSimilar(prop, CAMERA_PROPORTION_16_10))
@@ -320,10 +320,9 @@ public class CameraController : MonoBehaviour
 		if (!IsPreviewMode && instance.lowerObjectPosition != Vector3.zero)
 		{
 			IsPreviewMode = true;
-			Vector3 targetPos = instance.minPosition;
 			// Sweeps down to the lowest basket, then BackPreview sweeps back to the top, and
 			// CancelPreview ends the preview.
-			instance.StartCoroutine(instance.MoveCamera(targetPos, instance.BackPreview));
+			instance.StartCoroutine(instance.MoveCamera(instance.minPosition, instance.BackPreview));
 		}
 	}
 	
