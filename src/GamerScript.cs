@@ -310,26 +310,26 @@ public class GamerScript : CachedBehaviour
 	{
 		// Unsubscribing first means a repeated call never leaves handlers attached twice.
 		this.UnsubscribeToEvents();
-		this.jelly.OnJellyPreCreated += new Action(this.OnJellyPreCreated);
-		this.jelly.OnJellyCreated += new Action(this.OnJellyCreated);
-		GlobalSettingsController.OnGlobalEnabledChanged += new Action<bool>(this.OnGlobalEnabledChanged);
-		StageGUIController.OnMouseDown += new Action(this.OnMouseDown);
-		StageGUIController.OnMouseUp += new Action(this.OnMouseUp);
-		StageGUIController.OnMousePress += new Action(this.OnMousePress);
-		StageGUIController.OnInteractAlarmStart += new Action(this.StartAlarm);
-		StageGUIController.OnInteractAlarmStop += new Action(this.StopAlarm);
+		this.jelly.OnJellyPreCreated += this.OnJellyPreCreated;
+		this.jelly.OnJellyCreated += this.OnJellyCreated;
+		GlobalSettingsController.OnGlobalEnabledChanged += this.OnGlobalEnabledChanged;
+		StageGUIController.OnMouseDown += this.OnMouseDown;
+		StageGUIController.OnMouseUp += this.OnMouseUp;
+		StageGUIController.OnMousePress += this.OnMousePress;
+		StageGUIController.OnInteractAlarmStart += this.StartAlarm;
+		StageGUIController.OnInteractAlarmStop += this.StopAlarm;
 	}
 
 	private void UnsubscribeToEvents()
 	{
-		this.jelly.OnJellyPreCreated -= new Action(this.OnJellyPreCreated);
-		this.jelly.OnJellyCreated -= new Action(this.OnJellyCreated);
-		GlobalSettingsController.OnGlobalEnabledChanged -= new Action<bool>(this.OnGlobalEnabledChanged);
-		StageGUIController.OnMouseDown -= new Action(this.OnMouseDown);
-		StageGUIController.OnMouseUp -= new Action(this.OnMouseUp);
-		StageGUIController.OnMousePress -= new Action(this.OnMousePress);
-		StageGUIController.OnInteractAlarmStart -= new Action(this.StartAlarm);
-		StageGUIController.OnInteractAlarmStop -= new Action(this.StopAlarm);
+		this.jelly.OnJellyPreCreated -= this.OnJellyPreCreated;
+		this.jelly.OnJellyCreated -= this.OnJellyCreated;
+		GlobalSettingsController.OnGlobalEnabledChanged -= this.OnGlobalEnabledChanged;
+		StageGUIController.OnMouseDown -= this.OnMouseDown;
+		StageGUIController.OnMouseUp -= this.OnMouseUp;
+		StageGUIController.OnMousePress -= this.OnMousePress;
+		StageGUIController.OnInteractAlarmStart -= this.StartAlarm;
+		StageGUIController.OnInteractAlarmStop -= this.StopAlarm;
 	}
 
 	private void OnJellyPreCreated()
