@@ -253,7 +253,7 @@ public class GamerScript : CachedBehaviour
 	{
 		get
 		{
-			return (!(this.bodyGO != null)) ? "Blob" : this.bodyGO.tag;
+			return (this.bodyGO == null) ? "Blob" : this.bodyGO.tag;
 		}
 	}
 
@@ -875,7 +875,6 @@ public class GamerScript : CachedBehaviour
 			yield return null;
 		}
 		this.rope.gameObject.SetActive(false);
-		yield break;
 	}
 
 	private void SaveOriginPositions()
