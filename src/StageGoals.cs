@@ -80,13 +80,12 @@ public class StageGoals{
         // whatever order the data arrives in.
         List<int> targetYummies = entity.YummiesByStar.ToList();
         targetYummies.Sort();
-        int counting = targetYummies.Count;
+        int count = targetYummies.Count;
         // Always fills exactly keys 1..3; values beyond the third are ignored and missing ones get
         // UNSETTED_TARGET_COUNT.
         for (int star = 0; star < 3; star++){
-            if (star < counting){
-                int yummies = targetYummies[star];
-                yummiesByStars.Add(star + 1, yummies);
+            if (star < count){
+                yummiesByStars.Add(star + 1, targetYummies[star]);
             }
             else{
                 yummiesByStars.Add(star + 1, UNSETTED_TARGET_COUNT);
