@@ -349,7 +349,6 @@ public class CameraController : MonoBehaviour
 	{
 		float curDuration = 0f;
 		Vector3 startPosition = MainCamera.transform.position;
-		Vector3 targetPosition = dest;
 		
 		while(curDuration < cameraMovingDuration)
 		{
@@ -358,7 +357,7 @@ public class CameraController : MonoBehaviour
 			{
 				curDuration += Time.deltaTime;
 				float sinePart = Mathf.Sin(0.5f * Mathf.PI * curDuration/cameraMovingDuration);
-				MainCamera.transform.position = Vector3.Lerp(startPosition, targetPosition, sinePart);
+				MainCamera.transform.position = Vector3.Lerp(startPosition, dest, sinePart);
 			}
 		}
 
