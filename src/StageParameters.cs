@@ -75,10 +75,9 @@ public class StageParameters{
         get{
             // True only while at least one customize-carrying object on the stage is still
             // unopened for the current gamer.
-            List<BaseUsableObject> list = usableObjects.Values.ToList().FindAll(x => x.HasCustomizes);
-            int countOpened = list.Count(x=>GamerController.gamer.GamerCustomize.IsOpenedCustomize(x));
-            int result = list.Count - countOpened;
-            return (result > 0);
+            List<BaseUsableObject> withCustomizes = usableObjects.Values.ToList().FindAll(x => x.HasCustomizes);
+            int countOpened = withCustomizes.Count(x=>GamerController.gamer.GamerCustomize.IsOpenedCustomize(x));
+            return (withCustomizes.Count - countOpened > 0);
         }
     }
 
