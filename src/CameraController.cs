@@ -176,7 +176,7 @@ public class CameraController : MonoBehaviour
 	/// </summary>
 	private EScreenPropotion GetScreenPropotion(Camera camera)
 	{
-		double raw = (double)camera.pixelWidth / (double)camera.pixelHeight;
+		double raw = (double)camera.pixelWidth / camera.pixelHeight;
 		double prop = Math.Round(raw, 2);
 		EScreenPropotion result = EScreenPropotion._16x9;
 		if (IsProportionSimilar(prop, CAMERA_PROPORTION_16_10))
@@ -320,10 +320,9 @@ public class CameraController : MonoBehaviour
 		if (!IsPreviewMode && instance.lowerObjectPosition != Vector3.zero)
 		{
 			IsPreviewMode = true;
-			Vector3 targetPos = instance.minPosition;
 			// Sweeps down to the lowest basket, then BackPreview sweeps back to the top, and
 			// CancelPreview ends the preview.
-			instance.StartCoroutine(instance.MoveCamera(targetPos, instance.BackPreview));
+			instance.StartCoroutine(instance.MoveCamera(instance.minPosition, instance.BackPreview));
 		}
 	}
 	
@@ -350,7 +349,6 @@ public class CameraController : MonoBehaviour
 	{
 		float curDuration = 0f;
 		Vector3 startPosition = MainCamera.transform.position;
-		Vector3 targetPosition = dest;
 		
 		while(curDuration < cameraMovingDuration)
 		{
@@ -359,7 +357,7 @@ public class CameraController : MonoBehaviour
 			{
 				curDuration += Time.deltaTime;
 				float sinePart = Mathf.Sin(0.5f * Mathf.PI * curDuration/cameraMovingDuration);
-				MainCamera.transform.position = Vector3.Lerp(startPosition, targetPosition, sinePart);
+				MainCamera.transform.position = Vector3.Lerp(startPosition, dest, sinePart);
 			}
 		}
 

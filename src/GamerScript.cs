@@ -126,7 +126,7 @@ public class GamerScript : CachedBehaviour
 		{
 			// Maps the tilt angle to a fraction of a full quarter turn. For example, 45° gives 0.5
 			// and -30° gives about -0.33.
-			return this.tiltAngle / 90f;
+			return this.tiltAngle / ANGLE_PER_VECTOR;
 		}
 	}
 
@@ -201,18 +201,18 @@ public class GamerScript : CachedBehaviour
 		{
 			if (this.jelly != null && this.jelly.CentralPoint != null && this.jelly.CentralPoint.GameObject != null && !this.jelly.m_CentralBodyKinematic)
 			{
-				Vector2 zero = Vector2.zero;
-				foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+				Vector2 velocity = Vector2.zero;
+				foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 				{
-					if (!current.IsDummy)
+					if (!point.IsDummy)
 					{
-						if (current.Body2D)
+						if (point.Body2D)
 						{
-							zero += current.Body2D.velocity;
+							velocity += point.Body2D.velocity;
 						}
 					}
 				}
-				return zero;
+				return velocity;
 			}
 			return Vector2.zero;
 		}
@@ -224,18 +224,18 @@ public class GamerScript : CachedBehaviour
 		{
 			if (this.jelly != null && this.jelly.CentralPoint != null && this.jelly.CentralPoint.GameObject != null && !this.jelly.m_CentralBodyKinematic)
 			{
-				Vector3 vector = Vector3.zero;
-				foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+				Vector3 velocity = Vector3.zero;
+				foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 				{
-					if (!current.IsDummy)
+					if (!point.IsDummy)
 					{
-						if (current.Body3D)
+						if (point.Body3D)
 						{
-							vector += current.Body3D.velocity;
+							velocity += point.Body3D.velocity;
 						}
 					}
 				}
-				return vector;
+				return velocity;
 			}
 			return Vector3.zero;
 		}
@@ -253,7 +253,7 @@ public class GamerScript : CachedBehaviour
 	{
 		get
 		{
-			return (!(this.bodyGO != null)) ? "Blob" : this.bodyGO.tag;
+			return (this.bodyGO == null) ? "Blob" : this.bodyGO.tag;
 		}
 	}
 
@@ -269,7 +269,7 @@ public class GamerScript : CachedBehaviour
 	{
 		// Only the x component follows the tilt, while y and z keep the current gravity. For
 		// example, a 45° tilt with a coefficient of 10 gives x = 5.
-		return new Vector3(this.tiltGravity * (float)GameDictionaries.GlobalSettings.StageAccelerometerCoeff, this.gravity.y, this.gravity.z);
+		return new Vector3(this.tiltGravity * GameDictionaries.GlobalSettings.StageAccelerometerCoeff, this.gravity.y, this.gravity.z);
 	}
 
 	private void Awake()
@@ -310,26 +310,26 @@ public class GamerScript : CachedBehaviour
 	{
 		// Unsubscribing first means a repeated call never leaves handlers attached twice.
 		this.UnsubscribeToEvents();
-		this.jelly.OnJellyPreCreated += new Action(this.OnJellyPreCreated);
-		this.jelly.OnJellyCreated += new Action(this.OnJellyCreated);
-		GlobalSettingsController.OnGlobalEnabledChanged += new Action<bool>(this.OnGlobalEnabledChanged);
-		StageGUIController.OnMouseDown += new Action(this.OnMouseDown);
-		StageGUIController.OnMouseUp += new Action(this.OnMouseUp);
-		StageGUIController.OnMousePress += new Action(this.OnMousePress);
-		StageGUIController.OnInteractAlarmStart += new Action(this.StartAlarm);
-		StageGUIController.OnInteractAlarmStop += new Action(this.StopAlarm);
+		this.jelly.OnJellyPreCreated += this.OnJellyPreCreated;
+		this.jelly.OnJellyCreated += this.OnJellyCreated;
+		GlobalSettingsController.OnGlobalEnabledChanged += this.OnGlobalEnabledChanged;
+		StageGUIController.OnMouseDown += this.OnMouseDown;
+		StageGUIController.OnMouseUp += this.OnMouseUp;
+		StageGUIController.OnMousePress += this.OnMousePress;
+		StageGUIController.OnInteractAlarmStart += this.StartAlarm;
+		StageGUIController.OnInteractAlarmStop += this.StopAlarm;
 	}
 
 	private void UnsubscribeToEvents()
 	{
-		this.jelly.OnJellyPreCreated -= new Action(this.OnJellyPreCreated);
-		this.jelly.OnJellyCreated -= new Action(this.OnJellyCreated);
-		GlobalSettingsController.OnGlobalEnabledChanged -= new Action<bool>(this.OnGlobalEnabledChanged);
-		StageGUIController.OnMouseDown -= new Action(this.OnMouseDown);
-		StageGUIController.OnMouseUp -= new Action(this.OnMouseUp);
-		StageGUIController.OnMousePress -= new Action(this.OnMousePress);
-		StageGUIController.OnInteractAlarmStart -= new Action(this.StartAlarm);
-		StageGUIController.OnInteractAlarmStop -= new Action(this.StopAlarm);
+		this.jelly.OnJellyPreCreated -= this.OnJellyPreCreated;
+		this.jelly.OnJellyCreated -= this.OnJellyCreated;
+		GlobalSettingsController.OnGlobalEnabledChanged -= this.OnGlobalEnabledChanged;
+		StageGUIController.OnMouseDown -= this.OnMouseDown;
+		StageGUIController.OnMouseUp -= this.OnMouseUp;
+		StageGUIController.OnMousePress -= this.OnMousePress;
+		StageGUIController.OnInteractAlarmStart -= this.StartAlarm;
+		StageGUIController.OnInteractAlarmStop -= this.StopAlarm;
 	}
 
 	private void OnJellyPreCreated()
@@ -429,11 +429,11 @@ public class GamerScript : CachedBehaviour
 
 	public T AddSkill<T>() where T : MonoBehaviour, ISkillScript
 	{
-		T t = base.gameObject.AddComponent<T>();
-		if (t != null)
+		T skill = base.gameObject.AddComponent<T>();
+		if (skill != null)
 		{
-			this.skills.Add(t);
-			return t;
+			this.skills.Add(skill);
+			return skill;
 		}
 		return null;
 	}
@@ -472,10 +472,10 @@ public class GamerScript : CachedBehaviour
 			return;
 		}
 		ESkillType skillType = except.skillEntity.SkillType;
-		List<ISkillScript> skills = this.GetSkills(skillType);
-		for (int i = 0; i < skills.Count; i++)
+		List<ISkillScript> sameTypeSkills = this.GetSkills(skillType);
+		for (int i = 0; i < sameTypeSkills.Count; i++)
 		{
-			ISkillScript skillScript = skills[i];
+			ISkillScript skillScript = sameTypeSkills[i];
 			if (skillScript != except)
 			{
 				this.RemoveSkill(skillScript);
@@ -493,9 +493,9 @@ public class GamerScript : CachedBehaviour
 
 	public bool ContainsSkill(ESkillType skillType)
 	{
-		foreach (ISkillScript current in this.skills)
+		foreach (ISkillScript skill in this.skills)
 		{
-			Debug.LogError("scriptType = " + current.skillEntity.SkillType);
+			Debug.LogError("scriptType = " + skill.skillEntity.SkillType);
 		}
 		return this.skills.Find((ISkillScript x) => x.skillEntity.SkillType == skillType) != null;
 	}
@@ -516,7 +516,7 @@ public class GamerScript : CachedBehaviour
 	public bool CanCollision()
 	{
 		// Collision handling is throttled to at most once per 0.1 s after SetCollision.
-		return Time.time - this.collisionTime > 0.1f;
+		return Time.time - this.collisionTime > collisionDelay;
 	}
 
 	public void SetCollision()
@@ -539,11 +539,11 @@ public class GamerScript : CachedBehaviour
 
 	public void WaitAttempt()
 	{
-		GamerScript.JumpState jumpState = this.jumpState;
+		GamerScript.JumpState previousState = this.jumpState;
 		this.jumpState = GamerScript.JumpState.WAIT_ATTEMPT;
 		this.RemoveSkills();
 		this.SetEnabled(false);
-		Debug.Log(string.Format("Changing jump state from {0} to {1}", jumpState, this.jumpState));
+		Debug.Log(string.Format("Changing jump state from {0} to {1}", previousState, this.jumpState));
 	}
 
 	public void GameOver()
@@ -551,7 +551,7 @@ public class GamerScript : CachedBehaviour
 		// This only runs on the first call; repeated game-over calls are ignored.
 		if (this.jumpState != GamerScript.JumpState.GAMEOVER)
 		{
-			GamerScript.JumpState jumpState = this.jumpState;
+			GamerScript.JumpState previousState = this.jumpState;
 			this.jumpState = GamerScript.JumpState.GAMEOVER;
 			this.SetFreeze(true);
 			this.SetPosition(Stage2DController.StartMark);
@@ -567,7 +567,7 @@ public class GamerScript : CachedBehaviour
 			this.ResetRotation();
 			this.ResetGravity();
 			this.RemoveSkills();
-			Debug.Log(string.Format("Changing jump state from {0} to {1}", jumpState, this.jumpState));
+			Debug.Log(string.Format("Changing jump state from {0} to {1}", previousState, this.jumpState));
 		}
 	}
 
@@ -576,7 +576,7 @@ public class GamerScript : CachedBehaviour
 		// Once in GAMEOVER this does nothing. RetryStage sets PREPARE beforehand so it can pass.
 		if (this.jumpState != GamerScript.JumpState.GAMEOVER)
 		{
-			GamerScript.JumpState jumpState = this.jumpState;
+			GamerScript.JumpState previousState = this.jumpState;
 			this.jumpState = GamerScript.JumpState.PREPARE;
 			this.LoadRopePosition();
 			this.LoadOriginPosition();
@@ -598,7 +598,7 @@ public class GamerScript : CachedBehaviour
 			this.RemoveSkills();
 			this.PlayIdleAnimation();
 			StageScoreWindowV2.SetTopPanelVisible(false);
-			Debug.Log(string.Format("Changing jump state from {0} to {1}", jumpState, this.jumpState));
+			Debug.Log(string.Format("Changing jump state from {0} to {1}", previousState, this.jumpState));
 		}
 	}
 
@@ -679,8 +679,8 @@ public class GamerScript : CachedBehaviour
 			{
 				// The camera moves opposite to the vertical finger movement. The last position is
 				// updated each frame, so only the per-frame delta is applied.
-				float d = Input.mousePosition.y - StageGUIController.LastScrollPos.y;
-				CameraController.SetDeltaByHand(-d);
+				float scrollDelta = Input.mousePosition.y - StageGUIController.LastScrollPos.y;
+				CameraController.SetDeltaByHand(-scrollDelta);
 				StageGUIController.UpdateLastScrollPos(Input.mousePosition);
 			}
 			break;
@@ -700,7 +700,7 @@ public class GamerScript : CachedBehaviour
 	{
 		// Interaction requires the pointer inside the screen and the stage state. The score window
 		// is allowed only when it is the sole window shown.
-		return Input.mousePosition.y <= (float)Screen.height && Input.mousePosition.y >= 0f && Input.mousePosition.x <= (float)Screen.width && Input.mousePosition.x >= 0f && GlobalSequenceController.currentState.id == GlobalSequence.GlobalStateIds.STAGE && (!BaseWindowV4.ShowedWindowsType.Contains(typeof(StageScoreWindowV2)) || BaseWindowV4.ShowedWindowsType.Count <= 1);
+		return Input.mousePosition.y <= Screen.height && Input.mousePosition.y >= 0f && Input.mousePosition.x <= Screen.width && Input.mousePosition.x >= 0f && GlobalSequenceController.currentState.id == GlobalSequence.GlobalStateIds.STAGE && (!BaseWindowV4.ShowedWindowsType.Contains(typeof(StageScoreWindowV2)) || BaseWindowV4.ShowedWindowsType.Count <= 1);
 	}
 
 	private void Jump()
@@ -708,7 +708,7 @@ public class GamerScript : CachedBehaviour
 		// Launching is only allowed from PREPARE, so a release during flight does nothing.
 		if (this.jumpState == GamerScript.JumpState.PREPARE)
 		{
-			GamerScript.JumpState jumpState = this.jumpState;
+			GamerScript.JumpState previousState = this.jumpState;
 			this.jumpState = GamerScript.JumpState.JUMP;
 			this.BreakRope();
 			this.SetFreeze(false);
@@ -724,7 +724,7 @@ public class GamerScript : CachedBehaviour
 			GamerController.gamer.GamerStatistic.IncrementJumpCount();
 			AchievementController.Check(EAchievementType.STAGE_JUMPS);
 			StageScoreWindowV2.SetTopPanelVisible(true);
-			Debug.Log(string.Format("Changing jump state from {0} to {1}", jumpState, this.jumpState));
+			Debug.Log(string.Format("Changing jump state from {0} to {1}", previousState, this.jumpState));
 		}
 	}
 
@@ -759,11 +759,11 @@ public class GamerScript : CachedBehaviour
 			// Frozen means every axis is locked. Unfrozen still locks z, keeping the body in the
 			// 2D plane.
 			RigidbodyConstraints constraints = (!value) ? RigidbodyConstraints.FreezePositionZ : RigidbodyConstraints.FreezeAll;
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy && current.Body3D)
+				if (!point.IsDummy && point.Body3D)
 				{
-					current.Body3D.constraints = constraints;
+					point.Body3D.constraints = constraints;
 				}
 			}
 		}
@@ -792,22 +792,22 @@ public class GamerScript : CachedBehaviour
 			// Every point moves by the same offset, so the soft body keeps its shape and only
 			// translates.
 			Vector3 offset = position - jellySprite.CentralPoint.GameObject.transform.position;
-			foreach (JellySprite.ReferencePoint current in jellySprite.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in jellySprite.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					current.GameObject.transform.position = current.GameObject.transform.position + offset;
+					point.GameObject.transform.position = point.GameObject.transform.position + offset;
 					if (resetVelocity)
 					{
-						if (current.Body2D)
+						if (point.Body2D)
 						{
-							current.Body2D.angularVelocity = 0f;
-							current.Body2D.velocity = Vector2.zero;
+							point.Body2D.angularVelocity = 0f;
+							point.Body2D.velocity = Vector2.zero;
 						}
-						else if (current.Body3D)
+						else if (point.Body3D)
 						{
-							current.Body3D.angularVelocity = Vector3.zero;
-							current.Body3D.velocity = Vector3.zero;
+							point.Body3D.angularVelocity = Vector3.zero;
+							point.Body3D.velocity = Vector3.zero;
 						}
 					}
 				}
@@ -817,11 +817,11 @@ public class GamerScript : CachedBehaviour
 
 	private float GetFatCoeff()
 	{
-		float num = (float)((int)GamerController.gamer.GamerParameters.YummiesInLastAttempt);
-		float num2 = (float)StageController.StageParameters.Goals.GetYummiesForStar(3);
+		float yummies = (int)GamerController.gamer.GamerParameters.YummiesInLastAttempt;
+		float yummiesForThreeStars = StageController.StageParameters.Goals.GetYummiesForStar(3);
 		// Yummies are capped at the three-star goal, so the result stays within [0, 1]. For
 		// example, 4 yummies against a goal of 8 gives 0.5, and 12 against 8 gives 1.
-		return Mathf.Min(num, num2) / num2;
+		return Mathf.Min(yummies, yummiesForThreeStars) / yummiesForThreeStars;
 	}
 
 	public void SetScale(Vector3 scale)
@@ -829,11 +829,11 @@ public class GamerScript : CachedBehaviour
 		base.transform.localScale = scale;
 	}
 
-	public void AddForce(Vector3 vector)
+	public void AddForce(Vector3 force)
 	{
 		if (this.jelly != null)
 		{
-			this.jelly.AddForce(vector);
+			this.jelly.AddForce(force);
 		}
 	}
 
@@ -875,7 +875,6 @@ public class GamerScript : CachedBehaviour
 			yield return null;
 		}
 		this.rope.gameObject.SetActive(false);
-		yield break;
 	}
 
 	private void SaveOriginPositions()
@@ -884,16 +883,16 @@ public class GamerScript : CachedBehaviour
 		this.originPosAndRotDictionary.Clear();
 		if (this.jelly != null && this.jelly.ReferencePoints != null)
 		{
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					ObscuredVector3[] value = new ObscuredVector3[]
+					ObscuredVector3[] posAndRot = new ObscuredVector3[]
 					{
-						current.GameObject.transform.position,
-						current.GameObject.transform.eulerAngles
+						point.GameObject.transform.position,
+						point.GameObject.transform.eulerAngles
 					};
-					this.originPosAndRotDictionary.Add(current, value);
+					this.originPosAndRotDictionary.Add(point, posAndRot);
 				}
 			}
 		}
@@ -901,24 +900,24 @@ public class GamerScript : CachedBehaviour
 
 	private void LoadOriginPosition()
 	{
-		foreach (JellySprite.ReferencePoint current in this.originPosAndRotDictionary.Keys)
+		foreach (JellySprite.ReferencePoint point in this.originPosAndRotDictionary.Keys)
 		{
-			if (current != null)
+			if (point != null)
 			{
-				current.GameObject.transform.position = this.originPosAndRotDictionary[current][0];
-				current.GameObject.transform.eulerAngles = this.originPosAndRotDictionary[current][1];
+				point.GameObject.transform.position = this.originPosAndRotDictionary[point][0];
+				point.GameObject.transform.eulerAngles = this.originPosAndRotDictionary[point][1];
 			}
 		}
 	}
 
 	private void LoadOriginPositionWithOffset(Vector3 offset)
 	{
-		foreach (JellySprite.ReferencePoint current in this.originPosAndRotDictionary.Keys)
+		foreach (JellySprite.ReferencePoint point in this.originPosAndRotDictionary.Keys)
 		{
-			if (current != null)
+			if (point != null)
 			{
-				current.GameObject.transform.position = this.originPosAndRotDictionary[current][0] + offset;
-				current.GameObject.transform.eulerAngles = this.originPosAndRotDictionary[current][1] + offset;
+				point.GameObject.transform.position = this.originPosAndRotDictionary[point][0] + offset;
+				point.GameObject.transform.eulerAngles = this.originPosAndRotDictionary[point][1] + offset;
 			}
 		}
 	}
@@ -930,18 +929,18 @@ public class GamerScript : CachedBehaviour
 		this.localPosAndRotDictionary.Clear();
 		if (this.jelly != null && this.jelly.ReferencePoints != null)
 		{
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					if (current != this.jelly.CentralPoint)
+					if (point != this.jelly.CentralPoint)
 					{
-						ObscuredVector3[] value = new ObscuredVector3[]
+						ObscuredVector3[] posAndRot = new ObscuredVector3[]
 						{
-							current.GameObject.transform.position - this.jelly.CentralPoint.GameObject.transform.position,
-							current.GameObject.transform.eulerAngles
+							point.GameObject.transform.position - this.jelly.CentralPoint.GameObject.transform.position,
+							point.GameObject.transform.eulerAngles
 						};
-						this.localPosAndRotDictionary.Add(current, value);
+						this.localPosAndRotDictionary.Add(point, posAndRot);
 					}
 				}
 			}
@@ -953,13 +952,13 @@ public class GamerScript : CachedBehaviour
 		// The central point's angle is captured before the points are repositioned, then reapplied
 		// around the centre by RotateAround.
 		float z = this.jelly.CentralPoint.GameObject.transform.eulerAngles.z;
-		foreach (KeyValuePair<JellySprite.ReferencePoint, ObscuredVector3[]> current in this.localPosAndRotDictionary)
+		foreach (KeyValuePair<JellySprite.ReferencePoint, ObscuredVector3[]> entry in this.localPosAndRotDictionary)
 		{
-			JellySprite.ReferencePoint key = current.Key;
-			ObscuredVector3[] value = current.Value;
-			if (key != null && key != this.jelly.CentralPoint)
+			JellySprite.ReferencePoint point = entry.Key;
+			ObscuredVector3[] posAndRot = entry.Value;
+			if (point != null && point != this.jelly.CentralPoint)
 			{
-				key.GameObject.transform.position = this.jelly.CentralPoint.GameObject.transform.position + value[0];
+				point.GameObject.transform.position = this.jelly.CentralPoint.GameObject.transform.position + posAndRot[0];
 			}
 		}
 		this.RotateAround(z);
@@ -972,11 +971,11 @@ public class GamerScript : CachedBehaviour
 			// The centre's rotation is zeroed first so that the final assignment leaves it at
 			// exactly the given angle, matching the rotated points.
 			this.jelly.CentralPoint.GameObject.transform.eulerAngles = Vector3.zero;
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					current.GameObject.transform.RotateAround(this.jelly.CentralPoint.GameObject.transform.position, Vector3.forward, angle);
+					point.GameObject.transform.RotateAround(this.jelly.CentralPoint.GameObject.transform.position, Vector3.forward, angle);
 				}
 			}
 			this.jelly.CentralPoint.GameObject.transform.eulerAngles = new Vector3(0f, 0f, angle);
@@ -987,19 +986,19 @@ public class GamerScript : CachedBehaviour
 	{
 		if (this.jelly.CentralPoint != null && this.jelly.CentralPoint.GameObject != null && !this.jelly.m_CentralBodyKinematic)
 		{
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					if (current.Body2D)
+					if (point.Body2D)
 					{
-						current.Body2D.angularVelocity = 0f;
-						current.Body2D.velocity = Vector2.zero;
+						point.Body2D.angularVelocity = 0f;
+						point.Body2D.velocity = Vector2.zero;
 					}
-					else if (current.Body3D)
+					else if (point.Body3D)
 					{
-						current.Body3D.angularVelocity = Vector3.zero;
-						current.Body3D.velocity = Vector3.zero;
+						point.Body3D.angularVelocity = Vector3.zero;
+						point.Body3D.velocity = Vector3.zero;
 					}
 				}
 			}
@@ -1010,17 +1009,17 @@ public class GamerScript : CachedBehaviour
 	{
 		if (this.jelly.CentralPoint != null && this.jelly.CentralPoint.GameObject != null)
 		{
-			foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+			foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 			{
-				if (!current.IsDummy)
+				if (!point.IsDummy)
 				{
-					if (current.Body2D)
+					if (point.Body2D)
 					{
 						continue;
 					}
-					if (current.Body3D)
+					if (point.Body3D)
 					{
-						current.Body3D.constraints = RigidbodyConstraints.FreezePositionZ;
+						point.Body3D.constraints = RigidbodyConstraints.FreezePositionZ;
 					}
 				}
 			}
@@ -1051,11 +1050,11 @@ public class GamerScript : CachedBehaviour
 			// plus the fat coefficient, so between 2.15 and 3.15.
 			if (this.lastVelocity[0].magnitude < 1f)
 			{
-				this.jelly.m_Mass = 10f;
+				this.jelly.m_Mass = CRITICAL_MASS;
 			}
 			else
 			{
-				this.jelly.m_Mass = 2.15f + this.GetFatCoeff();
+				this.jelly.m_Mass = NORMAL_MASS + this.GetFatCoeff();
 			}
 		}
 	}
@@ -1076,26 +1075,26 @@ public class GamerScript : CachedBehaviour
 		{
 			if (newValue)
 			{
-				foreach (JellySprite.ReferencePoint current in this.jelly.ReferencePoints)
+				foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 				{
 					// The freeze from before the pause comes back: a body frozen then stays so.
-					if (this.savedConstraints.ContainsKey(current))
+					if (this.savedConstraints.ContainsKey(point))
 					{
-						current.Body3D.constraints = this.savedConstraints[current];
+						point.Body3D.constraints = this.savedConstraints[point];
 					}
 					// Velocities are restored only on non-kinematic bodies; positions are restored
 					// regardless.
-					if (this.savedVelocity.ContainsKey(current) && !current.Body3D.isKinematic)
+					if (this.savedVelocity.ContainsKey(point) && !point.Body3D.isKinematic)
 					{
-						current.Body3D.velocity = this.savedVelocity[current];
+						point.Body3D.velocity = this.savedVelocity[point];
 					}
-					if (this.savedAngularVelocity.ContainsKey(current) && !current.Body3D.isKinematic)
+					if (this.savedAngularVelocity.ContainsKey(point) && !point.Body3D.isKinematic)
 					{
-						current.Body3D.angularVelocity = this.savedAngularVelocity[current];
+						point.Body3D.angularVelocity = this.savedAngularVelocity[point];
 					}
-					if (this.savedLocalPosition.ContainsKey(current))
+					if (this.savedLocalPosition.ContainsKey(point))
 					{
-						current.GameObject.transform.localPosition = this.savedLocalPosition[current];
+						point.GameObject.transform.localPosition = this.savedLocalPosition[point];
 					}
 				}
 			}
@@ -1107,16 +1106,16 @@ public class GamerScript : CachedBehaviour
 				this.savedAngularVelocity.Clear();
 				this.savedLocalPosition.Clear();
 				this.savedConstraints.Clear();
-				foreach (JellySprite.ReferencePoint current2 in this.jelly.ReferencePoints)
+				foreach (JellySprite.ReferencePoint point in this.jelly.ReferencePoints)
 				{
 					// A dummy point without a body keeps only its position.
-					if (current2.Body3D)
+					if (point.Body3D)
 					{
-						this.savedConstraints.Add(current2, current2.Body3D.constraints);
-						this.savedVelocity.Add(current2, current2.Body3D.velocity);
-						this.savedAngularVelocity.Add(current2, current2.Body3D.angularVelocity);
+						this.savedConstraints.Add(point, point.Body3D.constraints);
+						this.savedVelocity.Add(point, point.Body3D.velocity);
+						this.savedAngularVelocity.Add(point, point.Body3D.angularVelocity);
 					}
-					this.savedLocalPosition.Add(current2, current2.GameObject.transform.localPosition);
+					this.savedLocalPosition.Add(point, point.GameObject.transform.localPosition);
 				}
 				this.SetFreeze(true);
 			}
@@ -1138,7 +1137,7 @@ public class GamerScript : CachedBehaviour
 
 	private string GetGamerHitSound()
 	{
-		List<string> list = new List<string>
+		List<string> hitSounds = new List<string>
 		{
 			"gamer_hit",
 			"gamer_hit02",
@@ -1148,9 +1147,9 @@ public class GamerScript : CachedBehaviour
 			"gamer_hit06",
 			"gamer_hit07"
 		};
-		int index = UnityEngine.Random.Range(0, list.Count);
+		int index = UnityEngine.Random.Range(0, hitSounds.Count);
 		// The range excludes the upper bound, so the index is always valid for the non-empty list.
-		return (list.Count <= index) ? string.Empty : list[index];
+		return (hitSounds.Count <= index) ? string.Empty : hitSounds[index];
 	}
 
 	private void UpdateAccelerometer()
@@ -1163,7 +1162,7 @@ public class GamerScript : CachedBehaviour
 		// Tilt angle is the sideways acceleration times 90, clamped to the configured maximum
 		// either way. For example, x = 0.5 gives 45°, which becomes 30° if the maximum is 30.
 		// Normalizing first keeps x within [-1, 1], so the raw angle never exceeds ±90°.
-		this.tiltAngle = Mathf.Clamp(acceleration.x * 90f, -1f * this.maxAccelerometerAngleBySettings, this.maxAccelerometerAngleBySettings);
+		this.tiltAngle = Mathf.Clamp(acceleration.x * ANGLE_PER_VECTOR, -1f * this.maxAccelerometerAngleBySettings, this.maxAccelerometerAngleBySettings);
 		this.tiltAnglePercent = Mathf.InverseLerp(this.minAccelerometerAngleBySettings, this.maxAccelerometerAngleBySettings, this.tiltAngle);
 	}
 
@@ -1179,26 +1178,26 @@ public class GamerScript : CachedBehaviour
 
 	public void PlayHitAnimation()
 	{
-		if (this.animationGO != null && this.animationGO.GetClip("panda_hit01") != null)
+		if (this.animationGO != null && this.animationGO.GetClip(HIT_ANIM) != null)
 		{
 			// Any running clip is stopped so the hit clip always starts from the beginning.
 			if (this.animationGO.isPlaying)
 			{
 				this.animationGO.Stop();
 			}
-			this.animationGO.Play("panda_hit01");
+			this.animationGO.Play(HIT_ANIM);
 		}
 	}
 
 	private void PlayIdleAnimation()
 	{
-		if (this.animationGO != null && this.animationGO.GetClip("panda_idle01") != null)
+		if (this.animationGO != null && this.animationGO.GetClip(IDLE_ANIM) != null)
 		{
 			if (this.animationGO.isPlaying)
 			{
 				this.animationGO.Stop();
 			}
-			this.animationGO.Play("panda_idle01");
+			this.animationGO.Play(IDLE_ANIM);
 		}
 	}
 
@@ -1206,13 +1205,13 @@ public class GamerScript : CachedBehaviour
 	{
 		if (this.animationGO != null)
 		{
-			if (this.animationGO.GetClip("panda_idle01") != null)
+			if (this.animationGO.GetClip(IDLE_ANIM) != null)
 			{
-				this.animationGO["panda_idle01"].time = 0f;
+				this.animationGO[IDLE_ANIM].time = 0f;
 			}
-			if (this.animationGO.GetClip("panda_hit01") != null)
+			if (this.animationGO.GetClip(HIT_ANIM) != null)
 			{
-				this.animationGO["panda_hit01"].time = 0f;
+				this.animationGO[HIT_ANIM].time = 0f;
 			}
 			this.animationGO.Stop();
 		}

@@ -75,10 +75,9 @@ public class StageParameters{
         get{
             // True only while at least one customize-carrying object on the stage is still
             // unopened for the current gamer.
-            List<BaseUsableObject> list = usableObjects.Values.ToList().FindAll(x => x.HasCustomizes);
-            int countOpened = list.Count(x=>GamerController.gamer.GamerCustomize.IsOpenedCustomize(x));
-            int result = list.Count - countOpened;
-            return (result > 0);
+            List<BaseUsableObject> withCustomizes = usableObjects.Values.ToList().FindAll(x => x.HasCustomizes);
+            int countOpened = withCustomizes.Count(x=>GamerController.gamer.GamerCustomize.IsOpenedCustomize(x));
+            return (withCustomizes.Count - countOpened > 0);
         }
     }
 
@@ -153,7 +152,7 @@ public class StageParameters{
     /// LoadGamer().LoadGamerParameters().LoadStageObjects().
     /// </summary>
     public StageParameters LoadGamer(){
-        GameObject gamerObject = (GameObject) Object.Instantiate(AssetController.Load("Prefabs/Gamer/Gamer"));
+        GameObject gamerObject = (GameObject) Object.Instantiate(AssetController.Load(StageController.GAMER_PREFAB_NAME));
         if (gamerObject != null) {
             // Strips the Unity "(Clone)" suffix so the gamer object keeps the plain prefab name.
             gamerObject.name = gamerObject.name.Replace("(Clone)", string.Empty);
