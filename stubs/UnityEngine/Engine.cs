@@ -52,8 +52,7 @@ namespace UnityEngine
 			if (m == null) return false;
 			try
 			{
-				int n = m.GetParameters().Length;
-				object result = m.Invoke(target, n == 0 ? null : new[] { arg });
+				object result = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
 				if (result is IEnumerator && target is MonoBehaviour) StartCoroutine((MonoBehaviour)target, (IEnumerator)result, name);
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }

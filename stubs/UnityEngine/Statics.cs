@@ -107,8 +107,7 @@ namespace UnityEngine
 		static string FirstFrame(Exception e)
 		{
 			string trace = e.StackTrace ?? "";
-			string line = trace.Split('\n').FirstOrDefault() ?? "";
-			return line.Trim();
+			return (trace.Split('\n').FirstOrDefault() ?? "").Trim();
 		}
 	}
 
