@@ -102,8 +102,7 @@ namespace Host
 		/// <summary>Sets a serialized field, as the scene file would.</summary>
 		public static void Set(object target, string field, object value)
 		{
-			var f = target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-			f.SetValue(target, value);
+			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 	}
 }

@@ -102,10 +102,10 @@ namespace Host
 			Component component = candidates[index - 1];
 			MethodInfo m = Engine.FindMethod(component.GetType(), method);
 			if (m == null) { Console.WriteLine("press: " + who + " has no " + method); return; }
-			ParameterInfo[] ps = m.GetParameters();
+			ParameterInfo[] parameters = m.GetParameters();
 			string control;
-			if (arg != null && ps.Length == 0 && Prefabs.Controls.TryGetValue(method, out control)) SetControl(component, control, arg);
-			object[] values = ps.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
+			if (arg != null && parameters.Length == 0 && Prefabs.Controls.TryGetValue(method, out control)) SetControl(component, control, arg);
+			object[] values = parameters.Select((p, i) => i == 0 && arg != null ? Convert(arg, p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
 			try { m.Invoke(component, values); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
