@@ -303,7 +303,7 @@ namespace Host
 			Add<AntigravitySkillObject>("Prefabs/Skills/AntigravitySkillObject");
 			Add<AntigravitySkillBaloon>("Prefabs/Skills/AntigravitySkillBaloon");
 
-			// Tutorials, credits and the menu's debug keys: the review prompt (its labels are placeholders).
+			// The review prompt that a debug key of the menu shows (its labels are placeholders).
 			Window<MapReviewAppWindow>();
 		}
 
