@@ -58,30 +58,30 @@ public class GamerStages
 			this.IsShownCompletedAnimation = true;
 		}
 
-		public void Update (GamerStageValue gmh)
+		public void Update (GamerStageValue other)
 		{
 			// Values with a different StageId, or null, are ignored, so a saved value never
 			// overwrites another stage.
-			if (gmh != null && StageId == gmh.StageId) {
-				IsCompleted = gmh.IsCompleted;
-				IsOpened = gmh.IsOpened;
-				BestScore = gmh.BestScore;
-				BestStars = gmh.BestStars;
-				BestTime = gmh.BestTime;
-				RetryCount = gmh.RetryCount;
-				IsFacebookPosted = gmh.IsFacebookPosted;
-				IsTwitterPosted = gmh.IsTwitterPosted;
-				IsShownCompletedAnimation = gmh.IsShownCompletedAnimation;
+			if (other != null && StageId == other.StageId) {
+				IsCompleted = other.IsCompleted;
+				IsOpened = other.IsOpened;
+				BestScore = other.BestScore;
+				BestStars = other.BestStars;
+				BestTime = other.BestTime;
+				RetryCount = other.RetryCount;
+				IsFacebookPosted = other.IsFacebookPosted;
+				IsTwitterPosted = other.IsTwitterPosted;
+				IsShownCompletedAnimation = other.IsShownCompletedAnimation;
 			}
 		}
 
-		public bool Equals (GamerStageValue gmh) {
-			if (gmh == null) {
+		public bool Equals (GamerStageValue other) {
+			if (other == null) {
 				return false;
 			}
 			// Equality compares only StageId, so two values of the same stage with different
 			// progress are equal.
-			return object.Equals(StageId, gmh.StageId);
+			return object.Equals(StageId, other.StageId);
 		}
 
 		public StageEntity GetStage () {
@@ -195,9 +195,9 @@ public class GamerStages
 
 	private void LoadStatus(GamerStages loadedStagesHolder){
 		if (loadedStagesHolder != null && stageHolders != null){
-			foreach(GamerStageValue gmh in loadedStagesHolder.stageHolders.Values){
-				if (stageHolders.ContainsKey(gmh.GetStageId())) {
-					stageHolders[gmh.GetStageId()].Update(gmh);
+			foreach(GamerStageValue stageValue in loadedStagesHolder.stageHolders.Values){
+				if (stageHolders.ContainsKey(stageValue.GetStageId())) {
+					stageHolders[stageValue.GetStageId()].Update(stageValue);
 				}
 			}
 			Debug.Log("Loading saves from PlayerPrefs");
@@ -330,12 +330,12 @@ public class GamerStages
 
 	public bool IsLastStage (long stageId) {
 		
-		StageEntity hardStage = GameDictionaries.GetLastStage ();
-		if (hardStage == null) {
+		StageEntity lastStage = GameDictionaries.GetLastStage ();
+		if (lastStage == null) {
 			return false;
 		}
 
-		return hardStage.Id == stageId;
+		return lastStage.Id == stageId;
 	}
 
 	/// <summary>
@@ -354,37 +354,37 @@ public class GamerStages
 
 		//берем первый заъюзабл уровень
 		StageEntity iter = GameDictionaries.GetFirstStage();
-		bool searching = false;
+		bool finished = false;
 		// Walks the chain from the first stage through NextId links while the next stage is both
 		// opened and available, and returns the furthest one reached. The searched list stops the
 		// walk if a stage id comes up a second time, in which case the stage cached before it is
 		// returned.
-		while (!searching) {
+		while (!finished) {
 			if (opened.ContainsKey(iter.Id)) {
 				if (!searched.Contains(iter.Id)){
-					StageEntity tmp = opened[iter.Id];
-					if (opened.ContainsKey(tmp.NextId)) {
-						iter = GameDictionaries.GetStageById(tmp.NextId);
+					StageEntity current = opened[iter.Id];
+					if (opened.ContainsKey(current.NextId)) {
+						iter = GameDictionaries.GetStageById(current.NextId);
 						if (iter != null) {
-							last = tmp;	//кешируем 
-							searched.Add(tmp.Id);	//добавляем в уже проверенные
+							last = current;	//кешируем 
+							searched.Add(current.Id);	//добавляем в уже проверенные
 						} else {
-							searching = true;
+							finished = true;
 						}
 					} else{
 						//если следующий уровень не открылся — возвращаем текущий
-						searching = true;
+						finished = true;
 					}
 				}else{
 					UnityEngine.Debug.LogError(string.Format("Stage id = {0} can opened via two or maybe many stages", last != null ? last.Id : -1L));
-					searching = true;
+					finished = true;
 					// Falls back to the last stage that was cached, which is null if no step was
 					// taken.
 					iter = last;
 				}
 			} else {
 				//если следующий уровень не открылся — возвращаем текущий
-				searching = true;
+				finished = true;
 			}
 		}
 		return iter;
@@ -471,12 +471,12 @@ public class GamerStages
 	/// <param name="currentScore">Current score.</param>
 	public void UpdateBestScoreOnly (long stageId, int currentScore)
 	{
-		GamerStageValue gmh = GetStageById (stageId);
+		GamerStageValue stageValue = GetStageById (stageId);
 
 		// Only a higher score replaces the stored one; a null value is skipped but the save still
 		// runs.
-		if (gmh != null && gmh.BestScore < currentScore) {
-			gmh.BestScore = currentScore;
+		if (stageValue != null && stageValue.BestScore < currentScore) {
+			stageValue.BestScore = currentScore;
 		}
 
 		GlobalSettingsController.SaveGamerMaps ();
@@ -494,26 +494,26 @@ public class GamerStages
             UnityEngine.Debug.LogError("GamerStages.UpdateStage result is null!");
             return;
         }
-		GamerStageValue gmh = GetStageById (result.StageId);
+		GamerStageValue stageValue = GetStageById (result.StageId);
 
-		if (gmh != null) {
+		if (stageValue != null) {
 
 			if (result.Type == StageResult.StageResultType.LOSE) {
-				if (!gmh.IsCompleted) {
-					string statisticStats = GetResultStatistic(result, gmh);
+				if (!stageValue.IsCompleted) {
+					string statisticStats = GetResultStatistic(result, stageValue);
 
 					AnalyticController.logEvent(Constants.AnalyticCategory.STAGE, "Stage failed", statisticStats);
 
 				} else {
-					string statisticStats = GetResultStatistic(result, gmh);
+					string statisticStats = GetResultStatistic(result, stageValue);
 
 					AnalyticController.logEvent(Constants.AnalyticCategory.STAGE, "Stage failed & repeated", statisticStats);
 				}
 			}	
 
 			// update best score
-			if (gmh.BestScore < result.Score) {
-				gmh.BestScore = result.Score;
+			if (stageValue.BestScore < result.Score) {
+				stageValue.BestScore = result.Score;
 			}
 
 			if (result.Type == StageResult.StageResultType.WIN) {
@@ -521,42 +521,42 @@ public class GamerStages
 				// Stars are clamped to 0..MAX_STARS_COUNT before the comparison, so a result of 5
 				// stars stores 3 and a negative count stores 0; the same clamp is repeated on
 				// assignment, so both expressions must be changed together.
-				if (gmh.BestStars < Math.Max(0, Math.Min(result.Stars, GamerStageValue.MAX_STARS_COUNT)))
+				if (stageValue.BestStars < Math.Max(0, Math.Min(result.Stars, GamerStageValue.MAX_STARS_COUNT)))
 				{
-					gmh.BestStars = Math.Max(0, Math.Min(result.Stars, GamerStageValue.MAX_STARS_COUNT));
+					stageValue.BestStars = Math.Max(0, Math.Min(result.Stars, GamerStageValue.MAX_STARS_COUNT));
 				}
 
 
 				// A fresh value starts with BestTime 0, so a stored value of 0 or less is treated
 				// as unset and the first win records its time.
-				if (gmh.BestTime > result.Time || gmh.BestTime <= 0) {
-					gmh.BestTime = result.Time;
+				if (stageValue.BestTime > result.Time || stageValue.BestTime <= 0) {
+					stageValue.BestTime = result.Time;
 				}
 
 				// The completed or repeated event is chosen before SetCompleted, so the first win
 				// is logged as "Stage completed" and later wins as repeats; moving SetCompleted
 				// above this check would log every win as a repeat.
-				if (!gmh.IsCompleted) {
-					string statisticStats = GetResultStatistic(result, gmh);
+				if (!stageValue.IsCompleted) {
+					string statisticStats = GetResultStatistic(result, stageValue);
 
 					AnalyticController.logEvent(Constants.AnalyticCategory.STAGE, "Stage completed", statisticStats);
 
 				} else {
-					string statisticStats = GetResultStatistic(result, gmh);
+					string statisticStats = GetResultStatistic(result, stageValue);
 
 					AnalyticController.logEvent(Constants.AnalyticCategory.STAGE, "Stage completed & repeated", statisticStats);
 				}
 
-				gmh.SetCompleted();
+				stageValue.SetCompleted();
 
 			}
 
 			// RetryCount is increased for wins, losses and any other result type, after the
 			// analytics strings are built, so the logged retry count excludes the current attempt.
-			gmh.RetryCount ++;
+			stageValue.RetryCount ++;
 		}
 
-		// Achievements, statistics and the save still run when the stage id is unknown and gmh is
+		// Achievements, statistics and the save still run when the stage id is unknown and stageValue is
 		// null.
 		AchievementController.Check (EAchievementType.COMPLETED_CHAPTER);
 		AchievementController.Check (EAchievementType.COMPLETED_ALL_STAGES_STARS);
@@ -566,8 +566,7 @@ public class GamerStages
 	}
 
 	private string GetResultStatistic (StageResult result, GamerStageValue stageValue) {
-		string statisticStats = string.Format("Id = {0}, Score = {1}, Time in seconds = {2}, Stars = {3}, Retry count = {4}", result.StageId, result.Score, result.Time, result.Stars, stageValue.RetryCount);
-		return statisticStats;
+		return string.Format("Id = {0}, Score = {1}, Time in seconds = {2}, Stars = {3}, Retry count = {4}", result.StageId, result.Score, result.Time, result.Stars, stageValue.RetryCount);
 	}
 
 	public void Reset () {
@@ -627,14 +626,14 @@ public class GamerStages
 	}
 
 	public int GetTotalToysCount (long usableId) {
-		int ToyCount = 0;
+		int toyCount = 0;
 		// Counts the completed stages that list this usable object, with one per stage.
 		List<StageEntity> stages = GameDictionaries.GetStagesByToy (usableId);
 		foreach (StageEntity stage in stages) {
 			if (IsStageCompleted(stage.Id) == true){
-				ToyCount++;
+				toyCount++;
 			}
 		}
-		return ToyCount;
+		return toyCount;
 	}
 }
