@@ -105,8 +105,8 @@ public class BaseAudioController : MonoBehaviour
 	{
 		if (string.IsNullOrEmpty(audioName)) return;
 		// Skips playback while any sound with this name is queued, whoever owns it.
-		bool find = audioQueue.Exists( (x) => { return x.audioName == audioName; } );
-		if (!find) PlayAudio(audioName, onAudioEnded, owner);
+		bool isQueued = audioQueue.Exists( (x) => { return x.audioName == audioName; } );
+		if (!isQueued) PlayAudio(audioName, onAudioEnded, owner);
 	}
 	
 	protected void PlayAudio(string audioName, System.Action onAudioEnded = null, object owner = null)
@@ -114,16 +114,16 @@ public class BaseAudioController : MonoBehaviour
 		if (string.IsNullOrEmpty(audioName)) return;
 		if (audioEnabled)
 		{
-			GameEntities.AudioEntity audioSource = GetAudioEntityByName(audioName);
-			if (audioSource != null)
+			GameEntities.AudioEntity audioEntity = GetAudioEntityByName(audioName);
+			if (audioEntity != null)
 			{
 				// Negative lengths count as zero. A zero length means the clip's own length is
 				// used instead.
-				float audioClipLength = Mathf.Max(0f, audioSource.Length);
-				Object g = AssetController.Load(audioSource.PrefabName);
-				if (g != null)
+				float audioClipLength = Mathf.Max(0f, audioEntity.Length);
+				Object prefab = AssetController.Load(audioEntity.PrefabName);
+				if (prefab != null)
 				{
-					GameObject go = usePool ? PoolController.GetInstance(g, Vector3.zero, Quaternion.identity) : (GameObject)Object.Instantiate(g, Vector3.zero, Quaternion.identity);
+					GameObject go = usePool ? PoolController.GetInstance(prefab, Vector3.zero, Quaternion.identity) : (GameObject)Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
 					AudioSource audio = SetupAndGetAudioSource(go);
 					if (audio != null)
 					{
@@ -150,7 +150,7 @@ public class BaseAudioController : MonoBehaviour
 						{
 							Destroy(go);
 						}
-						Debug.LogError(string.Format("{0}.PlaySound = audioSource is null for sound = {1}", GetType(), audioSource.Name));
+						Debug.LogError(string.Format("{0}.PlaySound = audioSource is null for sound = {1}", GetType(), audioEntity.Name));
 					}
 				}
 			}
