@@ -67,7 +67,7 @@ public class MusicController : BaseAudioController
         {
             // Keeps the current track when the new state's list contains one with the same Id and
             // Name.
-            bool newRandomMusicValue = true;
+            bool needNewMusic = true;
 
             if (currentMusic != null)
             {
@@ -76,11 +76,11 @@ public class MusicController : BaseAudioController
                 foreach (MusicEntity music in newMusicList)
                 {
                     if (music.Id.Equals(currentMusic.Id) && music.Name.Equals(currentMusic.Name))
-                        newRandomMusicValue = false;
+                        needNewMusic = false;
                 }
             }
 
-            if (newRandomMusicValue)
+            if (needNewMusic)
             {
                 PlayRandomMusicByScene();
             }
@@ -97,8 +97,8 @@ public class MusicController : BaseAudioController
             return;
         }
 
-        float speedVolume = GamerController.gamer.GamerSettings.MusicVolume;
-        SetVolume(speedVolume * value);
+        float musicVolume = GamerController.gamer.GamerSettings.MusicVolume;
+        SetVolume(musicVolume * value);
     }
 
     void OnStageStatusChanged(EStageStatus prevStatus, EStageStatus newStatus)
@@ -207,7 +207,7 @@ public class MusicController : BaseAudioController
             {
                 if (!audioDictionary.ContainsKey(music.Name))
                 {
-                    audioDictionary.Add(music.Name, (AudioEntity)music);
+                    audioDictionary.Add(music.Name, music);
                 }
                 else
                 {
@@ -241,8 +241,7 @@ public class MusicController : BaseAudioController
     public static void SetVolume(float value)
     {
         // Clamped to the range 0 to 1.
-        float volume = Mathf.Clamp01(value);
-        instance.audioVolume = volume;
+        instance.audioVolume = Mathf.Clamp01(value);
     }
 
     public static void SetEnabled(bool value)

@@ -63,8 +63,7 @@ public class SoundController : BaseAudioController
     public static void SetVolume(float value)
     {
         // Clamps to the range 0 to 1 before storing: 1.5 becomes 1, and -0.2 becomes 0.
-        float fixedValue = Math.Max(0, Math.Min(value, 1));
-        instance.audioVolume = fixedValue;
+        instance.audioVolume = Math.Max(0, Math.Min(value, 1));
     }
 
     public static void SetEnabled(bool value)
