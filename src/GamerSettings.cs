@@ -209,14 +209,14 @@ public class GamerSettings : ISettings
         Language = GameDictionaries.GlobalSettings.GameAutoDetectLanguage ? GetAutoDetectedLanguage() : GameDictionaries.GlobalSettings.GameDefaultLanguage;
         PostFacebookStageResultWindow = true;
         PostTwitterStageResultWindow = true;
-        // Despite its name this is true outside the editor: sound and music start on with full
+        // This is true outside the editor: sound and music start on with full
         // volume in builds and muted at zero in the editor.
-        bool isEditor = !Application.isEditor;
-        SoundEnabled = isEditor;
-        MusicEnabled = isEditor;
-        float isEditorVolume = !Application.isEditor ? 1 : 0;
-        SoundVolume = isEditorVolume;
-        MusicVolume = isEditorVolume;
+        bool isNotEditor = !Application.isEditor;
+        SoundEnabled = isNotEditor;
+        MusicEnabled = isNotEditor;
+        float defaultVolume = !Application.isEditor ? 1 : 0;
+        SoundVolume = defaultVolume;
+        MusicVolume = defaultVolume;
         IsFullscreen = true;
         UpdateSettingsInControllers();
     }
