@@ -41,7 +41,7 @@ public class GamerParameters
 	/// <summary>
 	/// Zero when the stage has no toys.
 	/// </summary>
-	public float ToyProgress { get { return Toys != null && Toys.Count > 0 ? ((float)ToysCurrent) / ((float)Toys.Count) : 0f; } }
+	public float ToyProgress { get { return Toys != null && Toys.Count > 0 ? ((float)ToysCurrent) / Toys.Count : 0f; } }
 	public Dictionary<ObscuredLong, ObscuredBool> Gifts { get; private set; }
 	/// <summary>
 	/// True when every gift box is collected, and also when the stage has no gift boxes at all.
@@ -73,10 +73,10 @@ public class GamerParameters
 		var customizeBoxIds = GameDictionaries.GetUsablesWithCustomizeIdsByStageId(goals.StageId);
 		foreach (var customizeBoxId in customizeBoxIds)
 		{
-			var customizeIds = GameDictionaries.GetCustomizesByUsable(customizeBoxId);
-			foreach (var customizeId in customizeIds)
+			var customizes = GameDictionaries.GetCustomizesByUsable(customizeBoxId);
+			foreach (var customize in customizes)
 			{
-				if (!GamerController.gamer.GamerCustomize.IsOpenedCustomize(customizeId.Id))
+				if (!GamerController.gamer.GamerCustomize.IsOpenedCustomize(customize.Id))
 				{
 					// Several closed customizes can share one box, so an existing key is
 					// overwritten instead of added twice.
