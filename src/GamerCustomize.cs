@@ -290,8 +290,7 @@ public class GamerCustomize : ISettings
 		if (GameDictionaries.GlobalSettings.GameDemoEnabled) {
 			return true;
 		}
-		bool isOpened = this.customizes.ContainsKey(id.ToString()) ? this.customizes[id.ToString()].IsOpened : false;
-		return isOpened;
+		return this.customizes.ContainsKey(id.ToString()) ? this.customizes[id.ToString()].IsOpened : false;
 	}
 
 	public bool IsOpenedCustomize(CustomizeEntity entity)
@@ -330,9 +329,7 @@ public class GamerCustomize : ISettings
 		List<CustomizeEntity> openedByType = this.GetCustomizesByType(type, ECustomizeSort.OPENED);
 		foreach (var item in openedByType)
 		{
-			string key;
-			long iD = item.Id;
-			key = iD.ToString();
+			string key = item.Id.ToString();
 
 			if (this.customizes.ContainsKey(key) && this.customizes[key].IsNeedToShowNotify)
 			{
@@ -411,24 +408,24 @@ public class GamerCustomize : ISettings
 	public List<CustomizeEntity> GetCustomizesByType(ECustomizeType type, ECustomizeSort sort)
 	{
 		List<CustomizeEntity> objects = new List<CustomizeEntity>();
-		List<GamerCustomizeValue> customize = new List<GamerCustomizeValue>();
+		List<GamerCustomizeValue> values = new List<GamerCustomizeValue>();
 		switch (sort)
 		{
 			case ECustomizeSort.OPENED:
-				customize = this.customizes.Values.ToList().FindAll( x => x.IsOpened );
+				values = this.customizes.Values.ToList().FindAll( x => x.IsOpened );
 				break;
 			case ECustomizeSort.ALL:
 				List<GamerCustomizeValue> openedFirst = this.customizes.Values.ToList().FindAll(x => x.IsOpened);
 				List<GamerCustomizeValue> notOpenedLast = this.customizes.Values.ToList().FindAll(x => !x.IsOpened);
 
-				customize.AddRange(openedFirst);
-				customize.AddRange(notOpenedLast);
+				values.AddRange(openedFirst);
+				values.AddRange(notOpenedLast);
 				break;
 		}
 
-		foreach (var item_loopVariable in customize)
+		foreach (var value in values)
 		{
-			var entity = item_loopVariable.GetEntity();
+			var entity = value.GetEntity();
 			// Entities that are missing, disabled or of another type are skipped.
 			if (entity != null && entity.Type == type && entity.IsEnabled)
 			{
