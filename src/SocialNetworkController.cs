@@ -58,8 +58,8 @@ public class SocialNetworkController : MonoBehaviour
 		// Проверяем интернет при запуске игры.
 		StartCoroutine(
 			CheckInternetConnection(
-				(bool b) => {
-					isInternetAvailable = b;
+				(bool available) => {
+					isInternetAvailable = available;
 				}
 			)
 		);

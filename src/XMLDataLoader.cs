@@ -19,9 +19,9 @@ public class XMLDataLoader<T> where T : IXMLDataHolder, new()
 	{
 		callback = _callback;
 		fileResourcesName = _fileResourcesName;
-		var xmlNames = Resources.Load(fileResourcesName, typeof(TextAsset)) as TextAsset;
+		var xmlAsset = Resources.Load(fileResourcesName, typeof(TextAsset)) as TextAsset;
 		
-		if (xmlNames == null)
+		if (xmlAsset == null)
 		{
 			Debug.LogError("Could not load XML from '" + _fileResourcesName + "'");
 			if (callback != null)
@@ -29,7 +29,7 @@ public class XMLDataLoader<T> where T : IXMLDataHolder, new()
 			return;
 		}
 
-		var dataFromXML = Utils.GetDataFromTextXML<T>(xmlNames.text, "XMLDataLoader.LoadFromResourcesXML");
+		var dataFromXML = Utils.GetDataFromTextXML<T>(xmlAsset.text, "XMLDataLoader.LoadFromResourcesXML");
 		if (callback != null) {
 			if (dataFromXML != null)
 				callback(dataFromXML.ToGameData(), string.Empty);
