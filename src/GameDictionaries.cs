@@ -114,10 +114,10 @@ public static class GameDictionaries {
 	/// rather than null, and that text is still passed on to InitDictionaryJSON.
 	/// </summary>
 	private static string GetJson<T>() {
-		TextAsset text = Resources.Load<TextAsset>("Dictionaries/" + GetNameByDictionaryType(typeof(T)));
-		if (text != null)
+		TextAsset asset = Resources.Load<TextAsset>("Dictionaries/" + GetNameByDictionaryType(typeof(T)));
+		if (asset != null)
 		{
-			return text.text;
+			return asset.text;
 		}
 		return string.Empty;
 	}
@@ -155,13 +155,13 @@ public static class GameDictionaries {
 	/// gives "Inner". A top-level type, or a type nested twice, logs an error and gives an empty
 	/// name.
 	/// </summary>
-	public static string GetNameByDictionaryType(System.Type _type) {
-		string[] types = _type.ToString().Split(new char[] { '+' });
-		if (types.Length != 2) {
-			Debug.LogError("fileName error length=" + types.Length);
+	public static string GetNameByDictionaryType(System.Type type) {
+		string[] names = type.ToString().Split(new char[] { '+' });
+		if (names.Length != 2) {
+			Debug.LogError("fileName error length=" + names.Length);
 			return string.Empty;
 		}
-		return types[1];
+		return names[1];
 	}
 
 	/// <summary>
@@ -479,8 +479,8 @@ public static class GameDictionaries {
 		foreach (StageEntity stage in stages) {
 			StageGoals goals = stage.GetGoals();
 			if (goals != null && goals.Toys != null) {
-				foreach (long l in goals.Toys) {
-					if (l == usableId) {
+				foreach (long toyId in goals.Toys) {
+					if (toyId == usableId) {
 						result.Add(stage);
 					}
 				}
@@ -497,7 +497,7 @@ public static class GameDictionaries {
 	}
 
     /// <summary>
-    /// Random.Range with int bounds excludes the upper bound, so r stays between 0 and Count - 1.
+    /// Random.Range with int bounds excludes the upper bound, so index stays between 0 and Count - 1.
     /// </summary>
     public static long GetRandomUsableWithToy() {
 		List<UsableObjectEntity> allToys = new List<UsableObjectEntity>();
@@ -506,8 +506,8 @@ public static class GameDictionaries {
 				allToys.Add(usable);
 			}
 		}
-		int r = UnityEngine.Random.Range(0, allToys.Count);
-		return allToys[r].Id;
+		int index = UnityEngine.Random.Range(0, allToys.Count);
+		return allToys[index].Id;
 	}
 
     /// <summary>
@@ -517,14 +517,14 @@ public static class GameDictionaries {
     private static void BuildAchivements() {
 		achievementDictionary.Clear();
 		achievements.Clear();
-		List<AchievementEntity> ach = GetAllDictionaryObjects<int, AchievementEntity>().FindAll(x => x.IsEnabled);
-		foreach (AchievementEntity a in ach) {
-			achievements.Add(a);
+		List<AchievementEntity> enabledAchievements = GetAllDictionaryObjects<int, AchievementEntity>().FindAll(x => x.IsEnabled);
+		foreach (AchievementEntity achievement in enabledAchievements) {
+			achievements.Add(achievement);
 
-			if (!achievementDictionary.ContainsKey(a.AchType)) {
-				achievementDictionary.Add(a.AchType, new List<AchievementEntity>() { a });
+			if (!achievementDictionary.ContainsKey(achievement.AchType)) {
+				achievementDictionary.Add(achievement.AchType, new List<AchievementEntity>() { achievement });
 			} else {
-				achievementDictionary[a.AchType].Add(a);
+				achievementDictionary[achievement.AchType].Add(achievement);
 			}
 		}
 	}
@@ -544,9 +544,9 @@ public static class GameDictionaries {
         usablesWithCustomizesByStage.Clear();
 
         foreach (StageEntity stage in GetAllDictionaryObjects<long, StageEntity>()) {
-            foreach (StageObjectEntity spo in stage.StageObjects) {
-                if (IsUsable(spo.GameObjectEntityId)) {
-                    UsableObjectEntity usable = usables[spo.GameObjectEntityId];
+            foreach (StageObjectEntity stageObject in stage.StageObjects) {
+                if (IsUsable(stageObject.GameObjectEntityId)) {
+                    UsableObjectEntity usable = usables[stageObject.GameObjectEntityId];
                     if (usable.HasCustomizes()) {
                         CustomizeEntity customize = usable.GetCustomize();
                         if (customize != null) {
@@ -557,7 +557,7 @@ public static class GameDictionaries {
                             }
                             AddCustomizeByStage(stage.Id, customize);
                             AddCustomizeByUsable(usable.Id, customize);
-                            AddUsablesWithCustomizeByUsable(stage.Id, usable);
+                            AddUsableWithCustomizeByStage(stage.Id, usable);
                         }
                     }
                 }
@@ -575,14 +575,14 @@ public static class GameDictionaries {
     /// <summary>
     /// The key is whatever id is passed in; BuildCustomizes passes the usable id.
     /// </summary>
-    private static void AddCustomizeByUsable(long stageId, CustomizeEntity customize) {
-        if (!customizesByUsable.ContainsKey(stageId)) {
-            customizesByUsable.Add(stageId, new List<CustomizeEntity>());
+    private static void AddCustomizeByUsable(long usableId, CustomizeEntity customize) {
+        if (!customizesByUsable.ContainsKey(usableId)) {
+            customizesByUsable.Add(usableId, new List<CustomizeEntity>());
         }
-        customizesByUsable[stageId].Add(customize);
+        customizesByUsable[usableId].Add(customize);
     }
 
-    private static void AddUsablesWithCustomizeByUsable(long stageId, UsableObjectEntity usable) {
+    private static void AddUsableWithCustomizeByStage(long stageId, UsableObjectEntity usable) {
         if (!usablesWithCustomizesByStage.ContainsKey(stageId)) {
             usablesWithCustomizesByStage.Add(stageId, new List<UsableObjectEntity>());
         }
@@ -622,12 +622,12 @@ public static class GameDictionaries {
 	/// </summary>
 	public static long GetRandomUsableWithCustomize() {
 		List<UsableObjectEntity> usableList = new List<UsableObjectEntity>();
-		foreach (List<UsableObjectEntity> u in usablesWithCustomizesByStage.Values) {
-			usableList.AddRange(u);
+		foreach (List<UsableObjectEntity> stageUsables in usablesWithCustomizesByStage.Values) {
+			usableList.AddRange(stageUsables);
 		}
 
-		int r = UnityEngine.Random.Range(0, usableList.Count);
-		return usableList[r].Id;
+		int index = UnityEngine.Random.Range(0, usableList.Count);
+		return usableList[index].Id;
 	}
 
     /// <summary>
@@ -667,11 +667,11 @@ public static class GameDictionaries {
 		List<MusicEntity> musics = GetAllDictionaryObjects<long, MusicEntity>();
         foreach (MusicEntity music in musics) {
 			if (music.GlobalStates != null) {
-				foreach (GlobalSequence.GlobalStateIds gs in music.GlobalStates) {
-					if (!musicByGlobalStateDictionary.ContainsKey(gs)) {
-						musicByGlobalStateDictionary.Add(gs, new List<MusicEntity>(new MusicEntity[] { music }));
+				foreach (GlobalSequence.GlobalStateIds globalState in music.GlobalStates) {
+					if (!musicByGlobalStateDictionary.ContainsKey(globalState)) {
+						musicByGlobalStateDictionary.Add(globalState, new List<MusicEntity>(new MusicEntity[] { music }));
 					} else {
-						musicByGlobalStateDictionary[gs].Add(music);
+						musicByGlobalStateDictionary[globalState].Add(music);
 					}
 				}
 			}
