@@ -29,12 +29,12 @@ public class GameDictionaryHolder<ID, ENTITY>: IDictionaryHolder where ENTITY:Ga
 	/// Entities are added to whatever is already loaded, so a second call with overlapping Ids
 	/// throws on Dictionary.Add and returns false, keeping the entries added before the duplicate.
 	/// </summary>
-	public bool InitDictionaryJSON(string _loadedJson) {
+	public bool InitDictionaryJSON(string loadedJson) {
 		// Only an empty string is rejected here; a null argument passes this check and fails
 		// inside the try, returning false.
-		if(_loadedJson != string.Empty) {
+		if(loadedJson != string.Empty) {
 			try {
-				ENTITY[] entities = JsonFx.Json.JsonReader.Deserialize<ENTITY[]>(_loadedJson);
+				ENTITY[] entities = JsonFx.Json.JsonReader.Deserialize<ENTITY[]>(loadedJson);
 				for (int i = 0; i < entities.Length; i++) _dictionary.Add(entities[i].Id, entities[i]);
 				UnityEngine.Debug.Log(string.Format("InitDictionaryData name={0} dataCount={1}", fileName, dictionary.Count) );
 				return true;
@@ -54,10 +54,10 @@ public class GameDictionaryHolder<ID, ENTITY>: IDictionaryHolder where ENTITY:Ga
 	/// Returns the values boxed as object, in the dictionary's enumeration order.
 	/// </summary>
 	public List<object> GetBaseClassObjectList() {
-		List<object> enumlist = new List<object>();
+		List<object> objects = new List<object>();
 		foreach(KeyValuePair<ID, ENTITY> pair in _dictionary)
-			enumlist.Add(pair.Value);
-		return enumlist;
+			objects.Add(pair.Value);
+		return objects;
 	}
 	
 	#endregion
