@@ -265,9 +265,8 @@ public class Utils
 	/// </summary>
 	public static bool IsNumeric(string str)
 	{
-        int val = -1;
-        bool success = Int32.TryParse(str, out val);
-        return success;
+        int value = -1;
+        return Int32.TryParse(str, out value);
     }
 
 	#endregion
@@ -543,10 +542,10 @@ public class Utils
             retHash.Add(name, value);
         }
         //get properties
-        foreach (PropertyInfo field in t.GetProperties())
+        foreach (PropertyInfo property in t.GetProperties())
         {
-            string name = field.Name;
-            object valueAsObj = field.GetValue(obj, null);
+            string name = property.Name;
+            object valueAsObj = property.GetValue(obj, null);
             string value = valueAsObj == null ? string.Empty : valueAsObj.ToString();
             retHash.Add(name, value);
         }
@@ -641,8 +640,7 @@ public class Utils
     /// </summary>
     public static Vector3 EulerAngleToForwardVector(Vector3 eulerAngles)
     {
-        Quaternion quat = Quaternion.Euler(eulerAngles);
-        return quat * Vector3.forward;
+        return Quaternion.Euler(eulerAngles) * Vector3.forward;
     }
 
     #endregion
