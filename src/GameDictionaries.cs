@@ -195,27 +195,27 @@ public static class GameDictionaries {
     }
 
     public static ChapterEntity GetChapterById(long id) {
-		foreach (ChapterEntity val in GetAllDictionaryObjects<long, ChapterEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (ChapterEntity chapter in GetAllDictionaryObjects<long, ChapterEntity>()) {
+			if (chapter.Id == id) {
+				return chapter;
 			}
 		}
 		return null;
 	}
 
 	public static ChapterEntity GetChapterByNumber(int number) {
-		foreach (ChapterEntity val in GetAllDictionaryObjects<long, ChapterEntity>()) {
-			if (val.Number == number) {
-				return val;
+		foreach (ChapterEntity chapter in GetAllDictionaryObjects<long, ChapterEntity>()) {
+			if (chapter.Number == number) {
+				return chapter;
 			}
 		}
 		return null;
 	}
 
 	public static StageEntity GetStageById(long id) {
-		foreach (StageEntity val in GetAllDictionaryObjects<long, StageEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (StageEntity stage in GetAllDictionaryObjects<long, StageEntity>()) {
+			if (stage.Id == id) {
+				return stage;
 			}
 		}
 		return null;
@@ -232,9 +232,9 @@ public static class GameDictionaries {
 	/// Matches on ChapterId equal to 1, not on the chapter's Number.
 	/// </summary>
 	public static StageEntity GetFirstStage() {
-		foreach (StageEntity val in GetAllDictionaryObjects<long, StageEntity>()) {
-			if (val.ChapterId == 1 && val.Number == 1) {
-				return val;
+		foreach (StageEntity stage in GetAllDictionaryObjects<long, StageEntity>()) {
+			if (stage.ChapterId == 1 && stage.Number == 1) {
+				return stage;
 			}
 		}
 		return null;
@@ -282,144 +282,144 @@ public static class GameDictionaries {
 	}
 
 	public static MovableModificatorEntity GetMovableModificatorById(long id) {
-		foreach (MovableModificatorEntity val in GetAllDictionaryObjects<long, MovableModificatorEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (MovableModificatorEntity modificator in GetAllDictionaryObjects<long, MovableModificatorEntity>()) {
+			if (modificator.Id == id) {
+				return modificator;
 			}
 		}
 		return null;
 	}
 
 	public static RotatableModificatorEntity GetRotatableModificatorById(long id) {
-		foreach (RotatableModificatorEntity val in GetAllDictionaryObjects<long, RotatableModificatorEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (RotatableModificatorEntity modificator in GetAllDictionaryObjects<long, RotatableModificatorEntity>()) {
+			if (modificator.Id == id) {
+				return modificator;
 			}
 		}
 		return null;
 	}
 
 	public static HingeObjectEntity GetHingeObjectById(long id) {
-		foreach (HingeObjectEntity val in GetAllDictionaryObjects<long, HingeObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (HingeObjectEntity hinge in GetAllDictionaryObjects<long, HingeObjectEntity>()) {
+			if (hinge.Id == id) {
+				return hinge;
 			}
 		}
 		return null;
 	}
 
 	public static PortalObjectEntity GetPortalObjectById(long id) {
-		foreach (PortalObjectEntity val in GetAllDictionaryObjects<long, PortalObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (PortalObjectEntity portal in GetAllDictionaryObjects<long, PortalObjectEntity>()) {
+			if (portal.Id == id) {
+				return portal;
 			}
 		}
 		return null;
 	}
 
 	public static TrampolineObjectEntity GetTrampolineObjectById(long id) {
-		foreach (TrampolineObjectEntity val in GetAllDictionaryObjects<long, TrampolineObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (TrampolineObjectEntity trampoline in GetAllDictionaryObjects<long, TrampolineObjectEntity>()) {
+			if (trampoline.Id == id) {
+				return trampoline;
 			}
 		}
 		return null;
 	}
 
 	public static TutorialObjectEntity GetTutorialTextObjectById(long id) {
-		foreach (TutorialObjectEntity val in GetAllDictionaryObjects<long, TutorialObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (TutorialObjectEntity tutorial in GetAllDictionaryObjects<long, TutorialObjectEntity>()) {
+			if (tutorial.Id == id) {
+				return tutorial;
 			}
 		}
 		return null;
 	}
 
 	public static DialogueObjectEntity GetDialogueObjectById(long id){
-		foreach(DialogueObjectEntity val in GetAllDictionaryObjects<long, DialogueObjectEntity>()){
-			if(val.Id == id){
-				return val;
+		foreach(DialogueObjectEntity dialogue in GetAllDictionaryObjects<long, DialogueObjectEntity>()){
+			if(dialogue.Id == id){
+				return dialogue;
 			}
 		}
 		return null;
 	}
 
 	public static UniqueObjectEntity GetUniqueObjectEntity(long id) {
-		foreach (UniqueObjectEntity val in GetAllDictionaryObjects<long, UniqueObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (UniqueObjectEntity unique in GetAllDictionaryObjects<long, UniqueObjectEntity>()) {
+			if (unique.Id == id) {
+				return unique;
 			}
 		}
 		return null;
 	}
 
 	public static BlinkObjectEntity GetBlinkObjectEntity(long id) {
-		foreach (BlinkObjectEntity val in GetAllDictionaryObjects<long, BlinkObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (BlinkObjectEntity blink in GetAllDictionaryObjects<long, BlinkObjectEntity>()) {
+			if (blink.Id == id) {
+				return blink;
 			}
 		}
 		return null;
 	}
 
 	public static GeneratorObjectEntity GetGeneratorObjectEntity(long id) {
-		foreach (GeneratorObjectEntity val in GetAllDictionaryObjects<long, GeneratorObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (GeneratorObjectEntity generator in GetAllDictionaryObjects<long, GeneratorObjectEntity>()) {
+			if (generator.Id == id) {
+				return generator;
 			}
 		}
 		return null;
 	}
 
 	public static UsableObjectEntity GetUsableObjectById(long id) {
-		foreach (UsableObjectEntity val in GetAllDictionaryObjects<long, UsableObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (UsableObjectEntity usable in GetAllDictionaryObjects<long, UsableObjectEntity>()) {
+			if (usable.Id == id) {
+				return usable;
 			}
 		}
 		return null;
 	}
 
 	public static BarrierObjectEntity GetBarrierObjectById(long id) {
-		foreach (BarrierObjectEntity val in GetAllDictionaryObjects<long, BarrierObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (BarrierObjectEntity barrier in GetAllDictionaryObjects<long, BarrierObjectEntity>()) {
+			if (barrier.Id == id) {
+				return barrier;
 			}
 		}
 		return null;
 	}
 
 	public static BasketObjectEntity GetBasketObjectById(long id) {
-		foreach (BasketObjectEntity val in GetAllDictionaryObjects<long, BasketObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (BasketObjectEntity basket in GetAllDictionaryObjects<long, BasketObjectEntity>()) {
+			if (basket.Id == id) {
+				return basket;
 			}
 		}
 		return null;
 	}
 
 	public static BackgroundObjectEntity GetBackgroundById(long id) {
-		foreach (BackgroundObjectEntity val in GetAllDictionaryObjects<long, BackgroundObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (BackgroundObjectEntity background in GetAllDictionaryObjects<long, BackgroundObjectEntity>()) {
+			if (background.Id == id) {
+				return background;
 			}
 		}
 		return null;
 	}
 
 	public static SpriteEntity GetSpriteById(long id){
-		foreach(SpriteEntity val in GetAllDictionaryObjects<long, SpriteEntity>()){
-			if(val.Id == id){
-				return val;
+		foreach(SpriteEntity sprite in GetAllDictionaryObjects<long, SpriteEntity>()){
+			if(sprite.Id == id){
+				return sprite;
 			}
 		}
 		return null;
     }
 
 	public static CustomizeEntity GetCustomizeById(long id){
-		foreach(CustomizeEntity val in GetAllDictionaryObjects<long, CustomizeEntity>()){
-			if(val.Id == id){
-				return val;
+		foreach(CustomizeEntity customize in GetAllDictionaryObjects<long, CustomizeEntity>()){
+			if(customize.Id == id){
+				return customize;
 			}
 		}
 		return null;
@@ -430,9 +430,9 @@ public static class GameDictionaries {
     /// on the generic ID.
     /// </summary>
     public static ENTITY GetEntityById<ID, ENTITY>(ID id) where ENTITY : IDictionaryEntity<ID>, new() {
-		foreach (ENTITY val in GetAllDictionaryObjects<ID, ENTITY>()) {
-			if (val.Id.Equals(id)) {
-				return val;
+		foreach (ENTITY entity in GetAllDictionaryObjects<ID, ENTITY>()) {
+			if (entity.Id.Equals(id)) {
+				return entity;
 			}
 		}
 		return default(ENTITY);
@@ -443,19 +443,19 @@ public static class GameDictionaries {
     /// table, the earlier table wins.
     /// </summary>
     public static GameObjectEntity GetGameObjectByPrefabName(string prefabName) {
-        foreach (GameEntities.BarrierObjectEntity val in GetAllDictionaryObjects<long, BarrierObjectEntity>()) {
-            if (val.PrefabName == prefabName) {
-                return val;
+        foreach (GameEntities.BarrierObjectEntity barrier in GetAllDictionaryObjects<long, BarrierObjectEntity>()) {
+            if (barrier.PrefabName == prefabName) {
+                return barrier;
             }
         }
-        foreach (GameEntities.UsableObjectEntity val in GetAllDictionaryObjects<long, UsableObjectEntity>()) {
-            if (val.PrefabName == prefabName) {
-                return val;
+        foreach (GameEntities.UsableObjectEntity usable in GetAllDictionaryObjects<long, UsableObjectEntity>()) {
+            if (usable.PrefabName == prefabName) {
+                return usable;
             }
         }
-        foreach (GameEntities.BasketObjectEntity val in GetAllDictionaryObjects<long, BasketObjectEntity>()) {
-            if (val.PrefabName == prefabName) {
-                return val;
+        foreach (GameEntities.BasketObjectEntity basket in GetAllDictionaryObjects<long, BasketObjectEntity>()) {
+            if (basket.PrefabName == prefabName) {
+                return basket;
             }
         }
 
