@@ -156,12 +156,10 @@ public class Utils
 
         if (!ignoreRoot)
         {
-            T scriptComponent;
             Component[] scripts = rootObject.GetComponents(typeof(T));
-            foreach (Component scr in scripts)
+            foreach (Component script in scripts)
             {
-                scriptComponent = (T)scr;
-                scriptsList.Add(scriptComponent);
+                scriptsList.Add((T)script);
             }
         }
 
@@ -246,10 +244,10 @@ public class Utils
 	/// </summary>
 	public static bool IsNumeric(char c)
 	{
-		const int zero = (int)'0';
-		const int nine = (int)'9';
+		const int zero = '0';
+		const int nine = '9';
 
-		int cInt = (int)c;
+		int cInt = c;
 
 		if (zero <= cInt && cInt <= nine)
 		{
