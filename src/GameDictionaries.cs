@@ -114,10 +114,10 @@ public static class GameDictionaries {
 	/// rather than null, and that text is still passed on to InitDictionaryJSON.
 	/// </summary>
 	private static string GetJson<T>() {
-		TextAsset text = Resources.Load<TextAsset>("Dictionaries/" + GetNameByDictionaryType(typeof(T)));
-		if (text != null)
+		TextAsset asset = Resources.Load<TextAsset>("Dictionaries/" + GetNameByDictionaryType(typeof(T)));
+		if (asset != null)
 		{
-			return text.text;
+			return asset.text;
 		}
 		return string.Empty;
 	}
@@ -155,13 +155,13 @@ public static class GameDictionaries {
 	/// gives "Inner". A top-level type, or a type nested twice, logs an error and gives an empty
 	/// name.
 	/// </summary>
-	public static string GetNameByDictionaryType(System.Type _type) {
-		string[] types = _type.ToString().Split(new char[] { '+' });
-		if (types.Length != 2) {
-			Debug.LogError("fileName error length=" + types.Length);
+	public static string GetNameByDictionaryType(System.Type type) {
+		string[] names = type.ToString().Split(new char[] { '+' });
+		if (names.Length != 2) {
+			Debug.LogError("fileName error length=" + names.Length);
 			return string.Empty;
 		}
-		return types[1];
+		return names[1];
 	}
 
 	/// <summary>
@@ -195,27 +195,27 @@ public static class GameDictionaries {
     }
 
     public static ChapterEntity GetChapterById(long id) {
-		foreach (ChapterEntity val in GetAllDictionaryObjects<long, ChapterEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (ChapterEntity chapter in GetAllDictionaryObjects<long, ChapterEntity>()) {
+			if (chapter.Id == id) {
+				return chapter;
 			}
 		}
 		return null;
 	}
 
 	public static ChapterEntity GetChapterByNumber(int number) {
-		foreach (ChapterEntity val in GetAllDictionaryObjects<long, ChapterEntity>()) {
-			if (val.Number == number) {
-				return val;
+		foreach (ChapterEntity chapter in GetAllDictionaryObjects<long, ChapterEntity>()) {
+			if (chapter.Number == number) {
+				return chapter;
 			}
 		}
 		return null;
 	}
 
 	public static StageEntity GetStageById(long id) {
-		foreach (StageEntity val in GetAllDictionaryObjects<long, StageEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (StageEntity stage in GetAllDictionaryObjects<long, StageEntity>()) {
+			if (stage.Id == id) {
+				return stage;
 			}
 		}
 		return null;
@@ -232,9 +232,9 @@ public static class GameDictionaries {
 	/// Matches on ChapterId equal to 1, not on the chapter's Number.
 	/// </summary>
 	public static StageEntity GetFirstStage() {
-		foreach (StageEntity val in GetAllDictionaryObjects<long, StageEntity>()) {
-			if (val.ChapterId == 1 && val.Number == 1) {
-				return val;
+		foreach (StageEntity stage in GetAllDictionaryObjects<long, StageEntity>()) {
+			if (stage.ChapterId == 1 && stage.Number == 1) {
+				return stage;
 			}
 		}
 		return null;
@@ -282,144 +282,144 @@ public static class GameDictionaries {
 	}
 
 	public static MovableModificatorEntity GetMovableModificatorById(long id) {
-		foreach (MovableModificatorEntity val in GetAllDictionaryObjects<long, MovableModificatorEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (MovableModificatorEntity modificator in GetAllDictionaryObjects<long, MovableModificatorEntity>()) {
+			if (modificator.Id == id) {
+				return modificator;
 			}
 		}
 		return null;
 	}
 
 	public static RotatableModificatorEntity GetRotatableModificatorById(long id) {
-		foreach (RotatableModificatorEntity val in GetAllDictionaryObjects<long, RotatableModificatorEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (RotatableModificatorEntity modificator in GetAllDictionaryObjects<long, RotatableModificatorEntity>()) {
+			if (modificator.Id == id) {
+				return modificator;
 			}
 		}
 		return null;
 	}
 
 	public static HingeObjectEntity GetHingeObjectById(long id) {
-		foreach (HingeObjectEntity val in GetAllDictionaryObjects<long, HingeObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (HingeObjectEntity hinge in GetAllDictionaryObjects<long, HingeObjectEntity>()) {
+			if (hinge.Id == id) {
+				return hinge;
 			}
 		}
 		return null;
 	}
 
 	public static PortalObjectEntity GetPortalObjectById(long id) {
-		foreach (PortalObjectEntity val in GetAllDictionaryObjects<long, PortalObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (PortalObjectEntity portal in GetAllDictionaryObjects<long, PortalObjectEntity>()) {
+			if (portal.Id == id) {
+				return portal;
 			}
 		}
 		return null;
 	}
 
 	public static TrampolineObjectEntity GetTrampolineObjectById(long id) {
-		foreach (TrampolineObjectEntity val in GetAllDictionaryObjects<long, TrampolineObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (TrampolineObjectEntity trampoline in GetAllDictionaryObjects<long, TrampolineObjectEntity>()) {
+			if (trampoline.Id == id) {
+				return trampoline;
 			}
 		}
 		return null;
 	}
 
 	public static TutorialObjectEntity GetTutorialTextObjectById(long id) {
-		foreach (TutorialObjectEntity val in GetAllDictionaryObjects<long, TutorialObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (TutorialObjectEntity tutorial in GetAllDictionaryObjects<long, TutorialObjectEntity>()) {
+			if (tutorial.Id == id) {
+				return tutorial;
 			}
 		}
 		return null;
 	}
 
 	public static DialogueObjectEntity GetDialogueObjectById(long id){
-		foreach(DialogueObjectEntity val in GetAllDictionaryObjects<long, DialogueObjectEntity>()){
-			if(val.Id == id){
-				return val;
+		foreach(DialogueObjectEntity dialogue in GetAllDictionaryObjects<long, DialogueObjectEntity>()){
+			if(dialogue.Id == id){
+				return dialogue;
 			}
 		}
 		return null;
 	}
 
 	public static UniqueObjectEntity GetUniqueObjectEntity(long id) {
-		foreach (UniqueObjectEntity val in GetAllDictionaryObjects<long, UniqueObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (UniqueObjectEntity unique in GetAllDictionaryObjects<long, UniqueObjectEntity>()) {
+			if (unique.Id == id) {
+				return unique;
 			}
 		}
 		return null;
 	}
 
 	public static BlinkObjectEntity GetBlinkObjectEntity(long id) {
-		foreach (BlinkObjectEntity val in GetAllDictionaryObjects<long, BlinkObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (BlinkObjectEntity blink in GetAllDictionaryObjects<long, BlinkObjectEntity>()) {
+			if (blink.Id == id) {
+				return blink;
 			}
 		}
 		return null;
 	}
 
 	public static GeneratorObjectEntity GetGeneratorObjectEntity(long id) {
-		foreach (GeneratorObjectEntity val in GetAllDictionaryObjects<long, GeneratorObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (GeneratorObjectEntity generator in GetAllDictionaryObjects<long, GeneratorObjectEntity>()) {
+			if (generator.Id == id) {
+				return generator;
 			}
 		}
 		return null;
 	}
 
 	public static UsableObjectEntity GetUsableObjectById(long id) {
-		foreach (UsableObjectEntity val in GetAllDictionaryObjects<long, UsableObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (UsableObjectEntity usable in GetAllDictionaryObjects<long, UsableObjectEntity>()) {
+			if (usable.Id == id) {
+				return usable;
 			}
 		}
 		return null;
 	}
 
 	public static BarrierObjectEntity GetBarrierObjectById(long id) {
-		foreach (BarrierObjectEntity val in GetAllDictionaryObjects<long, BarrierObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (BarrierObjectEntity barrier in GetAllDictionaryObjects<long, BarrierObjectEntity>()) {
+			if (barrier.Id == id) {
+				return barrier;
 			}
 		}
 		return null;
 	}
 
 	public static BasketObjectEntity GetBasketObjectById(long id) {
-		foreach (BasketObjectEntity val in GetAllDictionaryObjects<long, BasketObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (BasketObjectEntity basket in GetAllDictionaryObjects<long, BasketObjectEntity>()) {
+			if (basket.Id == id) {
+				return basket;
 			}
 		}
 		return null;
 	}
 
 	public static BackgroundObjectEntity GetBackgroundById(long id) {
-		foreach (BackgroundObjectEntity val in GetAllDictionaryObjects<long, BackgroundObjectEntity>()) {
-			if (val.Id == id) {
-				return val;
+		foreach (BackgroundObjectEntity background in GetAllDictionaryObjects<long, BackgroundObjectEntity>()) {
+			if (background.Id == id) {
+				return background;
 			}
 		}
 		return null;
 	}
 
 	public static SpriteEntity GetSpriteById(long id){
-		foreach(SpriteEntity val in GetAllDictionaryObjects<long, SpriteEntity>()){
-			if(val.Id == id){
-				return val;
+		foreach(SpriteEntity sprite in GetAllDictionaryObjects<long, SpriteEntity>()){
+			if(sprite.Id == id){
+				return sprite;
 			}
 		}
 		return null;
     }
 
 	public static CustomizeEntity GetCustomizeById(long id){
-		foreach(CustomizeEntity val in GetAllDictionaryObjects<long, CustomizeEntity>()){
-			if(val.Id == id){
-				return val;
+		foreach(CustomizeEntity customize in GetAllDictionaryObjects<long, CustomizeEntity>()){
+			if(customize.Id == id){
+				return customize;
 			}
 		}
 		return null;
@@ -430,9 +430,9 @@ public static class GameDictionaries {
     /// on the generic ID.
     /// </summary>
     public static ENTITY GetEntityById<ID, ENTITY>(ID id) where ENTITY : IDictionaryEntity<ID>, new() {
-		foreach (ENTITY val in GetAllDictionaryObjects<ID, ENTITY>()) {
-			if (val.Id.Equals(id)) {
-				return val;
+		foreach (ENTITY entity in GetAllDictionaryObjects<ID, ENTITY>()) {
+			if (entity.Id.Equals(id)) {
+				return entity;
 			}
 		}
 		return default(ENTITY);
@@ -443,19 +443,19 @@ public static class GameDictionaries {
     /// table, the earlier table wins.
     /// </summary>
     public static GameObjectEntity GetGameObjectByPrefabName(string prefabName) {
-        foreach (GameEntities.BarrierObjectEntity val in GetAllDictionaryObjects<long, BarrierObjectEntity>()) {
-            if (val.PrefabName == prefabName) {
-                return val;
+        foreach (GameEntities.BarrierObjectEntity barrier in GetAllDictionaryObjects<long, BarrierObjectEntity>()) {
+            if (barrier.PrefabName == prefabName) {
+                return barrier;
             }
         }
-        foreach (GameEntities.UsableObjectEntity val in GetAllDictionaryObjects<long, UsableObjectEntity>()) {
-            if (val.PrefabName == prefabName) {
-                return val;
+        foreach (GameEntities.UsableObjectEntity usable in GetAllDictionaryObjects<long, UsableObjectEntity>()) {
+            if (usable.PrefabName == prefabName) {
+                return usable;
             }
         }
-        foreach (GameEntities.BasketObjectEntity val in GetAllDictionaryObjects<long, BasketObjectEntity>()) {
-            if (val.PrefabName == prefabName) {
-                return val;
+        foreach (GameEntities.BasketObjectEntity basket in GetAllDictionaryObjects<long, BasketObjectEntity>()) {
+            if (basket.PrefabName == prefabName) {
+                return basket;
             }
         }
 
@@ -479,8 +479,8 @@ public static class GameDictionaries {
 		foreach (StageEntity stage in stages) {
 			StageGoals goals = stage.GetGoals();
 			if (goals != null && goals.Toys != null) {
-				foreach (long l in goals.Toys) {
-					if (l == usableId) {
+				foreach (long toyId in goals.Toys) {
+					if (toyId == usableId) {
 						result.Add(stage);
 					}
 				}
@@ -497,7 +497,7 @@ public static class GameDictionaries {
 	}
 
     /// <summary>
-    /// Random.Range with int bounds excludes the upper bound, so r stays between 0 and Count - 1.
+    /// Random.Range with int bounds excludes the upper bound, so index stays between 0 and Count - 1.
     /// </summary>
     public static long GetRandomUsableWithToy() {
 		List<UsableObjectEntity> allToys = new List<UsableObjectEntity>();
@@ -506,8 +506,8 @@ public static class GameDictionaries {
 				allToys.Add(usable);
 			}
 		}
-		int r = UnityEngine.Random.Range(0, allToys.Count);
-		return allToys[r].Id;
+		int index = UnityEngine.Random.Range(0, allToys.Count);
+		return allToys[index].Id;
 	}
 
     /// <summary>
@@ -517,14 +517,14 @@ public static class GameDictionaries {
     private static void BuildAchivements() {
 		achievementDictionary.Clear();
 		achievements.Clear();
-		List<AchievementEntity> ach = GetAllDictionaryObjects<int, AchievementEntity>().FindAll(x => x.IsEnabled);
-		foreach (AchievementEntity a in ach) {
-			achievements.Add(a);
+		List<AchievementEntity> enabledAchievements = GetAllDictionaryObjects<int, AchievementEntity>().FindAll(x => x.IsEnabled);
+		foreach (AchievementEntity achievement in enabledAchievements) {
+			achievements.Add(achievement);
 
-			if (!achievementDictionary.ContainsKey(a.AchType)) {
-				achievementDictionary.Add(a.AchType, new List<AchievementEntity>() { a });
+			if (!achievementDictionary.ContainsKey(achievement.AchType)) {
+				achievementDictionary.Add(achievement.AchType, new List<AchievementEntity>() { achievement });
 			} else {
-				achievementDictionary[a.AchType].Add(a);
+				achievementDictionary[achievement.AchType].Add(achievement);
 			}
 		}
 	}
@@ -544,9 +544,9 @@ public static class GameDictionaries {
         usablesWithCustomizesByStage.Clear();
 
         foreach (StageEntity stage in GetAllDictionaryObjects<long, StageEntity>()) {
-            foreach (StageObjectEntity spo in stage.StageObjects) {
-                if (IsUsable(spo.GameObjectEntityId)) {
-                    UsableObjectEntity usable = usables[spo.GameObjectEntityId];
+            foreach (StageObjectEntity stageObject in stage.StageObjects) {
+                if (IsUsable(stageObject.GameObjectEntityId)) {
+                    UsableObjectEntity usable = usables[stageObject.GameObjectEntityId];
                     if (usable.HasCustomizes()) {
                         CustomizeEntity customize = usable.GetCustomize();
                         if (customize != null) {
@@ -557,7 +557,7 @@ public static class GameDictionaries {
                             }
                             AddCustomizeByStage(stage.Id, customize);
                             AddCustomizeByUsable(usable.Id, customize);
-                            AddUsablesWithCustomizeByUsable(stage.Id, usable);
+                            AddUsableWithCustomizeByStage(stage.Id, usable);
                         }
                     }
                 }
@@ -575,14 +575,14 @@ public static class GameDictionaries {
     /// <summary>
     /// The key is whatever id is passed in; BuildCustomizes passes the usable id.
     /// </summary>
-    private static void AddCustomizeByUsable(long stageId, CustomizeEntity customize) {
-        if (!customizesByUsable.ContainsKey(stageId)) {
-            customizesByUsable.Add(stageId, new List<CustomizeEntity>());
+    private static void AddCustomizeByUsable(long usableId, CustomizeEntity customize) {
+        if (!customizesByUsable.ContainsKey(usableId)) {
+            customizesByUsable.Add(usableId, new List<CustomizeEntity>());
         }
-        customizesByUsable[stageId].Add(customize);
+        customizesByUsable[usableId].Add(customize);
     }
 
-    private static void AddUsablesWithCustomizeByUsable(long stageId, UsableObjectEntity usable) {
+    private static void AddUsableWithCustomizeByStage(long stageId, UsableObjectEntity usable) {
         if (!usablesWithCustomizesByStage.ContainsKey(stageId)) {
             usablesWithCustomizesByStage.Add(stageId, new List<UsableObjectEntity>());
         }
@@ -622,12 +622,12 @@ public static class GameDictionaries {
 	/// </summary>
 	public static long GetRandomUsableWithCustomize() {
 		List<UsableObjectEntity> usableList = new List<UsableObjectEntity>();
-		foreach (List<UsableObjectEntity> u in usablesWithCustomizesByStage.Values) {
-			usableList.AddRange(u);
+		foreach (List<UsableObjectEntity> stageUsables in usablesWithCustomizesByStage.Values) {
+			usableList.AddRange(stageUsables);
 		}
 
-		int r = UnityEngine.Random.Range(0, usableList.Count);
-		return usableList[r].Id;
+		int index = UnityEngine.Random.Range(0, usableList.Count);
+		return usableList[index].Id;
 	}
 
     /// <summary>
@@ -667,11 +667,11 @@ public static class GameDictionaries {
 		List<MusicEntity> musics = GetAllDictionaryObjects<long, MusicEntity>();
         foreach (MusicEntity music in musics) {
 			if (music.GlobalStates != null) {
-				foreach (GlobalSequence.GlobalStateIds gs in music.GlobalStates) {
-					if (!musicByGlobalStateDictionary.ContainsKey(gs)) {
-						musicByGlobalStateDictionary.Add(gs, new List<MusicEntity>(new MusicEntity[] { music }));
+				foreach (GlobalSequence.GlobalStateIds globalState in music.GlobalStates) {
+					if (!musicByGlobalStateDictionary.ContainsKey(globalState)) {
+						musicByGlobalStateDictionary.Add(globalState, new List<MusicEntity>(new MusicEntity[] { music }));
 					} else {
-						musicByGlobalStateDictionary[gs].Add(music);
+						musicByGlobalStateDictionary[globalState].Add(music);
 					}
 				}
 			}

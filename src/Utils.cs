@@ -156,12 +156,10 @@ public class Utils
 
         if (!ignoreRoot)
         {
-            T scriptComponent;
             Component[] scripts = rootObject.GetComponents(typeof(T));
-            foreach (Component scr in scripts)
+            foreach (Component script in scripts)
             {
-                scriptComponent = (T)scr;
-                scriptsList.Add(scriptComponent);
+                scriptsList.Add((T)script);
             }
         }
 
@@ -246,10 +244,10 @@ public class Utils
 	/// </summary>
 	public static bool IsNumeric(char c)
 	{
-		const int zero = (int)'0';
-		const int nine = (int)'9';
+		const int zero = '0';
+		const int nine = '9';
 
-		int cInt = (int)c;
+		int cInt = c;
 
 		if (zero <= cInt && cInt <= nine)
 		{
@@ -265,9 +263,8 @@ public class Utils
 	/// </summary>
 	public static bool IsNumeric(string str)
 	{
-        int val = -1;
-        bool success = Int32.TryParse(str, out val);
-        return success;
+        int value = -1;
+        return Int32.TryParse(str, out value);
     }
 
 	#endregion
@@ -543,10 +540,10 @@ public class Utils
             retHash.Add(name, value);
         }
         //get properties
-        foreach (PropertyInfo field in t.GetProperties())
+        foreach (PropertyInfo property in t.GetProperties())
         {
-            string name = field.Name;
-            object valueAsObj = field.GetValue(obj, null);
+            string name = property.Name;
+            object valueAsObj = property.GetValue(obj, null);
             string value = valueAsObj == null ? string.Empty : valueAsObj.ToString();
             retHash.Add(name, value);
         }
@@ -641,8 +638,7 @@ public class Utils
     /// </summary>
     public static Vector3 EulerAngleToForwardVector(Vector3 eulerAngles)
     {
-        Quaternion quat = Quaternion.Euler(eulerAngles);
-        return quat * Vector3.forward;
+        return Quaternion.Euler(eulerAngles) * Vector3.forward;
     }
 
     #endregion
