@@ -72,7 +72,7 @@ public class MainCollectionsWindow : BaseWindowV4
     public static void ShowWindow(bool stopPlayingIfShown, Action onShowAction = null)
     {
         instance.StopPlayingIfShown = stopPlayingIfShown;
-        instance.CreateStagesIfNeed();
+        instance.CreateItemsIfNeed();
         instance.FillCollectionsIfNeed();
         instance.SetLocale();
         instance.Show(onShowAction);
@@ -109,7 +109,7 @@ public class MainCollectionsWindow : BaseWindowV4
             int lengthPerPage = itemPositions.Length;
             // Example: 10 toys with 4 positions gives ceil(2.5) = 3 pages, holding 4, 4 and 2. An
             // empty list gives 0 pages.
-            pageCount = Mathf.CeilToInt((float)GameDictionaries.toysInCollections.Count / (float)lengthPerPage);
+            pageCount = Mathf.CeilToInt((float)GameDictionaries.toysInCollections.Count / lengthPerPage);
             for (int i = 0; i < pageCount; i++)
             {
                 int indexMin = (i * lengthPerPage);
@@ -127,7 +127,7 @@ public class MainCollectionsWindow : BaseWindowV4
         }
     }
 
-    private int GetPageByStage(long itemId)
+    private int GetPageByItem(long itemId)
     {
         foreach (KeyValuePair<Int32, List<GameEntities.UsableObjectEntity>> kvp in itemByPage)
         {
@@ -145,7 +145,7 @@ public class MainCollectionsWindow : BaseWindowV4
 
     private int GetItemIndexByItem(long itemId)
     {
-        int page = GetPageByStage(itemId);
+        int page = GetPageByItem(itemId);
         if (itemByPage.ContainsKey(page))
         {
             for (int i = 0; i < itemByPage[page].Count; i++)
@@ -188,7 +188,7 @@ public class MainCollectionsWindow : BaseWindowV4
         }
     }
 
-    private void CreateStagesIfNeed()
+    private void CreateItemsIfNeed()
     {
         // Tiles are rebuilt only when the tile count no longer matches the number of positions.
         if (itemList.Count != itemPositions.Length)
