@@ -92,9 +92,9 @@ public class MainAchievementsWindow : BaseWindowV4
         int pageId = instance.GetPageByAchievement(achievementId);
         instance.SetAchievementsByPage(pageId);
 
-        int achId = instance.GetAchIndexByAchievement(achievementId);
+        int achIndex = instance.GetAchIndexByAchievement(achievementId);
         // This has to come after SetAchievementsByPage, because that call clears every selection.
-        instance.SetAchievementSelected(achId);
+        instance.SetAchievementSelected(achIndex);
     }
 
     public static void HideWindow(Action onHideAction = null)
@@ -120,7 +120,7 @@ public class MainAchievementsWindow : BaseWindowV4
             int lengthPerPage = achievementPositions.Length;
             // Example: 23 achievements with 8 positions gives ceil(2.875) = 3 pages. Zero
             // achievements gives 0 pages and leaves the map empty.
-            pageCount = Mathf.CeilToInt((float)GameDictionaries.achievements.Count / (float)lengthPerPage);
+            pageCount = Mathf.CeilToInt((float)GameDictionaries.achievements.Count / lengthPerPage);
             for (int i = 0; i < pageCount; i++)
             {
                 int indexMin = (i * lengthPerPage);
