@@ -12,7 +12,7 @@ public class MainCustomizeWindowV2 : BaseWindowV4
 {
     /// <summary>
     /// Key of the "nothing worn" row in itemsByMode and the id stored in tempCustomize for an empty
-    /// slot; the code compares against the literal -1, so both must stay equal.
+    /// slot.
     /// </summary>
     private const int ITEM_NONE = -1;
     /// <summary>
@@ -283,10 +283,10 @@ public class MainCustomizeWindowV2 : BaseWindowV4
         if (currentMode == nextMode) return;
 
         long currentItemId = GamerController.gamer.GamerCustomize.GetCurrentItemIdByType(currentMode);
-        long tempItemId = tempCustomize.ContainsKey(currentMode) ? tempCustomize[currentMode] : -1;
+        long tempItemId = tempCustomize.ContainsKey(currentMode) ? tempCustomize[currentMode] : ITEM_NONE;
 
         // Nothing previewed, or the preview equals the saved item: switch with no prompt.
-        if ((tempItemId == -1) || (tempItemId == currentItemId))
+        if ((tempItemId == ITEM_NONE) || (tempItemId == currentItemId))
         {
             SetCustomizeMode(nextMode);
         }
@@ -508,11 +508,11 @@ public class MainCustomizeWindowV2 : BaseWindowV4
         {
             // Choosing "none" also clears the fallback, so leaving the category afterwards keeps
             // the slot empty.
-            tempCustomize[currentMode] = -1;
+            tempCustomize[currentMode] = ITEM_NONE;
         }
         if (tempLastValid.ContainsKey(currentMode) == true)
         {
-            tempLastValid[currentMode] = -1;
+            tempLastValid[currentMode] = ITEM_NONE;
         }
         if (dummy != null)
         {
@@ -546,8 +546,8 @@ public class MainCustomizeWindowV2 : BaseWindowV4
         foreach (var item in tempCustomize)
         {
             long id = item.Value;
-            // -1 (empty slot) always passes; any other id must be both opened and bought.
-            if (id == -1 || (GamerController.gamer.GamerCustomize.IsOpenedCustomize(id) && GamerController.gamer.GamerCustomize.IsBoughtCustomize(id)))
+            // ITEM_NONE (empty slot) always passes; any other id must be both opened and bought.
+            if (id == ITEM_NONE || (GamerController.gamer.GamerCustomize.IsOpenedCustomize(id) && GamerController.gamer.GamerCustomize.IsBoughtCustomize(id)))
             {
                 requirementsCount++;
             }
@@ -680,7 +680,7 @@ public class MainCustomizeWindowV2 : BaseWindowV4
 
     public void OnPressBuyButton()
     {
-        long currentCustomizeId = tempCustomize.ContainsKey(currentMode) ? tempCustomize[currentMode] : -1;
+        long currentCustomizeId = tempCustomize.ContainsKey(currentMode) ? tempCustomize[currentMode] : ITEM_NONE;
         // With -1 or an unknown id no entity is found, and only the button sound plays.
         CustomizeEntity currentCustomizeEntity = GameDictionaries.GetCustomizeById(currentCustomizeId);
         if (currentCustomizeEntity != null)
@@ -704,7 +704,7 @@ public class MainCustomizeWindowV2 : BaseWindowV4
 
     private void ShowPopupErrorIfNotEnoughMoney()
     {
-        long currentCustomizeId = tempCustomize.ContainsKey(currentMode) ? tempCustomize[currentMode] : -1;
+        long currentCustomizeId = tempCustomize.ContainsKey(currentMode) ? tempCustomize[currentMode] : ITEM_NONE;
         CustomizeEntity currenCustomizeEntity = GameDictionaries.GetCustomizeById(currentCustomizeId);
         if (currenCustomizeEntity != null)
         {
