@@ -220,7 +220,7 @@ public class MainCustomizeWindowV2 : BaseWindowV4
     {
         if (dummy == null)
         {
-            var go = (GameObject)Instantiate(Resources.Load("Prefabs/Windows/MainCustomizeWindow/GUIDummy"));
+            var go = (GameObject)Instantiate(Resources.Load(GUIDummyObject.PATH_TO_PREFAB));
             if (go != null)
             {
                 dummy = go.GetComponent<GUIDummyObject>();
@@ -241,7 +241,7 @@ public class MainCustomizeWindowV2 : BaseWindowV4
             }
             else
             {
-                Debug.LogError(string.Format("SetDummy dummy gameObject not found in prefabs by path = {0}", "Prefabs/Windows/MainCustomizeWindow/GUIDummy"));
+                Debug.LogError(string.Format("SetDummy dummy gameObject not found in prefabs by path = {0}", GUIDummyObject.PATH_TO_PREFAB));
             }
         }
         if (dummy != null)
