@@ -207,12 +207,11 @@ public class MainCustomizeWindowV2 : BaseWindowV4
         // from last time.
         tempCustomize.Clear();
         tempLastValid.Clear();
-        var enums = System.Enum.GetValues(typeof(ECustomizeType));
-        foreach (ECustomizeType item in enums)
+        foreach (ECustomizeType type in System.Enum.GetValues(typeof(ECustomizeType)))
         {
-            long currentItemId = GamerController.gamer.GamerCustomize.GetCurrentItemIdByType(item);
-            tempCustomize.Add(item, currentItemId);
-            tempLastValid.Add(item, currentItemId);
+            long currentItemId = GamerController.gamer.GamerCustomize.GetCurrentItemIdByType(type);
+            tempCustomize.Add(type, currentItemId);
+            tempLastValid.Add(type, currentItemId);
         }
     }
 
