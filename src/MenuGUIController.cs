@@ -67,9 +67,9 @@ public class MenuGUIController : MonoBehaviour
             {
                 string buyTitle = LocaleResources.GetStringByName("common_popup_window_title_buy_customize_string");
                 // Throws when the customize dictionary is empty, because Range(0, 0) returns 0.
-                int randomCatalogIndex = UnityEngine.Random.Range(0, GameDictionaries.GetAllDictionaryObjects<long, CustomizeEntity>().Count);
-                CustomizeEntity catalog = GameDictionaries.GetAllDictionaryObjects<long, CustomizeEntity>()[randomCatalogIndex];
-                CommonPopupWindow.ShowWindowBuy(buyTitle, catalog.GetName(), catalog.PriceMoney, null);
+                int randomCustomizeIndex = UnityEngine.Random.Range(0, GameDictionaries.GetAllDictionaryObjects<long, CustomizeEntity>().Count);
+                CustomizeEntity customize = GameDictionaries.GetAllDictionaryObjects<long, CustomizeEntity>()[randomCustomizeIndex];
+                CommonPopupWindow.ShowWindowBuy(buyTitle, customize.GetName(), customize.PriceMoney, null);
             }
         }
 
@@ -81,8 +81,8 @@ public class MenuGUIController : MonoBehaviour
             }
             else
             {
-                int randomCatalogIndex = UnityEngine.Random.Range(0, GameDictionaries.achievements.Count);
-                AchievementEntity achievement = GameDictionaries.achievements[randomCatalogIndex];
+                int randomAchievementIndex = UnityEngine.Random.Range(0, GameDictionaries.achievements.Count);
+                AchievementEntity achievement = GameDictionaries.achievements[randomAchievementIndex];
                 TooltipAchievementsWindow.ShowWindow(achievement);
             }
         }
