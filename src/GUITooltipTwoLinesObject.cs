@@ -17,10 +17,10 @@ public class GUITooltipTwoLinesObject : GUITooltipObject
 		}
 	}
 	
-	public void SetupScript(Transform owner, string text, string text2, Vector3 localPositionInOwner)
+	public void SetupScript(Transform owner, string text, string secondText, Vector3 localPositionInOwner)
 	{
 		label.text = text;
-		labelSecond.text = text2;
+		labelSecond.text = secondText;
 		
 		// Parented to the owner at the given local position, with rotation and scale reset to
 		// identity.
