@@ -24,7 +24,7 @@ public class MapStagesWindow : BaseWindowV4 {
 	private GUIBaseMapMarkerObject lastStageMarker = null;
 
 	private List<MapMarkerEntity> markers = new List<MapMarkerEntity>();
-	private List<GUIBaseMapMarkerObject> markersGO = new List<GUIBaseMapMarkerObject>();
+	private List<GUIBaseMapMarkerObject> markerObjects = new List<GUIBaseMapMarkerObject>();
 	private float markerMinY = float.MaxValue;
 	private float markerMaxY = float.MinValue;
 
@@ -86,8 +86,8 @@ public class MapStagesWindow : BaseWindowV4 {
 		lastStageMarker = null;
 
 		// Old marker objects are destroyed before the list for the new chapter replaces them.
-		markersGO.ForEach(x => x.DestroyMarker());
-		markersGO.Clear();
+		markerObjects.ForEach(x => x.DestroyMarker());
+		markerObjects.Clear();
 		markers.Clear();
 
 		markers = GameDictionaries.GetMapMarkersByChapterId(chapterId);
@@ -106,7 +106,7 @@ public class MapStagesWindow : BaseWindowV4 {
 				script.SetCurrentStage(currentStage);
 				script.SetLastAvailableStage(currentStage);
 
-				markersGO.Add(script);
+				markerObjects.Add(script);
 
 				if(currentStage) {
 					lastStageMarker = script;
