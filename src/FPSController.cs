@@ -32,16 +32,16 @@ public class FPSController : MonoBehaviour {
         // timeScale / deltaTime is the instant FPS, scaled so slowed time counts as lower.
         accum += Time.timeScale / Time.deltaTime;
         ++frames;
-        if ((double)timeleft <= 0.0)
+        if (timeleft <= 0.0)
         {
-            float num = accum / (float)frames;
-            lowFPSCounter = ((double) num >= (double) LOW_FPS_METER) ? 0 : lowFPSCounter + 1;
+            float fps = accum / frames;
+            lowFPSCounter = (fps >= LOW_FPS_METER) ? 0 : lowFPSCounter + 1;
             timeleft = updateInterval;
             accum = 0.0f;
             frames = 0;
             if (lowFPSCounter > 5)
             {
-                AnalyticController.logLowFPS(num);
+                AnalyticController.logLowFPS(fps);
                 lowFPSCounter = 0;
             }
         }
