@@ -72,7 +72,7 @@ public class TimeCheckController : MonoBehaviour {
 	/// </summary>
 	public static float GetTimeFromEvent(string eventName){
 		if (eventTiming.ContainsKey(eventName)) {
-			return Time.realtimeSinceStartup - (float)eventTiming [eventName];
+			return Time.realtimeSinceStartup - eventTiming [eventName];
 		} else {
 			return -1;
 		}
@@ -80,7 +80,7 @@ public class TimeCheckController : MonoBehaviour {
 
 	public static float GetEventTime(string eventName){
 		if (eventTiming.ContainsKey (eventName)) {
-			return (float)eventTiming[eventName];
+			return eventTiming[eventName];
 		} else {
 			return -1;
 		}
