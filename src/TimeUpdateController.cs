@@ -141,25 +141,21 @@ public class TimeUpdateController : MonoBehaviour
 	/// </summary>
 	public static FlashTimerHolder AddFlashTimer(float _cycleTime, float _fromValue, float _toValue, float _lifeTime, ref FloatHolder _value, Action _timerClosed = null)
 	{
-		var timer = new FlashTimerHolder (_cycleTime, _fromValue, _toValue, _lifeTime, ref _value, _timerClosed);
-		return timer;
+		return new FlashTimerHolder (_cycleTime, _fromValue, _toValue, _lifeTime, ref _value, _timerClosed);
 	}
 
 	public static DisappearingTimerHolder AddDisappearingTimer(float _startDisappearingTime, float _fromValue, float _toValue, float _lifeTime, ref FloatHolder _value, Action _timerClosed = null)
 	{
-		var timer = new DisappearingTimerHolder(_startDisappearingTime, _fromValue, _toValue, _lifeTime, ref _value, _timerClosed);
-		return timer;
+		return new DisappearingTimerHolder(_startDisappearingTime, _fromValue, _toValue, _lifeTime, ref _value, _timerClosed);
 	}
 
 	public static LinearTimerHolder AddLinearTimer(float _fromValue, float _toValue, float _lifeTime, ref FloatHolder _value, Action _timerClosed = null)
 	{
-		var timer = new LinearTimerHolder(_lifeTime, _fromValue, _toValue, ref _value, _timerClosed);
-		return timer;
+		return new LinearTimerHolder(_lifeTime, _fromValue, _toValue, ref _value, _timerClosed);
 	}
 
 	public static CycleTimerHolder AddCycleTimer(float _cycleTime, float _fromValue, float _toValue, float _lifeTime, ref FloatHolder _value, Action _timerClosed = null)
 	{
-		var timer = new CycleTimerHolder(_cycleTime, _fromValue, _toValue, _lifeTime, ref _value, _timerClosed);
-		return timer;
+		return new CycleTimerHolder(_cycleTime, _fromValue, _toValue, _lifeTime, ref _value, _timerClosed);
 	}
 }
