@@ -122,7 +122,7 @@ public class GlobalSequenceController : MonoBehaviour {
 				ActivateNextState();
 					
 			});
-			TransientController.TransientIn(0.5f,true,TransientInAction);
+			TransientController.TransientIn(TransientController.TRANSIENT_TIME,true,TransientInAction);
         }
 
     }
@@ -163,7 +163,7 @@ public class GlobalSequenceController : MonoBehaviour {
 
         if (newStateToSet != null)
         {
-            currentState = newStateToSet as GlobalState;
+            currentState = newStateToSet;
             currentState.ActivateState();
 
             // Cleared after activation so a repeated deactivation event has nothing to activate.
