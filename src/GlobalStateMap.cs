@@ -52,7 +52,7 @@ using UnityEngine;
 
             Debug.Log("GlobalStateMap.StateActivated");
 
-            TransientController.TransientOut(0.5f, FinishStateActivation);
+            TransientController.TransientOut(TransientController.TRANSIENT_TIME, FinishStateActivation);
 
             // The previous state picks the follow-up event. The stage is cleared only when coming
             // back from a stage.

@@ -48,7 +48,7 @@ using UnityEngine;
             // other state, the screen fades over 0.5 s first.
             if(GlobalSequenceController.previousStateId != GlobalSequence.GlobalStateIds.PRELOADER && GlobalSequenceController.previousStateId != GlobalSequence.GlobalStateIds.LOADING)
 						{
-								TransientController.TransientOut(0.5f, FinishStateActivation);
+								TransientController.TransientOut(TransientController.TRANSIENT_TIME, FinishStateActivation);
 						}
 						else
             {

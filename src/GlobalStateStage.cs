@@ -60,7 +60,7 @@ public class GlobalStateStage : GlobalState
 	{
 		// Activation finishes only after the 0.5 s transition ends, so the stage is shown before
 		// the state counts as active.
-		TransientController.TransientOut(0.5f, delegate {
+		TransientController.TransientOut(TransientController.TRANSIENT_TIME, delegate {
 			StageController.OnLoadStageComplete();
 			
 			OuterspaceController.Show();
