@@ -32,16 +32,16 @@ public class GlobalStateTiters : GlobalState
 		joinToTitersWaiter.Clear();
 		// Removing the handler before adding it again keeps repeated activations from stacking
 		// subscriptions on the reused waiter.
-		joinToTitersWaiter.onAllEventsHappens.onEventHappen -= OnStageStateLoaded;
+		joinToTitersWaiter.onAllEventsHappens.onEventHappen -= OnTitersStateLoaded;
 		
 		joinToTitersWaiter.AddEvent(LoadScenesController.onTitersSceneLoaded, 1);
 		
-		joinToTitersWaiter.onAllEventsHappens.onEventHappen += OnStageStateLoaded;
+		joinToTitersWaiter.onAllEventsHappens.onEventHappen += OnTitersStateLoaded;
 		
 		joinToTitersWaiter.StartWaiting();
 	}
 
-	void OnStageStateLoaded()
+	void OnTitersStateLoaded()
 	{
 		canBeDeactivated = true;
 		
@@ -58,7 +58,7 @@ public class GlobalStateTiters : GlobalState
 		}
 
 		// FinishStateActivation runs after the 0.5 s transition, not at once.
-		TransientController.TransientOut(0.5f, FinishStateActivation);
+		TransientController.TransientOut(TransientController.TRANSIENT_TIME, FinishStateActivation);
 
         Debug.Log("GlobalStateTiters.StateActivated");
     }
