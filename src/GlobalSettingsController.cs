@@ -235,8 +235,7 @@ public class GlobalSettingsController : MonoBehaviour
             {
                 try
                 {
-                    T data = Utils.GetDataFromJSON<T>(stringData);
-                    return data;
+                    return Utils.GetDataFromJSON<T>(stringData);
                 }
                 catch (Exception ex)
                 {
