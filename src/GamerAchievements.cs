@@ -76,7 +76,7 @@ public class GamerAchievements : ISettings
 		{
 			string json = Utils.GetJSONFromData<GamerAchievements>(this);
 			// Errors are logged, not thrown, so a failed save does not stop the game.
-			GlobalPrefs.SetString("GAMER_ACHIEVEMENTS_DATA", json);
+			GlobalPrefs.SetString(GlobalSettingsController.PLAYER_PREFS_GAMER_ACHIEVEMENTS_KEY, json);
 		}
 		catch(System.Exception ex)
 		{
