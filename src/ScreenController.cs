@@ -30,13 +30,13 @@ public class ScreenController : MonoBehaviour
 		// Resolution is applied only in desktop players; the editor and mobile keep their own
 		// screen.
 		if (! Application.isEditor && ! Application.isMobilePlatform) {
-			int w = GamerController.gamer.GamerSettings.ScreenWidth;
-			int h = GamerController.gamer.GamerSettings.ScreenHeight;
-			bool f = GamerController.gamer.GamerSettings.IsFullscreen;
+			int width = GamerController.gamer.GamerSettings.ScreenWidth;
+			int height = GamerController.gamer.GamerSettings.ScreenHeight;
+			bool fullscreen = GamerController.gamer.GamerSettings.IsFullscreen;
 			
 			// SetResolution is skipped when nothing changed to avoid a needless mode switch.
-			if ( Screen.width != w ||  Screen.height != h ||  Screen.fullScreen != f ) {
-				Screen.SetResolution(w, h, f);			
+			if ( Screen.width != width ||  Screen.height != height ||  Screen.fullScreen != fullscreen ) {
+				Screen.SetResolution(width, height, fullscreen);			
 			}			
 		}
 	}
@@ -76,33 +76,33 @@ public class ScreenController : MonoBehaviour
 	private void UpdateResolutions ()
 	{
 		//generate resolutions
-		List <ScreenSize> resolution = new List<ScreenSize> ();
+		List <ScreenSize> newResolutions = new List<ScreenSize> ();
 		
 		switch (CameraController.ScreenProportion) {
 		case EScreenPropotion._16x10:
 		case EScreenPropotion._16x9:
-			resolution.Add(new ScreenSize( 848,  480));
-			resolution.Add(new ScreenSize( 960,  540));
-			resolution.Add(new ScreenSize(1280,  720));
-			resolution.Add(new ScreenSize(1600,  900));
-			resolution.Add(new ScreenSize(1920, 1080));
+			newResolutions.Add(new ScreenSize( 848,  480));
+			newResolutions.Add(new ScreenSize( 960,  540));
+			newResolutions.Add(new ScreenSize(1280,  720));
+			newResolutions.Add(new ScreenSize(1600,  900));
+			newResolutions.Add(new ScreenSize(1920, 1080));
 			break;
 				
 		case EScreenPropotion._4x3:
-			resolution.Add(new ScreenSize(640,  480));
-			resolution.Add(new ScreenSize(800,  600));
-			resolution.Add(new ScreenSize(1024, 768));
-			resolution.Add(new ScreenSize(1152, 864));
-			resolution.Add(new ScreenSize(1400, 1050));
+			newResolutions.Add(new ScreenSize(640,  480));
+			newResolutions.Add(new ScreenSize(800,  600));
+			newResolutions.Add(new ScreenSize(1024, 768));
+			newResolutions.Add(new ScreenSize(1152, 864));
+			newResolutions.Add(new ScreenSize(1400, 1050));
 			break;
 				
 		case EScreenPropotion._3x2:
-			resolution.Add(new ScreenSize( 1536, 1024));
+			newResolutions.Add(new ScreenSize( 1536, 1024));
 			break;				
 		}
 		
 		// sort by increase of width & height
-		resolution.Sort( (x, y) => {
+		newResolutions.Sort( (x, y) => {
 			int r = x.width - y.width;
 			if ( r != 0 ) return r;
 			return x.height - y.height;
@@ -110,7 +110,7 @@ public class ScreenController : MonoBehaviour
 		
 		//save data
 		resolutions.Clear ();
-		resolutions.AddRange (resolution);
+		resolutions.AddRange (newResolutions);
 	}
 	
 	private void SetDefaultResolutionIfNeed() {
