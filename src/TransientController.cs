@@ -55,8 +55,8 @@ public class TransientController : MonoBehaviour
 
 		if (leftBlack == null)
 		{
-			var leftGO = gameObject.transform.FindChild("leftBlack");
-			leftBlack = (leftGO != null) ? leftGO.gameObject : null;
+			var leftChild = gameObject.transform.FindChild("leftBlack");
+			leftBlack = (leftChild != null) ? leftChild.gameObject : null;
 		}
 		if ((leftBlack != null) && isBordersAllowed)
 		{
@@ -65,8 +65,8 @@ public class TransientController : MonoBehaviour
 
 		if (rightBlack == null)
 		{
-			var rightGO = gameObject.transform.FindChild("rightBlack");
-			rightBlack = (rightGO != null) ? rightGO.gameObject : null;
+			var rightChild = gameObject.transform.FindChild("rightBlack");
+			rightBlack = (rightChild != null) ? rightChild.gameObject : null;
 		}
 		if ((rightBlack != null) && isBordersAllowed)
 		{
