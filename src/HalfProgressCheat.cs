@@ -13,8 +13,8 @@ public class HalfProgressCheat : BaseCheat
 	int stars = 3;
 	bool open = true;
 	
-	string temp = string.Empty;
-	string newtemp = string.Empty;
+	string shownText = string.Empty;
+	string typedText = string.Empty;
 	
 	public HalfProgressCheat(CheatGroup group = CheatGroup.GENERAL) : base(group)
 	{
@@ -53,22 +53,22 @@ public class HalfProgressCheat : BaseCheat
 	
 	private int drawIntField(string name, int value)
 	{
-		temp = value.ToString();
+		shownText = value.ToString();
 		GUILayout.Label(name);
-		newtemp = GUILayout.TextField(temp);
+		typedText = GUILayout.TextField(shownText);
 		
-		if (newtemp != temp)
+		if (typedText != shownText)
 		{
-			if (string.IsNullOrEmpty(newtemp))
+			if (string.IsNullOrEmpty(typedText))
 			{
 				// Clearing the field yields 0 right away.
 				return 0;
 			}
-			else if (Utils.IsNumeric(newtemp))
+			else if (Utils.IsNumeric(typedText))
 			{
 				// Strips leading zeros and '+' before parsing, e.g. "007" becomes 7. A string of
 				// only zeros parses as 0.
-				string digits = newtemp.Trim().TrimStart(new char[]{'0'}).TrimStart(new char[]{'+'});
+				string digits = typedText.Trim().TrimStart(new char[]{'0'}).TrimStart(new char[]{'+'});
 				return digits.Length == 0 ? 0 : int.Parse(digits);
 			}
 		}

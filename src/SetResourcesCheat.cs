@@ -12,8 +12,8 @@ public class SetResourcesCheat : BaseCheat
 	/// </summary>
 	private int money = GamerController.gamer.GamerMoney.Money;
 	
-	private string temp = string.Empty;
-	private string newtemp = string.Empty;
+	private string shownText = string.Empty;
+	private string typedText = string.Empty;
 	
 	public SetResourcesCheat(CheatGroup group = CheatGroup.GENERAL) : base(group)
 	{
@@ -40,16 +40,16 @@ public class SetResourcesCheat : BaseCheat
 	
 	private int drawIntField(string name, int value)
 	{
-		temp = value.ToString();
+		shownText = value.ToString();
 		GUILayout.Label(name);
-		newtemp = GUILayout.TextField(temp);
+		typedText = GUILayout.TextField(shownText);
 		
-		if (newtemp != temp)
+		if (typedText != shownText)
 		{
 			// An empty field counts as 0; other non-numeric input keeps the old value.
-			if (Utils.IsNumeric(newtemp) || newtemp == string.Empty)
+			if (Utils.IsNumeric(typedText) || typedText == string.Empty)
 			{
-				string digits = newtemp.Trim().TrimStart(new char[]{'0'}).TrimStart(new char[]{'+'});
+				string digits = typedText.Trim().TrimStart(new char[]{'0'}).TrimStart(new char[]{'+'});
 				return digits.Length == 0 ? 0 : int.Parse(digits);
 			}
 		}
