@@ -113,7 +113,7 @@ public class GamerCustomize : ISettings
 		try
 		{
 			string json = Utils.GetJSONFromData(this);
-			GlobalPrefs.SetString("GAMER_CUSTOMIZE_DATA", json);
+			GlobalPrefs.SetString(GlobalSettingsController.PLAYER_PREFS_GAMER_CUSTOMIZE_KEY, json);
 		}
 		catch (Exception e)
 		{

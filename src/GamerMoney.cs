@@ -124,7 +124,7 @@ public class GamerMoney : ISettings
 		try
 		{
 			string json = Utils.GetJSONFromData(this);
-			GlobalPrefs.SetString("GAMER_MONEY_DATA", json);
+			GlobalPrefs.SetString(GlobalSettingsController.PLAYER_PREFS_GAMER_MONEY_KEY, json);
 		}
 		catch (Exception e)
 		{

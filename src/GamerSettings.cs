@@ -195,7 +195,7 @@ public class GamerSettings : ISettings
         try
         {
             var data = Utils.GetJSONFromData(this);
-            GlobalPrefs.SetString("GAMER_SETTINGS_DATA", data);
+            GlobalPrefs.SetString(GlobalSettingsController.PLAYER_PREFS_GAMER_SETTINGS_KEY, data);
         }
         catch (Exception exc)
         {
